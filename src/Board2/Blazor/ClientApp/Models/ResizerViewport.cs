@@ -1,0 +1,12 @@
+using System.Text.Json.Serialization;
+
+namespace Board2.Blazor.ClientApp.Models;
+
+public class ResizerViewport
+{
+    [JsonPropertyName("width")] public int Width { get; set; }
+    [JsonPropertyName("height")] public int Height { get; set; }
+    [JsonPropertyName("viewWidth")] public int ViewWidth { get; set; }
+    [JsonPropertyName("viewHeight")] public int ViewHeight { get; set; }
+    [JsonPropertyName("type")] public string Type { get; set; }
+}

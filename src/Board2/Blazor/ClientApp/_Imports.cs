@@ -1,0 +1,11 @@
+using Microsoft.AspNetCore.Components;
+
+namespace Board2.Blazor.ClientApp
+{
+    /// <summary>
+    /// Has no members and renders nothing.
+    /// </summary>
+    public class _Imports : ComponentBase
+    {
+    }
+}
