@@ -12,7 +12,7 @@ using Board2.Blazor.ClientApp.Pages.Playlists;
 using Board2.Blazor.ClientApp.Pages.Profile.Dialogs;
 using Board2.Blazor.ClientApp.Shared.Modals.Admin;
 using Board2.Blazor.ClientApp.Shared.Modals.Profile;
-using Mcp.Blazor.UI.Controls.Interfaces;
+using Renrorix.Blazor.UI.Controls.Interfaces;
 
 namespace Board2.Blazor.ClientApp.Extensions;
 

@@ -2,8 +2,12 @@ using System.Text.Json.Serialization;
 
 namespace Board2.Blazor.ClientApp.Models;
 
+/// <summary>
+/// Sent to the resizer scripts; the script reads the object id and the target width and height.
+/// </summary>
 public class ResizerViewport
 {
+    public string ObjectId { get; set; }
     [JsonPropertyName("width")] public int Width { get; set; }
     [JsonPropertyName("height")] public int Height { get; set; }
     [JsonPropertyName("viewWidth")] public int ViewWidth { get; set; }

@@ -11,8 +11,8 @@ using Board2.Shared.Enums;
 using Board2.Shared.Extensions;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models.Moderation;
-using Mcp.Blazor.UI.Controls.Enums;
-using Mcp.Blazor.UI.Controls.Interfaces;
+using Renrorix.Blazor.UI.Controls.Enums;
+using Renrorix.Blazor.UI.Controls.Interfaces;
 using Microsoft.AspNetCore.Components;
 
 namespace Board2.Blazor.ClientApp.Pages.Moderation

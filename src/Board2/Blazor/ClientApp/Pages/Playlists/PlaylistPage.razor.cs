@@ -15,14 +15,14 @@ using Board2.Shared.Models.Files;
 using Board2.Shared.Models.Playlists;
 using Board2.Shared.Models.Posts;
 using Board2.Shared.Models.UserRelations;
-using Mcp.Blazor.UI.Controls.Components;
-using Mcp.Blazor.UI.Controls.Enums;
-using Mcp.Blazor.UI.Controls.Interfaces;
+using Renrorix.Blazor.UI.Controls.Components;
+using Renrorix.Blazor.UI.Controls.Enums;
+using Renrorix.Blazor.UI.Controls.Interfaces;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.Extensions.DependencyInjection;
-using Mcp.Blazor.UI.Controls.Models;
+using Renrorix.Blazor.UI.Controls.Models;
 using Board2.Shared.Interfaces.UI;
 
 namespace Board2.Blazor.ClientApp.Pages.Playlists

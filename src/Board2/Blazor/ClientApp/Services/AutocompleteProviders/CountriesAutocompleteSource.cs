@@ -1,5 +1,5 @@
 using Board2.Shared.Models;
-using Mcp.Blazor.UI.Controls.Components;
+using Renrorix.Blazor.UI.Controls.Components;
 using System.Linq;
 
 namespace Board2.Blazor.ClientApp.Services.AutocompleteProviders;

@@ -1,5 +1,5 @@
-using Mcp.Blazor.UI.Controls.Components;
-using Mcp.Blazor.UI.Controls.Enums;
+using Renrorix.Blazor.UI.Controls.Components;
+using Renrorix.Blazor.UI.Controls.Enums;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 

@@ -1,7 +1,7 @@
 using Board2.Blazor.ClientApp.Shared.Modals;
-using Mcp.Blazor.UI.Controls.Components;
-using Mcp.Blazor.UI.Controls.Enums;
-using Mcp.Blazor.UI.Controls.Interfaces;
+using Renrorix.Blazor.UI.Controls.Components;
+using Renrorix.Blazor.UI.Controls.Enums;
+using Renrorix.Blazor.UI.Controls.Interfaces;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 

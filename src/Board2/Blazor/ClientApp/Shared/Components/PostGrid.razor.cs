@@ -6,9 +6,9 @@ using Board2.Shared.Interfaces;
 using Board2.Shared.Models;
 using Board2.Shared.Models.Posts;
 using CoreUtils.Extensions;
-using Mcp.Blazor.UI.Controls.Components;
-using Mcp.Blazor.UI.Controls.Interfaces;
-using Mcp.Blazor.UI.Controls.Services;
+using Renrorix.Blazor.UI.Controls.Components;
+using Renrorix.Blazor.UI.Controls.Interfaces;
+using Renrorix.Blazor.UI.Controls.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -91,7 +91,7 @@ public class PostGrid : ComponentBase, IDisposable
 	
 	[Parameter] [EditorRequired] public required IPostProvider PostProvider { get; set; }
 	[Inject] private IPostFileResolver FileResolver { get; set; } = null!;
-	[Inject] public required McpUiEvents McpUiEvents { get; set; }
+	[Inject] public required RenrorixUiEvents McpUiEvents { get; set; }
 	[Inject] public required CacheState CacheState { get; set; }
 	[Inject] public required IUserStateService UserStateService { get; set; } = null!;
 	[Inject] public required NavigationManager NavigationManager { get; set; } = null!;
@@ -483,4 +483,24 @@ public class PostGridPosts : List<Post>, IPostGridPosts
 		AddRange(posts);
 		Changed?.Invoke();
 	}
+}
+
+/// <summary>
+/// Values are powers of two, so they can be combined as flags.
+/// </summary>
+public enum PostGridLayout
+{
+    Grid = 1,
+    Wall = 2,
+    Masonry = 4
+}
+
+/// <summary>
+/// Post list for the grid; Changed fires so the grid can redraw.
+/// </summary>
+public interface IPostGridPosts : IList<Post>
+{
+    event Action Changed;
+
+    void Append(List<Post> posts);
 }

@@ -4,8 +4,8 @@ using Board2.Blazor.ClientApp.Shared.Modals;
 using Board2.Shared.Interfaces.Tags;
 using Board2.Shared.Models;
 using Board2.Shared.Models.Tags;
-using Mcp.Blazor.UI.Controls.Components;
-using Mcp.Blazor.UI.Controls.Interfaces;
+using Renrorix.Blazor.UI.Controls.Components;
+using Renrorix.Blazor.UI.Controls.Interfaces;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 

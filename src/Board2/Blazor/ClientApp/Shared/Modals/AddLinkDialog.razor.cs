@@ -1,5 +1,5 @@
 using System.ComponentModel.DataAnnotations;
-using Mcp.Blazor.UI.Controls.Components;
+using Renrorix.Blazor.UI.Controls.Components;
 using Microsoft.AspNetCore.Components.Forms;
 
 namespace Board2.Blazor.ClientApp.Shared.Modals

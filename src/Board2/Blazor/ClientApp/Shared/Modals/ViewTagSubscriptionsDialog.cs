@@ -9,7 +9,7 @@ using Board2.Shared.Models.Tags;
 using Microsoft.AspNetCore.Components;
 using Core.Exceptions;
 using Core.Extensions;
-using Mcp.Blazor.UI.Controls.Modals;
+using Renrorix.Blazor.UI.Controls.Modals;
 
 namespace Board2.Blazor.ClientApp.Shared.Modals;
 

@@ -6,9 +6,9 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
-using Mcp.Blazor.UI.Controls.Components;
-using Mcp.Blazor.UI.Controls.Interfaces;
-using Mcp.Blazor.UI.Controls.Modals;
+using Renrorix.Blazor.UI.Controls.Components;
+using Renrorix.Blazor.UI.Controls.Interfaces;
+using Renrorix.Blazor.UI.Controls.Modals;
 
 namespace Board2.Blazor.ClientApp.Pages.Account.Dialogs;
 

@@ -11,9 +11,9 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
-using Mcp.Blazor.UI.Controls.Components;
-using Mcp.Blazor.UI.Controls.Enums;
-using Mcp.Blazor.UI.Controls.Interfaces;
+using Renrorix.Blazor.UI.Controls.Components;
+using Renrorix.Blazor.UI.Controls.Enums;
+using Renrorix.Blazor.UI.Controls.Interfaces;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 

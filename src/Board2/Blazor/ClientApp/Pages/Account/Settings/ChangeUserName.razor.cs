@@ -9,7 +9,7 @@ using Board2.Shared.Common.Auth.Interfaces;
 using Board2.Shared.Interfaces;
 using Core;
 using Core.Exceptions;
-using Mcp.Blazor.UI.Controls.Components;
+using Renrorix.Blazor.UI.Controls.Components;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;

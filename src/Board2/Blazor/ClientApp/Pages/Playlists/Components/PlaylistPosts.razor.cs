@@ -8,7 +8,7 @@ using Board2.Blazor.ClientApp.Pages.Moderation;
 using Board2.Shared.Dto.Moderation;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Dto.Posts;
-using Mcp.Blazor.UI.Controls.Enums;
+using Renrorix.Blazor.UI.Controls.Enums;
 
 namespace Board2.Blazor.ClientApp.Pages.Playlists.Components;
 

@@ -19,12 +19,12 @@ using Board2.Shared.Extensions;
 using Board2.Shared.Interfaces.UI;
 using Board2.Shared.Models.Posts;
 using LibApplicationStorage.Common;
-using Mcp.Blazor.UI.Controls.Interfaces;
+using Renrorix.Blazor.UI.Controls.Interfaces;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.DependencyInjection;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models;
-using Mcp.Blazor.UI.Controls.Models;
+using Renrorix.Blazor.UI.Controls.Models;
 
 namespace Board2.Blazor.ClientApp.Shared.Components.Grids;
 

@@ -1,4 +1,4 @@
-using Mcp.Blazor.UI.Controls.Components;
+using Renrorix.Blazor.UI.Controls.Components;
 
 namespace Board2.Blazor.ClientApp.Shared.Components.Likes;
 
