@@ -1,0 +1,7 @@
+namespace Board2.Shared.Common.Enums;
+
+public enum SortOrder
+{
+    Ascending,
+    Descending
+}

@@ -1,0 +1,7 @@
+namespace Board2.Shared.Models.Posts;
+
+public enum PostType
+{
+    Image,
+    Video
+}

@@ -1,0 +1,11 @@
+namespace Board2.Shared.Models.Tags;
+
+/// <summary>A user's subscription to a tag's new posts.</summary>
+public class TagSubscription
+{
+    public int UserId { get; set; }
+    public int TagId { get; set; }
+    public Tag Tag { get; set; } = null!;
+    /// <summary>False for subscriptions kept over the user's limit, which bring no posts.</summary>
+    public bool IsActive { get; set; }
+}

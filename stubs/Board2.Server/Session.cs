@@ -1,0 +1,37 @@
+// Stand-in for the Board2 back end: the user a request comes from, by its bearer token.
+using Core;
+using Core.Exceptions;
+using Core.Models.Auth;
+
+namespace Board2.Server;
+
+public class Session(Store store, IHttpContextAccessor http)
+{
+    public Account? Account
+    {
+        get
+        {
+            var header = http.HttpContext?.Request.Headers.Authorization.ToString() ?? "";
+            var token = header.StartsWith("Bearer ") ? header["Bearer ".Length..] : null;
+            lock (store.Lock)
+                return token is not null && store.Tokens.TryGetValue(token, out var id) ? store.FindAccount(id) : null;
+        }
+    }
+
+    /// <summary>The signed-in account; refuses the call when there is none.</summary>
+    public Account RequireUser() => Account ?? throw new ApiException(new ErrorDetails { Message = "Sign in first" });
+
+    /// <summary>Refuses the call unless the signed-in user is an admin.</summary>
+    public Account RequireAdmin()
+    {
+        var account = RequireUser();
+        return account.User.Role == UserRole.Admin ? account : throw new ApiException(new ErrorDetails { Message = "Access denied" });
+    }
+
+    /// <summary>Refuses the call unless it comes from this user or an admin.</summary>
+    public Account RequireSelf(int userId)
+    {
+        var account = RequireUser();
+        return account.User.Id == userId || account.User.Role == UserRole.Admin ? account : throw new ApiException(new ErrorDetails { Message = "Access denied" });
+    }
+}

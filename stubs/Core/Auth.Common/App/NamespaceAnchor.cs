@@ -1,0 +1,5 @@
+// Stand-in for the maker's Auth.Common library: the client imports Auth.Common.App but names none
+// of its members, so the namespace only has to exist.
+namespace Auth.Common.App;
+
+internal static class NamespaceAnchor;
