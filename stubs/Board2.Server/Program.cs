@@ -12,9 +12,17 @@ var app = builder.Build();
 app.UseBlazorFrameworkFiles();
 app.UseStaticFiles();
 // Uploaded files are served back at the path they were stored under.
-app.MapGet("{**path}", (string path, Store store) =>
-    store.Files.TryGetValue("/" + path, out var file) ? Results.File(file.Data, file.ContentType) : Results.NotFound())
-    .Add(e => ((RouteEndpointBuilder)e).Order = 1);
+app.Use(async (context, next) =>
+{
+    var store = context.RequestServices.GetRequiredService<Store>();
+    StoredFile? file;
+    lock (store.Lock)
+        store.Files.TryGetValue(context.Request.Path.Value ?? "", out file);
+    if (file is null || !HttpMethods.IsGet(context.Request.Method))
+        await next();
+    else
+        await Results.File(file.Data, file.ContentType).ExecuteAsync(context);
+});
 app.MapServices(ApiServices.Types);
 app.MapFallbackToFile("index.html");
 
