@@ -1,11 +1,13 @@
 // Stand-in for the Board2 back end: hosts the built client and answers its API from memory.
 using Board2.Server;
+using Board2.Server.Content;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.Services
     .AddHttpContextAccessor()
     .AddSingleton<Store>()
-    .AddScoped<Session>();
+    .AddScoped<Session>()
+    .AddContentArea();
 
 var app = builder.Build();
 
@@ -23,6 +25,7 @@ app.Use(async (context, next) =>
     else
         await Results.File(file.Data, file.ContentType).ExecuteAsync(context);
 });
+app.MapContentArea();
 app.MapServices(ApiServices.Types);
 app.MapFallbackToFile("index.html");
 

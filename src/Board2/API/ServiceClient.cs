@@ -36,11 +36,15 @@ public abstract class ServiceClient<TService>(HttpClient http)
             }
         }
         var response = await http.PostAsJsonAsync($"api/{_service}/{method}", args, ServiceRoute.Json);
-        await EnsureSuccess(response);
+        await ApiResponse.EnsureSuccess(response);
         return response;
     }
+}
 
-    internal static async Task EnsureSuccess(HttpResponseMessage response)
+/// <summary>Checks an API answer: a refused call raises ApiException with the server's ErrorDetails.</summary>
+public static class ApiResponse
+{
+    public static async Task EnsureSuccess(HttpResponseMessage response)
     {
         if (response.IsSuccessStatusCode)
             return;

@@ -11,6 +11,9 @@ public abstract class Dialog : ComponentBase
 
     public bool IsLoading { get; set; }
 
+    /// <summary>The refusal a dialog's form shows in its FormError.</summary>
+    public Core.ErrorDetails? Error { get; set; }
+
     /// <summary>Closes without a result, so no callback runs.</summary>
     public void Close() => Instance?.Close();
 }

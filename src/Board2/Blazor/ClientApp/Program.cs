@@ -22,6 +22,8 @@ internal class Program
     private static async Task Main(string[] args)
     {
         var builder = WebAssemblyHostBuilder.CreateDefault(args);
+        builder.RootComponents.Add<App>("#app");
+        builder.RootComponents.Add<HeadOutlet>("head::after");
         var services = builder.Services;
         var configuration = builder.Configuration;
         // Binds the whole configuration root, not a named section, onto ClientAppSettings.

@@ -11,7 +11,6 @@ using Board2.Blazor.ClientApp.Pages.Moderation.Dialogs;
 using Board2.Blazor.ClientApp.Pages.Playlists;
 using Board2.Blazor.ClientApp.Pages.Profile.Dialogs;
 using Board2.Blazor.ClientApp.Shared.Modals.Admin;
-using Board2.Blazor.ClientApp.Shared.Modals.Profile;
 using Renrorix.Blazor.UI.Controls.Interfaces;
 
 namespace Board2.Blazor.ClientApp.Extensions;

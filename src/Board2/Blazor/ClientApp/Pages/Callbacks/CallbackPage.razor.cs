@@ -1,7 +1,6 @@
 using Board2.Blazor.ClientApp.Extensions;
 using Board2.Blazor.ClientApp.Pages.Callbacks.Components;
 using Board2.Blazor.ClientApp.Services;
-using Board2.Blazor.ClientApp.Services.BrowserLocalStorage;
 using Board2.Shared.Enums;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models;

@@ -2,7 +2,6 @@ using Board2.Blazor.ClientApp.Extensions;
 using Board2.Blazor.ClientApp.Pages.Index.Components;
 using Board2.Blazor.ClientApp.Services;
 using Board2.Blazor.ClientApp.Services.PostProviders;
-using Board2.Blazor.ClientApp.Shared.Common;
 using Board2.Blazor.ClientApp.Shared.Modals.Admin;
 using Board2.Shared.Common.Auth.Interfaces;
 using Board2.Shared.Dto.Tags;

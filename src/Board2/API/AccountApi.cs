@@ -1,0 +1,17 @@
+using System.Net.Http.Json;
+
+namespace Board2.API;
+
+public class AccountApi(HttpClient http)
+{
+    /// <summary>Has the server mail a link that sets a new password.</summary>
+    public Task RequestRestorePassword(string email) => Post("api/account/restore-password", JsonContent.Create(new { email }, options: ServiceRoute.Json));
+
+    /// <summary>Has the server mail the signed-in user a link that confirms the new email.</summary>
+    public Task RequestChangeEmail(string email) => Post("api/account/change-email", JsonContent.Create(new { email }, options: ServiceRoute.Json));
+
+    /// <summary>Deletes that user's account (admin).</summary>
+    public Task DeleteAccount(int userId) => Post($"api/account/delete/{userId}", null);
+
+    private async Task Post(string url, HttpContent? content) => await ApiResponse.EnsureSuccess(await http.PostAsync(url, content));
+}

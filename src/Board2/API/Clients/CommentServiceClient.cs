@@ -1,0 +1,13 @@
+using Board2.Shared.Dto.Comments;
+using Board2.Shared.Interfaces.Comments;
+using Core.Models.Range;
+
+namespace Board2.API.Clients;
+
+public class CommentServiceClient<T>(HttpClient http) : ServiceClient<ICommentService<T>>(http), ICommentService<T>
+{
+    public Task<RangeResponse<T>> List(CommentsRangeRequest request, int? targetId, int? parentId) => Call<RangeResponse<T>>(nameof(List), request, targetId, parentId);
+    public Task Add(int targetId, int? parentId, int userId, string text) => Call(nameof(Add), targetId, parentId, userId, text);
+    public Task<int?> Like(int commentId, int userId) => Call<int?>(nameof(Like), commentId, userId);
+    public Task Delete(int commentId) => Call(nameof(Delete), commentId);
+}

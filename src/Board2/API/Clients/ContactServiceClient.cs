@@ -1,0 +1,13 @@
+using Board2.Shared.Dto;
+using Board2.Shared.Interfaces;
+using Board2.Shared.Models;
+using Core.Models.Range;
+
+namespace Board2.API.Clients;
+
+public class ContactServiceClient(HttpClient http) : ServiceClient<IContactService>(http), IContactService
+{
+    public Task Submit(ContactUsDtoRequest request) => Call(nameof(Submit), request);
+    public Task<RangeResponse<ContactRequest>> List(ContactRequestRangeRequest request) => Call<RangeResponse<ContactRequest>>(nameof(List), request);
+    public Task ChangeIsProcessed(int id, bool isProcessed) => Call(nameof(ChangeIsProcessed), id, isProcessed);
+}

@@ -1,0 +1,10 @@
+using Board2.Shared.Interfaces.Tags;
+using Board2.Shared.Models.Tags;
+
+namespace Board2.API.Clients;
+
+public class TagBlacklistServiceClient(HttpClient http) : ServiceClient<ITagBlacklistService>(http), ITagBlacklistService
+{
+    public Task<List<Tag>> GetTags(int userId) => Call<List<Tag>>(nameof(GetTags), userId);
+    public Task Save(int userId, List<int> tagIds) => Call(nameof(Save), userId, tagIds);
+}

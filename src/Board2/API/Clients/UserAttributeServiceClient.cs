@@ -1,0 +1,10 @@
+using Board2.Shared.Interfaces;
+using Core.Enums;
+
+namespace Board2.API.Clients;
+
+public class UserAttributeServiceClient(HttpClient http) : ServiceClient<IUserAttributeService>(http), IUserAttributeService
+{
+    public Task<List<UserAttribute>> GetAsync(int userId) => Call<List<UserAttribute>>(nameof(GetAsync), userId);
+    public Task Change(int userId, UserAttribute[] attributes) => Call(nameof(Change), userId, attributes);
+}

@@ -1,0 +1,64 @@
+// Stand-in for the Board2 back end: users following users (IUserRelationService<UserFollow>), kept in Store.UserFollows.
+using Board2.Shared.Extensions;
+using Board2.Shared.Interfaces;
+using Board2.Shared.Models.UserRelations;
+using Core.Enums;
+using Core.Models.Range;
+
+namespace Board2.Server.Accounts;
+
+public class UserFollowService(Store store, Session session) : IUserRelationService<UserFollow>
+{
+    public Task<bool> Exists(int targetId, int userId)
+    {
+        lock (store.Lock)
+            return Task.FromResult(store.UserFollows.Contains((userId, targetId)));
+    }
+
+    public Task Add(int targetId, int userId)
+    {
+        session.RequireSelf(userId);
+        if (targetId == userId)
+            throw AccountRules.Refuse("You cannot follow yourself");
+        lock (store.Lock)
+        {
+            if (AccountRules.Get(store, targetId).User.HasAttribute(UserAttribute.Deleted))
+                throw AccountRules.Refuse("Account was deleted");
+            AccountRules.SetFollow(store, userId, targetId, true);
+        }
+        return Task.CompletedTask;
+    }
+
+    public Task Remove(int targetId, int userId)
+    {
+        session.RequireSelf(userId);
+        lock (store.Lock)
+            AccountRules.SetFollow(store, userId, targetId, false);
+        return Task.CompletedTask;
+    }
+
+    /// <summary>Whom the user follows, newest first.</summary>
+    public Task<RangeResponse<UserFollow>> ListUser(int userId, RangeRequest request) => List(e => e.UserId == userId, request);
+
+    /// <summary>Who follows the target, newest first.</summary>
+    public Task<RangeResponse<UserFollow>> ListTarget(int targetId, RangeRequest request) => List(e => e.TargetId == targetId, request);
+
+    /// <summary>One page; the cursor is the offset of the next page, none after the last.</summary>
+    private Task<RangeResponse<UserFollow>> List(Func<(int UserId, int TargetId), bool> filter, RangeRequest request)
+    {
+        var skip = int.TryParse(request.Cursor, out var offset) ? Math.Max(offset, 0) : 0;
+        var take = request.Take > 0 ? request.Take : 30;
+        lock (store.Lock)
+        {
+            var all = store.UserFollows.Where(filter).Reverse().ToList();
+            var items = all.Skip(skip).Take(take).Select(e => new UserFollow
+            {
+                UserId = e.UserId,
+                TargetId = e.TargetId,
+                User = Store.CopyUser(AccountRules.Get(store, e.UserId).User),
+                Target = Store.CopyUser(AccountRules.Get(store, e.TargetId).User)
+            }).ToList();
+            return Task.FromResult(new RangeResponse<UserFollow> { Items = items, Cursor = skip + take < all.Count ? (skip + take).ToString() : null });
+        }
+    }
+}

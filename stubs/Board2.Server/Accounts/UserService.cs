@@ -1,0 +1,51 @@
+// Stand-in for the Board2 back end: sign-up and sign-in (IUserService<User>), answering a fresh bearer token.
+using System.Security.Cryptography;
+using Auth.Common.Dto;
+using Board2.Shared.Common.Auth.Interfaces;
+using Board2.Shared.Extensions;
+using Board2.Shared.Models;
+using Core.Enums;
+
+namespace Board2.Server.Accounts;
+
+public class UserService(Store store) : IUserService<User>
+{
+    public Task<AuthResponse<User>> SignIn(AuthRequest request)
+    {
+        lock (store.Lock)
+        {
+            var account = store.FindAccountByEmail(request.Email ?? "");
+            if (account is null || account.Password != request.Password)
+                throw AccountRules.Refuse("Wrong email or password");
+            return Task.FromResult(SignedIn(account));
+        }
+    }
+
+    /// <summary>A new account: its user name (and display name) comes from the email.</summary>
+    public Task<AuthResponse<User>> SignUp(AuthRequest request)
+    {
+        var email = AccountRules.CheckEmail(request.Email);
+        var password = AccountRules.CheckPassword(request.Password);
+        lock (store.Lock)
+        {
+            if (store.FindAccountByEmail(email) is not null)
+                throw AccountRules.Refuse("This email is already taken");
+            var name = AccountRules.FreeUserName(store, email);
+            var account = new Account
+            {
+                Email = email,
+                Password = password,
+                User = new User { Id = store.NextId(), UserName = name, DisplayName = name, Data = new() }
+            };
+            store.Accounts.Add(account);
+            return Task.FromResult(SignedIn(account));
+        }
+    }
+
+    private AuthResponse<User> SignedIn(Account account)
+    {
+        var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
+        store.Tokens[token] = account.User.Id;
+        return new AuthResponse<User> { User = Store.CopyUser(account.User), Token = token };
+    }
+}
