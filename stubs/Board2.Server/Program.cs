@@ -1,13 +1,16 @@
 // Stand-in for the Board2 back end: hosts the built client and answers its API from memory.
 using Board2.Server;
 using Board2.Server.Content;
+using Board2.Server.Feeds;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.Services
     .AddHttpContextAccessor()
     .AddSingleton<Store>()
     .AddScoped<Session>()
-    .AddContentArea();
+    .AddAccountsArea()
+    .AddContentArea()
+    .AddFeedsArea();
 
 var app = builder.Build();
 
@@ -25,8 +28,9 @@ app.Use(async (context, next) =>
     else
         await Results.File(file.Data, file.ContentType).ExecuteAsync(context);
 });
+app.MapAccountsArea();
 app.MapContentArea();
-app.MapServices(ApiServices.Types);
+app.MapServices();
 app.MapFallbackToFile("index.html");
 
 app.Run();

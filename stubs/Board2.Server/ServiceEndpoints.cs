@@ -11,9 +11,9 @@ namespace Board2.Server;
 
 public static class ServiceEndpoints
 {
-    public static void MapServices(this WebApplication app, IEnumerable<Type> services)
+    public static void MapServices(this WebApplication app)
     {
-        var byName = services.ToDictionary(ServiceRoute.Name);
+        var byName = app.Services.GetServices<ApiService>().Select(e => e.Type).ToDictionary(ServiceRoute.Name);
         app.MapPost("api/{service}/{method}", async (string service, string method, HttpContext context) =>
         {
             if (!byName.TryGetValue(service, out var type))
@@ -32,7 +32,7 @@ public static class ServiceEndpoints
                 if (result is Task task)
                 {
                     await task;
-                    result = task.GetType().IsGenericType ? task.GetType().GetProperty("Result")!.GetValue(task) : null;
+                    result = target.ReturnType.IsGenericType ? task.GetType().GetProperty("Result")!.GetValue(task) : null;
                 }
                 return result is null ? Results.Ok() : Results.Json<object>(result, ServiceRoute.Json);
             }
