@@ -3,7 +3,11 @@
 // Analytics tag stand-in: events are only written to the console.
 window.gtag = function () { console.debug("gtag", ...arguments); };
 
-window.initApp = function () { };
+// Runs once the root layout has rendered: the start-up notice is no longer needed.
+window.initApp = function () {
+    const loading = document.getElementById("blazor-loading");
+    if (loading) loading.style.display = "none";
+};
 
 function video(id) { return document.getElementById(id); }
 
