@@ -15,6 +15,9 @@ using Microsoft.Extensions.DependencyInjection;
 using Renrorix.Blazor.UI.Controls;
 using Auth.Common.Dto;
 using Auth.Common.Interfaces;
+using Board2.API.Dto;
+using Board2.Shared.Enums;
+using Board2.Shared.Models.Posts;
 using BackgroundJobs.Client.Services;
 using BackgroundJobs.Shared.Interfaces;
 
@@ -69,5 +72,48 @@ public abstract class ClientTest : BunitContext, IClassFixture<WebApplicationFac
         });
         await UserState.SaveUser(auth);
         return auth.User;
+    }
+
+    /// <summary>Signs in the admin account that the server stand-in's appsettings.json defines.</summary>
+    protected async Task<User> SignInAdmin()
+    {
+        var admin = Server.Services.GetRequiredService<IConfiguration>().GetSection("Admin");
+        var auth = await Services.GetRequiredService<IUserService<User>>().SignIn(new AuthRequest
+        {
+            Email = admin["Email"]!,
+            Password = admin["Password"]!
+        });
+        await UserState.SaveUser(auth);
+        return auth.User;
+    }
+
+    /// <summary>A 1×1 PNG picture.</summary>
+    protected static byte[] Png => Convert.FromBase64String(
+        "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
+
+    /// <summary>
+    /// Publishes a picture the way the program does: a new user uploads it and the admin approves
+    /// its moderation entry. Whoever was signed in before is signed in again afterwards.
+    /// </summary>
+    protected async Task<Post> Publish(params string[] tags)
+    {
+        var before = UserState.GetUser() is { } user ? new AuthResponse<User> { User = user, Token = UserState.GetJwtToken()! } : null;
+        await SignUp("uploader");
+        var moderation = await Services.GetRequiredService<IApiClient>().PostUpload.Upload(new CreatePostWithFileRequest
+        {
+            Tags = tags,
+            Stream = new MemoryStream(Png),
+            FileName = "picture.png"
+        });
+        await SignInAdmin();
+        var moderationService = Services.GetRequiredService<IPostModerationService>();
+        await moderationService.SetStatus(moderation.Id, PostModerationStatus.Approved);
+        var postId = (await moderationService.Get(moderation.Id)).PostId!.Value;
+        var post = (await Services.GetRequiredService<IPostService>().Get(postId))!;
+        if (before is null)
+            await UserState.SignOut();
+        else
+            await UserState.SaveUser(before);
+        return post;
     }
 }
