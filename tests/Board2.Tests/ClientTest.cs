@@ -31,6 +31,9 @@ public abstract class ClientTest : BunitContext, IClassFixture<WebApplicationFac
 {
     protected WebApplicationFactory<Program> Server { get; }
 
+    // A page's first render in a full run on a small machine can take seconds.
+    static ClientTest() => DefaultWaitTimeout = TimeSpan.FromSeconds(10);
+
     protected ClientTest(WebApplicationFactory<Program> server)
     {
         Server = server;

@@ -52,7 +52,18 @@ public static class ContentArea
                 return Results.Json(e.Error, ServiceRoute.Json, statusCode: StatusCodes.Status400BadRequest);
             }
         });
-        app.MapGet("api/background-jobs", (ContentJobs jobs) => Results.Json(jobs.List(), ServiceRoute.Json));
+        app.MapGet("api/background-jobs", (ContentJobs jobs, Session session) =>
+        {
+            try
+            {
+                session.RequireAdmin();
+                return Results.Json(jobs.List(), ServiceRoute.Json);
+            }
+            catch (ApiException e)
+            {
+                return Results.Json(e.Error, ServiceRoute.Json, statusCode: StatusCodes.Status400BadRequest);
+            }
+        });
     }
 
     /// <summary>Keeps the file at the moderation paths and opens a pending moderation entry for it.</summary>

@@ -35,7 +35,20 @@ public partial class AdminContactRequests : ComponentBase
     public bool? Type
     {
         get => _type;
-        set => _type = value;
+        set
+        {
+            // The radio filters the list: null all, true processed, false not processed.
+            _type = value;
+            Provider.Status = value is { } processed ? (processed ? ContactUsRequestStatus.Processed : ContactUsRequestStatus.None) : null;
+            Reload();
+        }
+    }
+
+    private async void Reload()
+    {
+        try { await Provider.Reset(); }
+        catch (Exception ex) { ToastService.ShowError(ex); }
+        StateHasChanged();
     }
 
     #endregion
@@ -44,7 +57,7 @@ public partial class AdminContactRequests : ComponentBase
 
     protected override void OnInitialized()
     {
-        // The provider starts with status None, independent of the radio selection above.
+        // The provider starts with status None, as the radio's "Non processed" below.
         Provider = new ContactRequestLoadableItemsProvider(ContactService)
         {
             Status = ContactUsRequestStatus.None

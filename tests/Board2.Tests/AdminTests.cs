@@ -1,0 +1,337 @@
+using AngleSharp.Dom;
+using BackgroundJobs.Shared.Interfaces;
+using Board2.API;
+using Board2.API.Dto;
+using Board2.Blazor.ClientApp;
+using Board2.Blazor.ClientApp.Shared.Modals;
+using Board2.Server;
+using Board2.Shared.Dto;
+using Board2.Shared.Dto.Posts;
+using Board2.Shared.Dto.Tags;
+using Board2.Shared.Enums;
+using Board2.Shared.Interfaces;
+using Board2.Shared.Interfaces.Tags;
+using Board2.Shared.Models;
+using Board2.Shared.Models.Posts;
+using Board2.Shared.Models.Tags;
+using Bunit;
+using Core.Enums;
+using Core.Exceptions;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Renrorix.Blazor.UI.Controls.Interfaces;
+
+namespace Board2.Tests;
+
+public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(server)
+{
+    private Store Store => Server.Services.GetRequiredService<Store>();
+    private T Get<T>() where T : notnull => Services.GetRequiredService<T>();
+    private static string Unique(string name) => $"{name}-{Guid.NewGuid():N}"[..20];
+
+    private T Read<T>(Func<Store, T> read)
+    {
+        lock (Store.Lock)
+            return read(Store);
+    }
+
+    /// <summary>Renders the app at this address (as whoever is signed in).</summary>
+    private IRenderedComponent<App> Open(string path)
+    {
+        var app = Render<App>();
+        Navigation.NavigateTo(path);
+        return app;
+    }
+
+    /// <summary>Waits for the element, then acts on it on the renderer, so no render comes between finding and acting.</summary>
+    private static void On(IRenderedComponent<App> app, Func<IElement?> find, Action<IElement> act)
+    {
+        for (var done = false; !done;)
+        {
+            app.WaitForState(() => find() is not null);
+            app.InvokeAsync(() =>
+            {
+                if (find() is { } element)
+                {
+                    act(element);
+                    done = true;
+                }
+            }).GetAwaiter().GetResult();
+        }
+    }
+
+    /// <summary>Clicks the first button whose text (whitespace collapsed) is this one, inside the element given if any.</summary>
+    private static void Press(IRenderedComponent<App> app, string text, Func<IElement?>? within = null) => On(app,
+        () => app.FindAll("button").FirstOrDefault(e => string.Join(" ", e.TextContent.Split(default(char[]), StringSplitOptions.RemoveEmptyEntries)) == text
+            && (within is null || within()?.Contains(e) == true)), e => e.Click());
+
+    /// <summary>The first element of the selector holding this text.</summary>
+    private static Func<IElement?> Holding(IRenderedComponent<App> app, string selector, string text = "") =>
+        () => app.FindAll(selector).FirstOrDefault(e => e.TextContent.Contains(text));
+
+    /// <summary>The open dialog holding this text.</summary>
+    private static Func<IElement?> Dialog(IRenderedComponent<App> app, string text) => Holding(app, ".b-dialog", text);
+
+    [Fact]
+    public async Task SettingsPageAddsAndRemovesTagsOfTheDefaultBlacklistWhichHidesPostsFromFeeds()
+    {
+        string common = Unique("common"), banned = Unique("banned");
+        var kept = await Publish(common);
+        var bannedId = (await Publish(common, banned)).Tags!.Single(e => e.Value == banned).Id;
+        await SignInAdmin();
+        var app = Open("/admin/settings");
+
+        var card = Holding(app, ".b-card.card", "blacklist-default");
+        Press(app, "addAdd", card);
+        On(app, Holding(app, "#searchInput"), e => e.Input(banned));
+        On(app, Holding(app, ".item-container .item", banned), e => e.Click());
+        Press(app, "Save changes", card);
+        app.WaitForAssertion(() => Assert.Contains(bannedId, Read(s => s.TagGroups["blacklist-default"])));
+        // The admin has no blacklist of its own, so the default one applies.
+        var feed = await Get<IPostSearchService>().SearchRoot(new() { IncludeTags = [common], BlacklistType = BlacklistType.Replace, Take = 10 });
+        Assert.Equal([kept.Id], feed!.Items.Select(e => e.Id));
+
+        Press(app, $"{banned}close", card);
+        Press(app, "Save changes", card);
+        app.WaitForAssertion(() => Assert.DoesNotContain(bannedId, Read(s => s.TagGroups["blacklist-default"])));
+    }
+
+    [Theory]
+    [InlineData("/admin")]
+    [InlineData("/admin/jobs")]
+    public async Task JobsPageListsTheServersBackgroundJobs(string path)
+    {
+        await SignInAdmin();
+        var app = Open(path);
+
+        app.WaitForAssertion(() =>
+        {
+            var rows = app.FindAll("table.background-jobs tbody tr").Select(e => e.TextContent).ToList();
+            Assert.Contains(rows, e => e.Contains("Drop tokens of deleted accounts"));
+            Assert.Contains(rows, e => e.Contains("Drop deleted posts from playlists"));
+        });
+    }
+
+    [Fact]
+    public async Task MetaPageAddsEditsAndRemovesAnEntry()
+    {
+        var description = Unique("meta");
+        await SignInAdmin();
+        var app = Open("/admin/meta");
+
+        Press(app, "add", Holding(app, ".inner-container .center-container", "add"));
+        On(app, Holding(app, ".b-dialog input[aria-label=Description]"), e => e.Change(description));
+        On(app, Holding(app, ".b-dialog input[aria-label=Domain]"), e => e.Change(" Shop.Example.COM "));
+        var dialog = Dialog(app, "Use geo conditions");
+        Press(app, "Body top", dialog);
+        On(app, Holding(app, ".b-dialog label.b-checkbox", "geo"), e => e.QuerySelector("input")!.Change(true));
+        On(app, Holding(app, ".b-dialog .b-autocomplete input"), e => e.Input("germ"));
+        On(app, Holding(app, ".b-autocomplete-item", "DE"), e => e.Click());
+        Press(app, "done", dialog);
+        SiteDynamicMeta? Entry() => Read(s => s.SiteMetas.SingleOrDefault(e => e.Description == description));
+        app.WaitForAssertion(() => Assert.Equal(["DE"], Entry()?.GeoConditions?.Countries!));
+        Assert.Equal(("shop.example.com", SiteDynamicMetaPosition.BodyTop, SiteDynamicMetaConditionMode.AllExcept),
+            (Entry()!.Domain, Entry()!.Position, Entry()!.GeoConditions!.Mode));
+
+        var row = Holding(app, ".b-card_row", description);
+        Press(app, "settings", row);
+        On(app, Holding(app, ".b-dialog label.b-checkbox", "user attribute"), e => e.QuerySelector("input")!.Change(true));
+        Press(app, "Artist", dialog);
+        Press(app, "done", dialog);
+        app.WaitForAssertion(() => Assert.Equal([UserAttribute.Artist], Entry()?.Conditions?.UserAttributes!));
+        Assert.Equal(["DE"], Entry()!.GeoConditions!.Countries!);
+
+        Press(app, "delete", row);
+        Press(app, "done", Dialog(app, "Are you sure?"));
+        app.WaitForAssertion(() => Assert.Null(Entry()));
+    }
+
+    [Fact]
+    public async Task ContactRequestsPageMarksARequestProcessedAndFiltersByStatus()
+    {
+        string first = Unique("first"), second = Unique("second");
+        foreach (var subject in new[] { first, second })
+            await Get<IContactService>().Submit(new ContactUsDtoRequest { Email = "guest@example.com", Subject = subject, Message = "Hello" });
+        await SignInAdmin();
+        var app = Open("/admin/contact-requests");
+
+        Press(app, "Mark as processed", Holding(app, ".b-card", first));
+        app.WaitForAssertion(() => Assert.Equal(ContactUsRequestStatus.Processed, Read(s => s.ContactRequests.Single(e => e.Subject == first).Status)));
+
+        void Shows(string filter, bool withFirst, bool withSecond)
+        {
+            Press(app, filter);
+            app.WaitForAssertion(() => Assert.Equal((withFirst, withSecond), (app.Markup.Contains(first), app.Markup.Contains(second))));
+        }
+        Shows("Processed", true, false);
+        Shows("Non processed", false, true);
+        Shows("All", true, true);
+    }
+
+    [Fact]
+    public async Task PostReportsPageDeletesPostponesAndRejects()
+    {
+        var deleted = await Publish(Unique("reported"));
+        var kept = await Publish(Unique("reported"));
+        string gone = Unique("gone"), again = Unique("again"), later = Unique("later"), unfounded = Unique("unfounded");
+        foreach (var (post, message) in new[] { (deleted, gone), (deleted, again), (kept, later), (kept, unfounded) })
+            await Get<IPostReportService>().Create(new CreatePostReportDto { PostId = post.Id, Message = message }, null);
+        await SignInAdmin();
+        var app = Open("/admin/post-reports");
+
+        PostReportStatus Status(string message) => Read(s => s.PostReports.Single(e => e.Message == message).Status);
+        Press(app, "deleteDelete", Holding(app, ".card", gone));
+        Press(app, "Postpone", Holding(app, ".card", later));
+        Press(app, "cancelReject", Holding(app, ".card", unfounded));
+        app.WaitForAssertion(() => Assert.Equal(
+            (PostReportStatus.Delete, PostReportStatus.Delete, PostReportStatus.Postpone, PostReportStatus.Reject),
+            (Status(gone), Status(again), Status(later), Status(unfounded))));
+        Assert.Equal((PostStatus.Deleted, PostStatus.Ready), Read(s => (s.Posts.Single(e => e.Id == deleted.Id).Status, s.Posts.Single(e => e.Id == kept.Id).Status)));
+
+        Press(app, "Postpone");
+        app.WaitForAssertion(() => Assert.Equal((true, false), (app.Markup.Contains(later), app.Markup.Contains(unfounded))));
+    }
+
+    [Fact]
+    public async Task EditTagDialogSetsTheTypeAndTheUserAndRefusesABadUserId()
+    {
+        var value = Unique("artist");
+        var tag = (await Publish(value)).Tags!.Single();
+        var artist = await SignUp("artist");
+        await SignInAdmin();
+        var app = Open($"/tag/{value}");
+        (TagType?, int?) Saved() => Read(s => (s.Tags.Single(e => e.Id == tag.Id).Type, s.Tags.Single(e => e.Id == tag.Id).UserId));
+
+        var dialog = Dialog(app, "Edit:");
+        void Submit(string userId)
+        {
+            On(app, Holding(app, ".b-dialog input[placeholder='User id']"), e => e.Input(userId));
+            Press(app, "done", dialog);
+        }
+        Press(app, "settingsEdit");
+        Press(app, "Artist", dialog);
+        Submit("12a");
+        app.WaitForAssertion(() => Assert.Contains("Can't parse user id", dialog()?.TextContent));
+        Submit("999999");
+        app.WaitForAssertion(() => Assert.Contains("User not found", app.Markup));
+        Assert.Equal((null, null), Saved());
+
+        Submit(artist.Id.ToString());
+        app.WaitForAssertion(() => Assert.Contains("Tag was changed", app.Markup));
+        Assert.Equal((TagType.Artist, artist.Id), Saved());
+    }
+
+    [Fact]
+    public async Task CreateTagDialogCreatesTheTagWithTheChosenTypeButNotAProhibitedOne()
+    {
+        var prohibited = (await Publish(Unique("prohibited"))).Tags!.Single();
+        await SignInAdmin();
+        await Get<ITagGroupService>().Save("prohibited", [prohibited.Id]);
+        await SignUp();
+        var app = Open("/upload");
+        var dialog = Dialog(app, "Create Tag");
+
+        var value = Unique("new tag");
+        Press(app, "addAdd");
+        On(app, Holding(app, "#searchInput"), e => e.Input(value));
+        On(app, Holding(app, ".item-container .item", "Create tag"), e => e.Click());
+        Press(app, "Character", dialog);
+        Press(app, "done", dialog);
+        app.WaitForAssertion(() => Assert.Contains(app.FindAll(".b-chip"), e => e.TextContent.Contains(value)));
+        Assert.Equal(TagType.Character, Read(s => s.Tags.Single(e => e.Value == value).Type));
+
+        Tag? created = null;
+        await app.InvokeAsync(() => Get<IDialogService>().Open<CreateTagDialog, string, Tag>(prohibited.Value, tag => created = tag));
+        Press(app, "done", dialog);
+        app.WaitForAssertion(() => Assert.Contains("This tag is prohibited", app.Markup));
+        Assert.Null(created);
+    }
+
+    [Fact]
+    public async Task UserAdminSettingsDialogSetsAttributesOpensLinkTagAndDeletesTheAccount()
+    {
+        var user = await SignUp("member");
+        await SignInAdmin();
+        var app = Open($"/u/{user.UserName}");
+        var settings = Dialog(app, "User Id:");
+
+        Press(app, "...");
+        Press(app, "Attributes", settings);
+        var attributes = Dialog(app, "User attributes:");
+        Press(app, "Artist", attributes);
+        Press(app, "Premium1", attributes);
+        Press(app, "done", attributes);
+        app.WaitForAssertion(() => Assert.Equal([UserAttribute.Artist, UserAttribute.Premium1], Read(s => s.FindAccount(user.Id)!.User.Attributes!)));
+
+        Press(app, "Link tag", settings);
+        Press(app, "close", Dialog(app, $"Link tag for : {user.Id}"));
+
+        Press(app, "Delete account", settings);
+        Press(app, "done", Dialog(app, "Are you sure?"));
+        app.WaitForAssertion(() => Assert.Contains("Deleted", app.Find(".b-toasts").TextContent));
+        Assert.Contains(UserAttribute.Deleted, Read(s => s.FindAccount(user.Id)!.User.Attributes!));
+    }
+
+    [Fact]
+    public async Task AdminPagesAndCallsAreRefusedToAUser()
+    {
+        var jobs = Get<IBackgroundJobsService>();
+        Assert.Equal("Sign in first", (await Assert.ThrowsAsync<ApiException>(() => jobs.GetJobs())).Error.Message);
+        var user = await SignUp();
+        foreach (var path in new[] { "/admin/jobs", "/admin/meta", "/admin/contact-requests", "/admin/post-reports" })
+        {
+            var app = Open(path);
+            app.WaitForAssertion(() => Assert.Contains("Access denied", app.Markup));
+        }
+
+        Func<Task>[] calls =
+        [
+            jobs.GetJobs,
+            () => Get<ITagGroupService>().Save("prohibited", []),
+            () => Get<ISiteDynamicMetaService>().AddOrUpdate(new SiteDynamicMeta { Description = "x" }),
+            () => Get<ISiteDynamicMetaService>().Remove(1),
+            () => Get<IContactService>().List(new ContactRequestRangeRequest()),
+            () => Get<IContactService>().ChangeIsProcessed(1, true),
+            () => Get<IPostReportService>().List(new ListPostReportDto()),
+            () => Get<IPostReportService>().SetStatus(1, PostReportStatus.Delete),
+            () => Get<ITagService>().Change(new ChangeTagRequest { TagId = 1 }),
+            () => Get<IUserAttributeService>().Change(user.Id, [UserAttribute.Premium1]),
+            () => Get<IApiClient>().Account.DeleteAccount(user.Id)
+        ];
+        foreach (var call in calls)
+            Assert.Equal("Access denied", (await Assert.ThrowsAsync<ApiException>(call)).Error.Message);
+    }
+
+    [Fact]
+    public async Task MetaRulesKeepEveryDomainForABlankOneAndRefuseUnknownEntries()
+    {
+        await SignInAdmin();
+        var meta = Get<ISiteDynamicMetaService>();
+        var description = Unique("blank");
+        await meta.AddOrUpdate(new SiteDynamicMeta { Description = description, Domain = "   " });
+        var entry = (await meta.GetAllAsync()).Single(e => e.Description == description);
+        Assert.Null(entry.Domain);
+
+        await meta.Remove(entry.Id);
+        Assert.Equal("Meta entry not found", (await Assert.ThrowsAsync<ApiException>(() => meta.AddOrUpdate(entry))).Error.Message);
+        await Assert.ThrowsAsync<ApiException>(() => meta.Remove(entry.Id));
+    }
+
+    [Fact]
+    public async Task TagGroupsKeepKnownTagsOnceAndProhibitedTagsCannotBeUploaded()
+    {
+        var tag = (await Publish(Unique("forbidden"))).Tags!.Single();
+        await SignInAdmin();
+        await Get<ITagGroupService>().Save("prohibited", [tag.Id, tag.Id, -5]);
+        Assert.Equal([tag.Id], (await Get<ITagGroupService>().GetTags("prohibited")).Select(e => e.Id));
+
+        await SignUp();
+        var upload = () => Get<IApiClient>().PostUpload.Upload(new CreatePostWithFileRequest
+        {
+            Tags = [tag.Value.ToUpperInvariant()],
+            Stream = new MemoryStream(Png),
+            FileName = "picture.png"
+        });
+        Assert.Contains("prohibited", (await Assert.ThrowsAsync<ApiException>(upload)).Error.Message);
+    }
+}
