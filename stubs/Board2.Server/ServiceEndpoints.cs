@@ -4,6 +4,8 @@
 using System.Reflection;
 using System.Text.Json;
 using Board2.API;
+using Board2.Shared.Common.Auth.Interfaces;
+using Board2.Shared.Models;
 using Core;
 using Core.Exceptions;
 
@@ -18,6 +20,9 @@ public static class ServiceEndpoints
         {
             if (!byName.TryGetValue(service, out var type))
                 return Results.NotFound();
+            // A token the server no longer knows is refused, except by sign-in and sign-up, which give a new one.
+            if (type != typeof(IUserService<User>) && context.RequestServices.GetRequiredService<Session>().TokenRefused)
+                return Results.Json(new ErrorDetails { Message = "Sign in again" }, ServiceRoute.Json, statusCode: StatusCodes.Status401Unauthorized);
             var args = await JsonSerializer.DeserializeAsync<JsonElement[]>(context.Request.Body, ServiceRoute.Json) ?? [];
             // Of overloads with as many parameters, the first that the arguments fit is called.
             var (target, values) = AllMethods(type)

@@ -7,16 +7,27 @@ namespace Board2.Server;
 
 public class Session(Store store, IHttpContextAccessor http)
 {
-    public Account? Account
+    private string? Token
     {
         get
         {
             var header = http.HttpContext?.Request.Headers.Authorization.ToString() ?? "";
-            var token = header.StartsWith("Bearer ") ? header["Bearer ".Length..] : null;
+            return header.StartsWith("Bearer ") ? header["Bearer ".Length..] : null;
+        }
+    }
+
+    public Account? Account
+    {
+        get
+        {
+            var token = Token;
             lock (store.Lock)
                 return token is not null && store.Tokens.TryGetValue(token, out var id) ? store.FindAccount(id) : null;
         }
     }
+
+    /// <summary>The request carries a token the server no longer knows (signed out elsewhere, account gone).</summary>
+    public bool TokenRefused => Token is not null && Account is null;
 
     /// <summary>The signed-in account; refuses the call when there is none.</summary>
     public Account RequireUser() => Account ?? throw new ApiException(new ErrorDetails { Message = "Sign in first" });

@@ -2,6 +2,7 @@
 using System.Text.Json;
 using Board2.Shared.Extensions;
 using Board2.Shared.Models;
+using Board2.Shared.Models.Posts;
 using Core.Enums;
 
 namespace Board2.Server;
@@ -28,5 +29,14 @@ public partial class Store
             return FindAccount(userId) is { } account ? CopyUser(account.User) : null;
     }
 
-    public static User CopyUser(User user) => JsonSerializer.Deserialize<User>(JsonSerializer.SerializeToUtf8Bytes(user))!;
+    /// <summary>A copy whose post counts (published uploads, likes of published posts) are counted now; callers hold Lock.</summary>
+    public User CopyUser(User user)
+    {
+        var copy = JsonSerializer.Deserialize<User>(JsonSerializer.SerializeToUtf8Bytes(user))!;
+        var published = Posts.Where(e => (e.Status & PostStatus.Ready) != 0).ToDictionary(e => e.Id);
+        copy.Data ??= new();
+        copy.Data.PostsUploaded = published.Values.Count(e => e.Uploader?.Id == user.Id);
+        copy.Data.Likes = PostLikes.Count(e => e.UserId == user.Id && published.ContainsKey(e.PostId));
+        return copy;
+    }
 }

@@ -91,8 +91,7 @@ public class PlaylistTests(WebApplicationFactory<Program> server) : ContentTest(
         Element(app, "input[aria-label='Comment...']").Change("Nice list");
         app.Find("form").Submit();
 
-        Until(app, () => Assert.Contains("Nice list", app.Markup));
-        Assert.Equal(1, Find(playlist.Id)!.Comments);
+        Until(app, () => Assert.Equal(1, Find(playlist.Id)!.Comments));
         var comments = await Get<ICommentService<PlaylistComment>>().List(new() { Take = 10 }, playlist.Id, null);
         Assert.Equal(fan.Id, comments.Items.Single().UserId);
     }

@@ -1,5 +1,6 @@
 using Board2.Blazor.ClientApp;
 using Board2.Server;
+using System.Text.Json;
 using Bunit;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
@@ -74,5 +75,25 @@ public class ShellTests(WebApplicationFactory<Program> server) : ClientTest(serv
         app.FindAll("button").Single(e => e.TextContent.Contains("SIGN OUT")).Click();
 
         app.WaitForAssertion(() => Assert.Null(UserState.GetUser()));
+    }
+
+    [Fact]
+    public async Task StartRestoresTheSavedUserAndSignsOutWhenTheServerRefusesItsToken()
+    {
+        var user = await SignUp();
+        var token = UserState.GetJwtToken()!;
+        await UserState.SignOut();
+        var json = new JsonSerializerOptions(JsonSerializerDefaults.Web);
+        JSInterop.Setup<string?>("localStorage.getItem", "jwt").SetResult(JsonSerializer.Serialize(token, json));
+        JSInterop.Setup<string?>("localStorage.getItem", "user").SetResult(JsonSerializer.Serialize(user, json));
+
+        await UserState.Init();
+        Assert.Equal(user.Id, UserState.GetUser()?.Id);
+
+        var store = Server.Services.GetRequiredService<Store>();
+        lock (store.Lock)
+            store.Tokens.Remove(token);
+        await UserState.Init();
+        Assert.Null(UserState.GetUser());
     }
 }

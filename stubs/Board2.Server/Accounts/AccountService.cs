@@ -14,7 +14,7 @@ public class AccountService(Store store, Session session, ILogger<AccountService
     public Task<User?> GetByUserName(string userName)
     {
         lock (store.Lock)
-            return Task.FromResult(store.FindAccountByUserName(userName) is { } account ? Store.CopyUser(account.User) : null);
+            return Task.FromResult(store.FindAccountByUserName(userName) is { } account ? store.CopyUser(account.User) : null);
     }
 
     public Task<string?> GetUserEmail(int userId)
@@ -96,7 +96,7 @@ public class AccountService(Store store, Session session, ILogger<AccountService
         {
             var user = AccountRules.Get(store, userId).User;
             change(user);
-            return Task.FromResult(Store.CopyUser(user));
+            return Task.FromResult(store.CopyUser(user));
         }
     }
 }

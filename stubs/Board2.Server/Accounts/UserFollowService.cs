@@ -55,8 +55,8 @@ public class UserFollowService(Store store, Session session) : IUserRelationServ
             {
                 UserId = e.UserId,
                 TargetId = e.TargetId,
-                User = Store.CopyUser(AccountRules.Get(store, e.UserId).User),
-                Target = Store.CopyUser(AccountRules.Get(store, e.TargetId).User)
+                User = store.CopyUser(AccountRules.Get(store, e.UserId).User),
+                Target = store.CopyUser(AccountRules.Get(store, e.TargetId).User)
             }).ToList();
             return Task.FromResult(new RangeResponse<UserFollow> { Items = items, Cursor = skip + take < all.Count ? (skip + take).ToString() : null });
         }

@@ -46,6 +46,6 @@ public class UserService(Store store) : IUserService<User>
     {
         var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
         store.Tokens[token] = account.User.Id;
-        return new AuthResponse<User> { User = Store.CopyUser(account.User), Token = token };
+        return new AuthResponse<User> { User = store.CopyUser(account.User), Token = token };
     }
 }

@@ -106,7 +106,7 @@ public static class ContentArea
 
     public static string ModerationFile(int id, PostModerationFileType type) => $"/files/moderation/{id}/{type}";
 
-    /// <summary>The size of a PNG, GIF or JPEG picture from its header; (0, 0) for anything else.</summary>
+    /// <summary>The size of a PNG, GIF or JPEG picture from its header, or of an MP4 video; (0, 0) for anything else.</summary>
     private static (int Width, int Height) MeasureImage(byte[] b)
     {
         if (b.Length > 24 && b[0] == 0x89 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G')
@@ -117,6 +117,13 @@ public static class ContentArea
         for (var i = 2; b.Length > 2 && b[0] == 0xFF && b[1] == 0xD8 && i + 8 < b.Length && b[i] == 0xFF; i += 2 + (b[i + 2] << 8 | b[i + 3]))
             if (b[i + 1] is >= 0xC0 and <= 0xCF and not 0xC4 and not 0xC8 and not 0xCC)
                 return (b[i + 7] << 8 | b[i + 8], b[i + 5] << 8 | b[i + 6]);
+        // MP4: a track header box ("tkhd") ends with the track's width and height as 16.16 numbers (0 for sound).
+        for (var i = b.AsSpan().IndexOf("tkhd"u8); i >= 4; i = b.AsSpan(i + 4).IndexOf("tkhd"u8) is >= 0 and var next ? i + 4 + next : -1)
+        {
+            var end = i - 4 + (b[i - 4] << 24 | b[i - 3] << 16 | b[i - 2] << 8 | b[i - 1]);
+            if (end <= b.Length && end >= i + 8 && (b[end - 8] << 8 | b[end - 7]) is > 0 and var width && (b[end - 4] << 8 | b[end - 3]) is > 0 and var height)
+                return (width, height);
+        }
         return (0, 0);
     }
 

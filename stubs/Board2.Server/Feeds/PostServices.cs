@@ -40,7 +40,7 @@ public class PostService(Store store, Session session) : IPostService
     }
 }
 
-/// <summary>Likes and bookmarks; a bookmark is also a like, and unliking drops the bookmark too.</summary>
+/// <summary>Likes and bookmarks per user; unliking drops the bookmark too (as the client shows it).</summary>
 public class PostUserActionService(Store store, Session session) : IPostUserActionService
 {
     public Task<UserActionsState> GetState(int postId, int userId) => Run(userId, () => State(postId, userId));
@@ -67,7 +67,6 @@ public class PostUserActionService(Store store, Session session) : IPostUserActi
 
     public Task<UserActionsState> Bookmark(int postId, int userId) => Run(userId, () =>
     {
-        Mark(store.PostLikes, postId, userId, true);
         Mark(store.PostBookmarks, postId, userId, true);
         return State(postId, userId);
     });

@@ -235,6 +235,9 @@ public class PostPage : ComponentBase, IDisposable
             builder.OpenComponent<PostImage>(32);
             builder.AddAttribute(33, "Post", Post);
             builder.CloseComponent();
+            builder.OpenComponent<PostNavigation>(65);
+            builder.AddAttribute(66, "PostId", Post.Id);
+            builder.CloseComponent();
             builder.AddMarkupContent(34, "\n            ");
 
             builder.OpenElement(35, "div");

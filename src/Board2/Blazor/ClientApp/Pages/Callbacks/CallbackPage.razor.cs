@@ -32,6 +32,7 @@ public class CallbackPage : ComponentBase
 	public CacheState CacheState { get; set; }
 
 	public WebCallback? Callback { get; set; }
+	private bool _applied;
 
 	protected override void BuildRenderTree(RenderTreeBuilder builder)
 	{
@@ -83,9 +84,10 @@ public class CallbackPage : ComponentBase
 
 	protected override async Task OnAfterRenderAsync(bool firstRender)
 	{
-		// Applies email verification once, on first render, after the callback has loaded.
-		if (firstRender && Callback is not null)
+		// Applies email verification once, on the first render after the callback has loaded.
+		if (!_applied && Callback is not null)
 		{
+			_applied = true;
 			switch (Callback.Type) {
 				case WebCallbackType.VerifyEmail:
 					await WebCallbackService.Apply(Callback.Guid, null);

@@ -12,6 +12,7 @@ public partial class AppComment<TComment> : ComponentBase where TComment : Comme
 {
     [Parameter] public Comment? Comment { get; set; }
     public bool IsLoading { get; set; }
+    private bool _showReplies, _deleted;
     
     [Inject] public required ICommentService<TComment> CommentService { get; set; }
     [Inject] public required IToastService ToastService { get; set; }
@@ -73,6 +74,7 @@ public partial class AppComment<TComment> : ComponentBase where TComment : Comme
         try
         {
             await CommentService.Delete(Comment.Id);
+            _deleted = true;
             ToastService.ShowInfo("Comment was deleted");
         }
         catch (Exception e)
