@@ -4,6 +4,8 @@ using Board2.Server.Content;
 using Board2.Server.Feeds;
 
 var builder = WebApplication.CreateBuilder(args);
+// Serves the client's files from its build output, whatever the environment.
+builder.WebHost.UseStaticWebAssets();
 builder.Services
     .AddHttpContextAccessor()
     .AddSingleton<Store>()

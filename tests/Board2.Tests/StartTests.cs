@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 
 namespace Board2.Tests;
@@ -7,7 +8,8 @@ public class StartTests(WebApplicationFactory<Program> factory) : IClassFixture<
     [Fact]
     public async Task ServerHostsTheClient()
     {
-        var client = factory.CreateClient();
+        // `dotnet run` starts it outside Development, where the client's files must be served too.
+        var client = factory.WithWebHostBuilder(e => e.UseEnvironment("Production")).CreateClient();
 
         var index = await client.GetStringAsync("/some/client/route");
         Assert.Contains("_framework/blazor.webassembly.js", index);
