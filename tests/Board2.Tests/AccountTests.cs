@@ -27,23 +27,8 @@ public abstract class AccountTest : ClientTest
     protected AccountTest(WebApplicationFactory<Program> server) : base(server) =>
         JSInterop.Setup<string?>("localStorage.getItem", "grid_view").SetResult("1");
 
-    protected Store Store => Server.Services.GetRequiredService<Store>();
-    protected T Get<T>() where T : notnull => Services.GetRequiredService<T>();
-
-    protected T Read<T>(Func<Store, T> read)
-    {
-        lock (Store.Lock)
-            return read(Store);
-    }
 
     protected Account AccountOf(int userId) => Read(s => s.FindAccount(userId)!);
-
-    protected IRenderedComponent<App> Open(string path)
-    {
-        var app = Render<App>();
-        Navigation.NavigateTo(path);
-        return app;
-    }
 
     /// <summary>Once an element of the selector matches, acts on the first (or last) match on the renderer, so no render comes between.</summary>
     protected static void On(IRenderedComponent<App> app, string selector, Func<IElement, bool> match, Action<IElement> act, bool last = false)
@@ -67,8 +52,6 @@ public abstract class AccountTest : ClientTest
     /// <summary>The ids of the posts the page links to.</summary>
     protected static List<int> PostIds(IRenderedComponent<App> app) => app.FindAll("a[href^='/post/']")
         .Select(e => int.Parse(System.Text.RegularExpressions.Regex.Match(e.GetAttribute("href")!, @"^/post/(\d+)").Groups[1].Value)).Distinct().ToList();
-
-    protected static async Task<string> Refused(Func<Task> call) => (await Assert.ThrowsAsync<ApiException>(call)).Error.Message;
 
     protected Task<AuthResponse<User>> SignInAs(string email, string password) =>
         Get<IUserService<User>>().SignIn(new AuthRequest { Email = email, Password = password });

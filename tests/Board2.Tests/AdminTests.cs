@@ -25,23 +25,6 @@ namespace Board2.Tests;
 
 public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(server)
 {
-    private Store Store => Server.Services.GetRequiredService<Store>();
-    private T Get<T>() where T : notnull => Services.GetRequiredService<T>();
-    private static string Unique(string name) => $"{name}-{Guid.NewGuid():N}"[..20];
-
-    private T Read<T>(Func<Store, T> read)
-    {
-        lock (Store.Lock)
-            return read(Store);
-    }
-
-    /// <summary>Renders the app at this address (as whoever is signed in).</summary>
-    private IRenderedComponent<App> Open(string path)
-    {
-        var app = Render<App>();
-        Navigation.NavigateTo(path);
-        return app;
-    }
 
     /// <summary>Waits for the element, then acts on it on the renderer, so no render comes between finding and acting.</summary>
     private static void On(IRenderedComponent<App> app, Func<IElement?> find, Action<IElement> act)

@@ -1,4 +1,7 @@
 using Board2.API;
+using Board2.Blazor.ClientApp;
+using Board2.Server;
+using Core.Exceptions;
 using Board2.Blazor.ClientApp.Services;
 using Board2.Blazor.ClientApp.Services.State;
 using Board2.Shared.Common.Auth.Interfaces;
@@ -63,6 +66,28 @@ public abstract class ClientTest : BunitContext, IClassFixture<WebApplicationFac
     }
 
     protected NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
+    protected T Get<T>() where T : notnull => Services.GetRequiredService<T>();
+    protected Store Store => Server.Services.GetRequiredService<Store>();
+
+    /// <summary>Reads the server stand-in's state under its lock.</summary>
+    protected T Read<T>(Func<Store, T> read)
+    {
+        lock (Store.Lock)
+            return read(Store);
+    }
+
+    protected static string Unique(string name) => $"{name}-{Guid.NewGuid():N}"[..20];
+
+    /// <summary>Renders the app at this address (as whoever is signed in).</summary>
+    protected IRenderedComponent<App> Open(string path)
+    {
+        var app = Render<App>();
+        Navigation.NavigateTo(path);
+        return app;
+    }
+
+    /// <summary>The message of the server's refusal of the call.</summary>
+    protected static async Task<string> Refused(Func<Task> call) => (await Assert.ThrowsAsync<ApiException>(call)).Error.Message;
     protected IUserStateService UserState => Services.GetRequiredService<IUserStateService>();
 
     /// <summary>Signs up a new user with a unique email and keeps it signed in, as the sign-up page does.</summary>

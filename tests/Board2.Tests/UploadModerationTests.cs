@@ -21,22 +21,6 @@ namespace Board2.Tests;
 /// <summary>Helpers of the upload, moderation and playlist tests.</summary>
 public abstract class ContentTest(WebApplicationFactory<Program> server) : ClientTest(server)
 {
-    protected Store Store => Server.Services.GetRequiredService<Store>();
-    protected T Get<T>() where T : notnull => Services.GetRequiredService<T>();
-    protected static string Unique(string name) => $"{name}-{Guid.NewGuid():N}"[..20];
-
-    protected T Read<T>(Func<Store, T> read)
-    {
-        lock (Store.Lock)
-            return read(Store);
-    }
-
-    protected IRenderedComponent<App> Open(string path)
-    {
-        var app = Render<App>();
-        Navigation.NavigateTo(path);
-        return app;
-    }
 
     // The first render of a page in a run may take seconds while the code warms up.
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
@@ -65,8 +49,6 @@ public abstract class ContentTest(WebApplicationFactory<Program> server) : Clien
     {
         Tags = tags, Stream = new MemoryStream(Png), FileName = "picture.png"
     });
-
-    protected static async Task<string> Refused(Func<Task> call) => (await Assert.ThrowsAsync<ApiException>(call)).Error.Message;
 }
 
 public class UploadModerationTests(WebApplicationFactory<Program> server) : ContentTest(server)
