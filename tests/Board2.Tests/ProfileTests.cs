@@ -153,7 +153,8 @@ public class ProfileTests(WebApplicationFactory<Program> server) : AccountTest(s
         Assert.Equal([fans[2].Id, fans[1].Id], first.Items.Select(e => e.UserId));
         var rest = await Follows.ListTarget(target.Id, new() { Take = 2, Cursor = first.Cursor });
         Assert.Equal([fans[0].Id], rest.Items.Select(e => e.User!.Id));
-        Assert.Null(rest.Cursor);
+        // Past the last page comes an empty page, not the first one again.
+        Assert.Empty((await Follows.ListTarget(target.Id, new() { Take = 2, Cursor = rest.Cursor })).Items);
 
         // Deleting an account ends its follows on both sides and refuses new ones.
         await Get<IAccountService>().DeleteAccount(fans[2].Id, new DeleteAccountRequest());

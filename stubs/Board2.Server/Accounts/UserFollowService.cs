@@ -43,22 +43,19 @@ public class UserFollowService(Store store, Session session) : IUserRelationServ
     /// <summary>Who follows the target, newest first.</summary>
     public Task<RangeResponse<UserFollow>> ListTarget(int targetId, RangeRequest request) => List(e => e.TargetId == targetId, request);
 
-    /// <summary>One page; the cursor is the offset of the next page, none after the last.</summary>
     private Task<RangeResponse<UserFollow>> List(Func<(int UserId, int TargetId), bool> filter, RangeRequest request)
     {
-        var skip = int.TryParse(request.Cursor, out var offset) ? Math.Max(offset, 0) : 0;
-        var take = request.Take > 0 ? request.Take : 30;
         lock (store.Lock)
         {
-            var all = store.UserFollows.Where(filter).Reverse().ToList();
-            var items = all.Skip(skip).Take(take).Select(e => new UserFollow
+            var page = store.UserFollows.Where(filter).Reverse().Page(request);
+            var items = page.Items.Select(e => new UserFollow
             {
                 UserId = e.UserId,
                 TargetId = e.TargetId,
                 User = store.CopyUser(AccountRules.Get(store, e.UserId).User),
                 Target = store.CopyUser(AccountRules.Get(store, e.TargetId).User)
             }).ToList();
-            return Task.FromResult(new RangeResponse<UserFollow> { Items = items, Cursor = skip + take < all.Count ? (skip + take).ToString() : null });
+            return Task.FromResult(new RangeResponse<UserFollow> { Items = items, Cursor = page.Cursor });
         }
     }
 }

@@ -128,16 +128,4 @@ public static class ContentArea
     }
 
     internal static ApiException Refuse(string message) => new(new ErrorDetails { Message = message });
-
-    /// <summary>One page: the cursor is the offset of the next page, null when no more remain.</summary>
-    internal static RangeResponse<T> Page<T>(this IEnumerable<T> items, RangeRequest request)
-    {
-        var skip = int.TryParse(request.Cursor, out var offset) && offset > 0 ? offset : 0;
-        var take = request.Take > 0 ? request.Take : 20;
-        var page = items.Skip(skip).Take(take + 1).ToList();
-        var more = page.Count > take;
-        if (more)
-            page.RemoveAt(take);
-        return new RangeResponse<T> { Items = page, Cursor = more ? (skip + take).ToString() : null };
-    }
 }

@@ -16,10 +16,10 @@ public class CommentService<T>(Store store, Session session) : ICommentService<T
     {
         lock (store.Lock)
         {
-            var (items, cursor) = Feed.Range(store.Comments.OfType<T>()
+            var page = store.Comments.OfType<T>()
                 .Where(e => (targetId is null || e.TargetId == targetId) && e.ParentId == parentId)
-                .OrderByDescending(e => e.Created).ThenByDescending(e => e.Id), request);
-            return Task.FromResult(new RangeResponse<T> { Items = items.Select(Copy).ToList(), Cursor = cursor });
+                .OrderByDescending(e => e.Created).ThenByDescending(e => e.Id).Page(request);
+            return Task.FromResult(new RangeResponse<T> { Items = page.Items.Select(Copy).ToList(), Cursor = page.Cursor });
         }
     }
 

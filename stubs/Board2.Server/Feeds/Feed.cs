@@ -88,19 +88,11 @@ internal static class Feed
         request.SortBy != PostSortBy.Latest ? Sort(posts, request)
         : request.SortOrder == SortOrder.Ascending ? posts.Reverse() : posts;
 
-    /// <summary>One page; the cursor is the offset of the next one, also after the last page.</summary>
-    public static (List<T> Items, string Cursor) Range<T>(IEnumerable<T> items, RangeRequest request)
-    {
-        var skip = int.TryParse(request.Cursor, out var offset) && offset > 0 ? offset : 0;
-        var page = items.Skip(skip).Take(request.Take > 0 ? request.Take : 30).ToList();
-        return (page, (skip + page.Count).ToString());
-    }
-
     public static SearchPostsResponse Page(Store store, SearchPostsRequest request, IEnumerable<Post> posts)
     {
-        var (items, cursor) = Range(posts, request);
+        var page = posts.Page(request);
         var counts = request.WithTags ? TagCounts(store) : null;
-        return new SearchPostsResponse { Items = items.Select(e => Copy(store, e, counts, request.WithPostData)).ToList(), Cursor = cursor };
+        return new SearchPostsResponse { Items = page.Items.Select(e => Copy(store, e, counts, request.WithPostData)).ToList(), Cursor = page.Cursor };
     }
 
     /// <summary>Published posts per tag id.</summary>

@@ -33,22 +33,22 @@ public class PostReportService(Store store, Session session) : IPostReportServic
         session.RequireAdmin();
         lock (store.Lock)
         {
-            var (items, cursor) = Feed.Range(store.PostReports
+            var page = store.PostReports
                 .Where(e => (request.Status is null || e.Status == request.Status)
                     && (request.UserId is null || e.UserId == request.UserId)
                     && (!request.SearchOnlyAnonymous || e.UserId is null))
-                .OrderByDescending(e => e.Created).ThenByDescending(e => e.Id), request);
+                .OrderByDescending(e => e.Created).ThenByDescending(e => e.Id).Page(request);
             var counts = Feed.TagCounts(store);
             return Task.FromResult(new RangeResponse<PostReport>
             {
-                Items = items.Select(e => new PostReport
+                Items = page.Items.Select(e => new PostReport
                 {
                     Id = e.Id, PostId = e.PostId, UserId = e.UserId, Message = e.Message, Created = e.Created, Status = e.Status,
                     Post = store.Posts.FirstOrDefault(p => p.Id == e.PostId) is { } post ? Feed.Copy(store, post, counts, true) : null,
                     User = e.UserId is { } user ? Feed.UserOf(store, user) : null,
                     TotalReports = store.PostReports.Count(r => r.PostId == e.PostId)
                 }).ToList(),
-                Cursor = cursor
+                Cursor = page.Cursor
             });
         }
     }
