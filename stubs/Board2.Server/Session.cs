@@ -29,20 +29,23 @@ public class Session(Store store, IHttpContextAccessor http)
     /// <summary>The request carries a token the server no longer knows (signed out elsewhere, account gone).</summary>
     public bool TokenRefused => Token is not null && Account is null;
 
+    /// <summary>The refusal of a call, which the client shows as the server's error.</summary>
+    public static ApiException Refuse(string message) => new(new ErrorDetails { Message = message });
+
     /// <summary>The signed-in account; refuses the call when there is none.</summary>
-    public Account RequireUser() => Account ?? throw new ApiException(new ErrorDetails { Message = "Sign in first" });
+    public Account RequireUser() => Account ?? throw Refuse("Sign in first");
 
     /// <summary>Refuses the call unless the signed-in user is an admin.</summary>
     public Account RequireAdmin()
     {
         var account = RequireUser();
-        return account.User.Role == UserRole.Admin ? account : throw new ApiException(new ErrorDetails { Message = "Access denied" });
+        return account.User.Role == UserRole.Admin ? account : throw Refuse("Access denied");
     }
 
     /// <summary>Refuses the call unless it comes from this user or an admin.</summary>
     public Account RequireSelf(int userId)
     {
         var account = RequireUser();
-        return account.User.Id == userId || account.User.Role == UserRole.Admin ? account : throw new ApiException(new ErrorDetails { Message = "Access denied" });
+        return account.User.Id == userId || account.User.Role == UserRole.Admin ? account : throw Refuse("Access denied");
     }
 }

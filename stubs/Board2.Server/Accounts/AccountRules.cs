@@ -21,29 +21,28 @@ public static partial class AccountRules
     [GeneratedRegex(@"^(?:http(s)?:\/\/)?[\w.-]+(?:\.[\w\.-]+)+[\w\-\._~:/?#[\]@!\$&'\(\)\*\+,;=.]+$")]
     private static partial Regex LinkPattern();
 
-    public static ApiException Refuse(string message) => new(new ErrorDetails { Message = message });
 
     /// <summary>The account of this id; refuses an unknown id.</summary>
-    public static Account Get(Store store, int userId) => store.FindAccount(userId) ?? throw Refuse("User not found");
+    public static Account Get(Store store, int userId) => store.FindAccount(userId) ?? throw Session.Refuse("User not found");
 
     public static string CheckEmail(string? email) =>
-        email?.Trim() is { } value && EmailPattern().IsMatch(value) ? value : throw Refuse("Invalid email");
+        email?.Trim() is { } value && EmailPattern().IsMatch(value) ? value : throw Session.Refuse("Invalid email");
 
     /// <summary>Passwords have 8 to 32 characters, as the client's forms say.</summary>
     public static string CheckPassword(string? password) =>
-        password is { Length: >= 8 and <= 32 } ? password : throw Refuse("Password must have 8 to 32 characters");
+        password is { Length: >= 8 and <= 32 } ? password : throw Session.Refuse("Password must have 8 to 32 characters");
 
     /// <summary>User names (the /u/{name} address) have 3 to 32 letters, digits, '_' or '-'.</summary>
     public static string CheckUserName(string? userName) =>
         userName?.Trim() is { } value && UserNamePattern().IsMatch(value) ? value
-            : throw Refuse("User name must have 3 to 32 letters, digits, '_' or '-'");
+            : throw Session.Refuse("User name must have 3 to 32 letters, digits, '_' or '-'");
 
     public static string[] CheckLinks(string[]? urls)
     {
         var links = (urls ?? []).Select(e => e.Trim()).Where(e => e.Length > 0).Distinct().ToArray();
         if (links.Length > 10)
-            throw Refuse("Maximum 10 links");
-        return links.FirstOrDefault(e => e.Length > 256 || !LinkPattern().IsMatch(e)) is { } bad ? throw Refuse($"Invalid link: {bad}") : links;
+            throw Session.Refuse("Maximum 10 links");
+        return links.FirstOrDefault(e => e.Length > 256 || !LinkPattern().IsMatch(e)) is { } bad ? throw Session.Refuse($"Invalid link: {bad}") : links;
     }
 
     /// <summary>A free user name made from an email's local part, e.g. "john.doe@x.org" → "john_doe" (or "john_doe2" when taken).</summary>
@@ -66,14 +65,14 @@ public static partial class AccountRules
         await stream.CopyToAsync(buffer);
         var b = buffer.ToArray();
         if (b.Length > MaxImageBytes)
-            throw Refuse("Image is too large");
+            throw Session.Refuse("Image is too large");
         var type = b switch
         {
             [0xFF, 0xD8, 0xFF, ..] => "image/jpeg",
             [0x89, 0x50, 0x4E, 0x47, ..] => "image/png",
             [0x47, 0x49, 0x46, 0x38, ..] => "image/gif",
             [0x52, 0x49, 0x46, 0x46, _, _, _, _, 0x57, 0x45, 0x42, 0x50, ..] => "image/webp",
-            _ => throw Refuse("Not an image")
+            _ => throw Session.Refuse("Not an image")
         };
         return new StoredFile(b, type);
     }

@@ -28,7 +28,7 @@ public class AccountService(Store store, Session session, ILogger<AccountService
     public Task<string?> GetUserPassword(int userId)
     {
         if (session.RequireUser().User.Id != userId)
-            throw AccountRules.Refuse("Access denied");
+            throw Session.Refuse("Access denied");
         lock (store.Lock)
             return Task.FromResult<string?>(AccountRules.Get(store, userId).Password);
     }
@@ -44,7 +44,7 @@ public class AccountService(Store store, Session session, ILogger<AccountService
 
     /// <summary>Display names have 1 to 64 characters.</summary>
     public Task<User> ChangeDisplayName(int userId, string displayName) => Change(userId, user =>
-        user.DisplayName = displayName?.Trim() is { Length: > 0 and <= 64 } name ? name : throw AccountRules.Refuse("Display name must have 1 to 64 characters"));
+        user.DisplayName = displayName?.Trim() is { Length: > 0 and <= 64 } name ? name : throw Session.Refuse("Display name must have 1 to 64 characters"));
 
     public Task<User> ChangeUserName(int userId, string userName)
     {
@@ -52,7 +52,7 @@ public class AccountService(Store store, Session session, ILogger<AccountService
         return Change(userId, user =>
         {
             if (store.FindAccountByUserName(name) is { } other && other.User.Id != userId)
-                throw AccountRules.Refuse("This user name is already taken");
+                throw Session.Refuse("This user name is already taken");
             user.UserName = name;
         });
     }
@@ -81,7 +81,7 @@ public class AccountService(Store store, Session session, ILogger<AccountService
     {
         session.RequireSelf(userId);
         if (request.Reason?.Length > 1000)
-            throw AccountRules.Refuse("Maximum 1000 characters");
+            throw Session.Refuse("Maximum 1000 characters");
         lock (store.Lock)
             AccountRules.Delete(store, AccountRules.Get(store, userId));
         logger.LogInformation("Account {UserId} deleted; reason: {Reason}", userId, request.Reason ?? "(none)");

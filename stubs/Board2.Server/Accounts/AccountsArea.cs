@@ -43,7 +43,7 @@ public static class AccountsArea
             WebCallback callback;
             lock (store.Lock)
             {
-                account = store.FindAccountByEmail(email) ?? throw AccountRules.Refuse("No account has this email");
+                account = store.FindAccountByEmail(email) ?? throw Session.Refuse("No account has this email");
                 callback = AccountRules.NewCallback(store, account.User.Id, WebCallbackType.RestorePassword);
             }
             Send(request, account.Email, "Set a new password", callback);
@@ -58,7 +58,7 @@ public static class AccountsArea
             lock (store.Lock)
             {
                 if (store.FindAccountByEmail(email) is not null)
-                    throw AccountRules.Refuse(account.Email.Equals(email, StringComparison.OrdinalIgnoreCase) ? "This is your email already" : "This email is already taken");
+                    throw Session.Refuse(account.Email.Equals(email, StringComparison.OrdinalIgnoreCase) ? "This is your email already" : "This email is already taken");
                 callback = AccountRules.NewCallback(store, account.User.Id, WebCallbackType.VerifyEmailChange, email);
             }
             Send(request, email, "Confirm your new email", callback);

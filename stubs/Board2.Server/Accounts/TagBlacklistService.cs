@@ -25,9 +25,9 @@ public class TagBlacklistService(Store store, Session session) : ITagBlacklistSe
         {
             var limit = UserLimitationsService.For(AccountRules.Get(store, userId).User).MaxBlockTags;
             if (ids.Count > limit)
-                throw AccountRules.Refuse($"Maximum {limit} tags");
+                throw Session.Refuse($"Maximum {limit} tags");
             if (ids.Where(id => store.Tags.All(e => e.Id != id)).Select(id => (int?)id).FirstOrDefault() is { } unknown)
-                throw AccountRules.Refuse($"Unknown tag {unknown}");
+                throw Session.Refuse($"Unknown tag {unknown}");
             store.Blacklists[userId] = ids;
         }
         return Task.CompletedTask;

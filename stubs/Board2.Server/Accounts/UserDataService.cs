@@ -6,14 +6,14 @@ namespace Board2.Server.Accounts;
 
 public class UserDataService(Store store, Session session) : IUserDataService
 {
-    public Task<User> Get(int userId) => Task.FromResult(store.UserCopy(userId) ?? throw AccountRules.Refuse("User not found"));
+    public Task<User> Get(int userId) => Task.FromResult(store.UserCopy(userId) ?? throw Session.Refuse("User not found"));
 
     /// <summary>Descriptions have at most 256 characters; an empty one removes it.</summary>
     public Task SetDescription(int userId, string? description)
     {
         var text = string.IsNullOrWhiteSpace(description) ? null : description.Trim();
         if (text?.Length > 256)
-            throw AccountRules.Refuse("Maximum 256 characters");
+            throw Session.Refuse("Maximum 256 characters");
         return Change(userId, data => data.Description = text);
     }
 

@@ -19,11 +19,11 @@ public class UserFollowService(Store store, Session session) : IUserRelationServ
     {
         session.RequireSelf(userId);
         if (targetId == userId)
-            throw AccountRules.Refuse("You cannot follow yourself");
+            throw Session.Refuse("You cannot follow yourself");
         lock (store.Lock)
         {
             if (AccountRules.Get(store, targetId).User.HasAttribute(UserAttribute.Deleted))
-                throw AccountRules.Refuse("Account was deleted");
+                throw Session.Refuse("Account was deleted");
             AccountRules.SetFollow(store, userId, targetId, true);
         }
         return Task.CompletedTask;

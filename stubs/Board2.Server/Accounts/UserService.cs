@@ -16,7 +16,7 @@ public class UserService(Store store) : IUserService<User>
         {
             var account = store.FindAccountByEmail(request.Email ?? "");
             if (account is null || account.Password != request.Password)
-                throw AccountRules.Refuse("Wrong email or password");
+                throw Session.Refuse("Wrong email or password");
             return Task.FromResult(SignedIn(account));
         }
     }
@@ -29,7 +29,7 @@ public class UserService(Store store) : IUserService<User>
         lock (store.Lock)
         {
             if (store.FindAccountByEmail(email) is not null)
-                throw AccountRules.Refuse("This email is already taken");
+                throw Session.Refuse("This email is already taken");
             var name = AccountRules.FreeUserName(store, email);
             var account = new Account
             {

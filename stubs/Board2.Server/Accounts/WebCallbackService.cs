@@ -20,7 +20,7 @@ public class WebCallbackService(Store store) : IWebCallbackService
         var password = data?.GetValueOrDefault("Password");
         lock (store.Lock)
         {
-            var callback = store.WebCallbacks.FirstOrDefault(e => e.Guid == guid) ?? throw AccountRules.Refuse("This link is invalid or was already used");
+            var callback = store.WebCallbacks.FirstOrDefault(e => e.Guid == guid) ?? throw Session.Refuse("This link is invalid or was already used");
             var account = AccountRules.Get(store, callback.UserId);
             switch (callback.Type)
             {
@@ -33,7 +33,7 @@ public class WebCallbackService(Store store) : IWebCallbackService
                 case WebCallbackType.VerifyEmailChange:
                     var email = AccountRules.CheckEmail(callback.Value);
                     if (store.FindAccountByEmail(email) is { } other && other != account)
-                        throw AccountRules.Refuse("This email is already taken");
+                        throw Session.Refuse("This email is already taken");
                     account.Email = email;
                     break;
                 // VerifyEmail: following the link is the verification; nothing else is kept.

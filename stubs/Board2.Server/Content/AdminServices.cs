@@ -5,7 +5,6 @@ using Board2.Shared.Enums;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models;
 using Core.Models.Range;
-using static Board2.Server.Content.ContentArea;
 
 namespace Board2.Server.Content;
 
@@ -16,7 +15,7 @@ public class ContactService(Store store, Session session, IHttpContextAccessor h
     {
         var errors = new List<ValidationResult>();
         if (!Validator.TryValidateObject(request, new ValidationContext(request), errors, true))
-            throw Refuse(errors[0].ErrorMessage ?? "Invalid request");
+            throw Session.Refuse(errors[0].ErrorMessage ?? "Invalid request");
         var user = session.Account?.User;
         lock (store.Lock)
             store.ContactRequests.Add(new ContactRequest
@@ -48,7 +47,7 @@ public class ContactService(Store store, Session session, IHttpContextAccessor h
         session.RequireAdmin();
         lock (store.Lock)
         {
-            var request = store.ContactRequests.FirstOrDefault(e => e.Id == id) ?? throw Refuse("Contact request not found");
+            var request = store.ContactRequests.FirstOrDefault(e => e.Id == id) ?? throw Session.Refuse("Contact request not found");
             request.Status = isProcessed ? ContactUsRequestStatus.Processed : ContactUsRequestStatus.None;
         }
         return Task.CompletedTask;
@@ -80,7 +79,7 @@ public class SiteDynamicMetaService(Store store, Session session, IHttpContextAc
             else
             {
                 var index = store.SiteMetas.FindIndex(e => e.Id == copy.Id);
-                store.SiteMetas[index >= 0 ? index : throw Refuse("Meta entry not found")] = copy;
+                store.SiteMetas[index >= 0 ? index : throw Session.Refuse("Meta entry not found")] = copy;
             }
         }
         return Task.CompletedTask;
@@ -91,7 +90,7 @@ public class SiteDynamicMetaService(Store store, Session session, IHttpContextAc
         session.RequireAdmin();
         lock (store.Lock)
             if (store.SiteMetas.RemoveAll(e => e.Id == id) == 0)
-                throw Refuse("Meta entry not found");
+                throw Session.Refuse("Meta entry not found");
         return Task.CompletedTask;
     }
 

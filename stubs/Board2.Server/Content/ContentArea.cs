@@ -40,9 +40,9 @@ public static class ContentArea
                     size.MaxRequestBodySize = MaxUpload;
                 context.Features.Set<IFormFeature>(new FormFeature(context.Request, new FormOptions { MultipartBodyLengthLimit = MaxUpload }));
                 if (!context.Request.HasFormContentType)
-                    throw Refuse("Choose a file to upload");
+                    throw Session.Refuse("Choose a file to upload");
                 var form = await context.Request.ReadFormAsync();
-                var file = form.Files.GetFile("file") ?? throw Refuse("Choose a file to upload");
+                var file = form.Files.GetFile("file") ?? throw Session.Refuse("Choose a file to upload");
                 using var bytes = new MemoryStream();
                 await file.CopyToAsync(bytes);
                 return Results.Json(Upload(store, author, bytes.ToArray(), file.FileName, form["tags"], form["sources"]), ServiceRoute.Json);
@@ -70,10 +70,10 @@ public static class ContentArea
     private static PostModeration Upload(Store store, Account author, byte[] data, string fileName, IEnumerable<string?> tags, IEnumerable<string?> sources)
     {
         if (data.Length == 0)
-            throw Refuse("The file is empty");
+            throw Session.Refuse("The file is empty");
         if (!new FileExtensionContentTypeProvider().TryGetContentType(fileName, out var contentType)
             || !(contentType.StartsWith("image/") || contentType.StartsWith("video/")))
-            throw Refuse("Only pictures and videos can be uploaded");
+            throw Session.Refuse("Only pictures and videos can be uploaded");
         var values = tags.Select(e => e?.Trim() ?? "").Where(e => e.Length > 0).Distinct(StringComparer.OrdinalIgnoreCase).ToArray();
         lock (store.Lock)
         {
@@ -82,7 +82,7 @@ public static class ContentArea
             var refused = store.Tags.Where(e => prohibited.Contains(e.Id)).Select(e => e.Value)
                 .FirstOrDefault(e => values.Contains(e, StringComparer.OrdinalIgnoreCase));
             if (refused is not null)
-                throw Refuse($"The tag \"{refused}\" is prohibited");
+                throw Session.Refuse($"The tag \"{refused}\" is prohibited");
             var (width, height) = MeasureImage(data);
             var entry = new PostModeration
             {
@@ -127,5 +127,4 @@ public static class ContentArea
         return (0, 0);
     }
 
-    internal static ApiException Refuse(string message) => new(new ErrorDetails { Message = message });
 }

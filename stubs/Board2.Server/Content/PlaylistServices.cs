@@ -7,7 +7,6 @@ using Board2.Shared.Models.Playlists;
 using Board2.Shared.Models.UserRelations;
 using Core.Models.Auth;
 using Core.Models.Range;
-using static Board2.Server.Content.ContentArea;
 
 namespace Board2.Server.Content;
 
@@ -21,22 +20,22 @@ internal static class PlaylistRules
     public static List<int> PostsOf(this Store store, int id) =>
         store.PlaylistPosts.TryGetValue(id, out var items) ? items : store.PlaylistPosts[id] = new List<int>();
 
-    public static Playlist FindPlaylist(this Store store, int id) => store.Playlists.FirstOrDefault(e => e.Id == id) ?? throw Refuse("Playlist not found");
+    public static Playlist FindPlaylist(this Store store, int id) => store.Playlists.FirstOrDefault(e => e.Id == id) ?? throw Session.Refuse("Playlist not found");
 
     /// <summary>The playlist, when the caller is its owner (or an admin acting for the owner).</summary>
     public static Playlist OwnPlaylist(this Store store, Session session, int id, int userId)
     {
         session.RequireSelf(userId);
         var playlist = store.FindPlaylist(id);
-        return playlist.UserId == userId ? playlist : throw Refuse("You have no permissions to edit this");
+        return playlist.UserId == userId ? playlist : throw Session.Refuse("You have no permissions to edit this");
     }
 
     public static void Validate(string title, string? description)
     {
         if (string.IsNullOrWhiteSpace(title) || title.Trim().Length > 100)
-            throw Refuse("The title takes 1 to 100 characters");
+            throw Session.Refuse("The title takes 1 to 100 characters");
         if (description?.Length > 1000)
-            throw Refuse("The description takes up to 1000 characters");
+            throw Session.Refuse("The description takes up to 1000 characters");
     }
 
     /// <summary>Keeps the owner's playlist counts.</summary>
@@ -66,7 +65,7 @@ public class PlaylistService(Store store, Session session) : IPlaylistService
         {
             var playlist = store.Playlists.FirstOrDefault(e => e.Id == id);
             if (playlist is not null && !playlist.CanSee(viewer))
-                throw Refuse("This playlist is private, you have no access");
+                throw Session.Refuse("This playlist is private, you have no access");
             return Task.FromResult(playlist);
         }
     }
@@ -77,7 +76,7 @@ public class PlaylistService(Store store, Session session) : IPlaylistService
         PlaylistRules.Validate(request.Title, request.Description);
         lock (store.Lock)
         {
-            var owner = store.FindAccount(userId)?.User ?? throw Refuse("User not found");
+            var owner = store.FindAccount(userId)?.User ?? throw Session.Refuse("User not found");
             var playlist = new Playlist
             {
                 Id = store.NextId(),
@@ -136,9 +135,9 @@ public class PlaylistService(Store store, Session session) : IPlaylistService
         {
             var playlist = store.OwnPlaylist(session, playlistId, userId);
             if (!store.Posts.Any(e => e.Id == postId))
-                throw Refuse("Post not found");
+                throw Session.Refuse("Post not found");
             if (store.PostsOf(playlistId).Contains(postId))
-                throw Refuse("The post is already in this playlist");
+                throw Session.Refuse("The post is already in this playlist");
             Add(playlist, postId, addToTop);
         }
         return Task.CompletedTask;
@@ -151,7 +150,7 @@ public class PlaylistService(Store store, Session session) : IPlaylistService
             var playlist = store.OwnPlaylist(session, request.PlaylistId, userId);
             var items = store.PostsOf(playlist.Id);
             if (!items.Remove(request.PostId))
-                throw Refuse("The post is not in this playlist");
+                throw Session.Refuse("The post is not in this playlist");
             // When the preview post goes, the first one left stands for the playlist.
             if (playlist.LastPost?.Id == request.PostId)
                 playlist.LastPost = items.Select(id => store.Posts.FirstOrDefault(e => e.Id == id)).FirstOrDefault(e => e is not null);
@@ -218,10 +217,10 @@ public class PlaylistRelationService<T>(Store store, Session session) : IUserRel
         {
             var playlist = store.FindPlaylist(targetId);
             if (!playlist.CanSee(account))
-                throw Refuse("This playlist is private, you have no access");
+                throw Session.Refuse("This playlist is private, you have no access");
             if (Relations.Any(e => e.TargetId == targetId && e.UserId == userId))
                 return Task.CompletedTask;
-            var user = store.FindAccount(userId)?.User ?? throw Refuse("User not found");
+            var user = store.FindAccount(userId)?.User ?? throw Session.Refuse("User not found");
             store.PlaylistRelations.Add(new T { UserId = userId, User = user, TargetId = targetId, Target = playlist });
             Count(playlist, user, 1);
         }
@@ -257,7 +256,7 @@ public class PlaylistRelationService<T>(Store store, Session session) : IUserRel
         lock (store.Lock)
         {
             if (!store.FindPlaylist(targetId).CanSee(viewer))
-                throw Refuse("This playlist is private, you have no access");
+                throw Session.Refuse("This playlist is private, you have no access");
             return Task.FromResult(Relations.Where(e => e.TargetId == targetId).Reverse().Page(request));
         }
     }

@@ -9,7 +9,6 @@ using Board2.Shared.Models.Moderation;
 using Board2.Shared.Models.Posts;
 using Core.Enums;
 using Core.Models.Range;
-using static Board2.Server.Content.ContentArea;
 
 namespace Board2.Server.Content;
 
@@ -72,12 +71,12 @@ public class PostModerationService(Store store, Session session) : IPostModerati
     {
         var account = session.RequireSelf(userId);
         if (!Enum.IsDefined(type))
-            throw Refuse("Unknown vote");
+            throw Session.Refuse("Unknown vote");
         lock (store.Lock)
         {
             var entry = Find(id);
             if (entry.Status != PostModerationStatus.Pending)
-                throw Refuse("Voting is closed for this post");
+                throw Session.Refuse("Voting is closed for this post");
             var vote = store.ModerationVotes.FirstOrDefault(e => e.PostModerationId == id && e.UserId == userId);
             if (vote is null)
                 store.ModerationVotes.Add(vote = new PostModerationVote
@@ -98,7 +97,7 @@ public class PostModerationService(Store store, Session session) : IPostModerati
     {
         session.RequireAdmin();
         if (status is PostModerationStatus.All || !Enum.IsDefined(status))
-            throw Refuse("Choose a status");
+            throw Session.Refuse("Choose a status");
         lock (store.Lock)
             Change(Find(id), status, null);
         return Task.CompletedTask;
@@ -108,7 +107,7 @@ public class PostModerationService(Store store, Session session) : IPostModerati
     {
         session.RequireAdmin();
         if (string.IsNullOrWhiteSpace(message))
-            throw Refuse("You must provide reason");
+            throw Session.Refuse("You must provide reason");
         lock (store.Lock)
             Change(Find(id), PostModerationStatus.Rejected, message.Trim());
         return Task.CompletedTask;
@@ -125,7 +124,7 @@ public class PostModerationService(Store store, Session session) : IPostModerati
         return Task.CompletedTask;
     }
 
-    private PostModeration Find(int id) => store.Moderations.FirstOrDefault(e => e.Id == id) ?? throw Refuse("Post moderation not found");
+    private PostModeration Find(int id) => store.Moderations.FirstOrDefault(e => e.Id == id) ?? throw Session.Refuse("Post moderation not found");
 
     private static void Count(PostModeration entry, PostModerationVoteType type, int delta)
     {
@@ -155,7 +154,7 @@ public class PostModerationService(Store store, Session session) : IPostModerati
             post.Status = PostStatus.Ready;
             return;
         }
-        var original = store.Files[ModerationFile(entry.Id, PostModerationFileType.Original)];
+        var original = store.Files[ContentArea.ModerationFile(entry.Id, PostModerationFileType.Original)];
         var extension = MimeExtension(original.ContentType);
         var now = DateTime.UtcNow;
         post = new Post

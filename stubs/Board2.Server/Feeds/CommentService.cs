@@ -28,14 +28,14 @@ public class CommentService<T>(Store store, Session session) : ICommentService<T
         session.RequireSelf(userId);
         text = text?.Trim() ?? "";
         if (text.Length is 0 or > 2000)
-            throw Feed.Refuse("A comment has 1 to 2000 characters");
+            throw Session.Refuse("A comment has 1 to 2000 characters");
         lock (store.Lock)
         {
             var exists = OnPlaylist ? store.Playlists.Any(e => e.Id == targetId) : store.Posts.Any(e => e.Id == targetId && Feed.IsPublished(e));
             if (!exists)
-                throw Feed.Refuse(OnPlaylist ? "Playlist not found" : "Post not found");
+                throw Session.Refuse(OnPlaylist ? "Playlist not found" : "Post not found");
             if (parentId is not null && !store.Comments.OfType<T>().Any(e => e.Id == parentId && e.TargetId == targetId))
-                throw Feed.Refuse("Comment not found");
+                throw Session.Refuse("Comment not found");
             store.Comments.Add(new T { Id = store.NextId(), TargetId = targetId, ParentId = parentId, UserId = userId, Content = text, Created = DateTime.UtcNow });
             Recount(targetId);
         }
@@ -65,7 +65,7 @@ public class CommentService<T>(Store store, Session session) : ICommentService<T
         {
             var comment = Find(commentId);
             if (comment.UserId != caller.User.Id && !Feed.IsAdmin(caller))
-                throw Feed.Refuse("Access denied");
+                throw Session.Refuse("Access denied");
             var removed = new HashSet<int> { commentId };
             while (store.Comments.OfType<T>().FirstOrDefault(e => e.ParentId is { } parent && removed.Contains(parent) && !removed.Contains(e.Id)) is { } answer)
                 removed.Add(answer.Id);
@@ -77,7 +77,7 @@ public class CommentService<T>(Store store, Session session) : ICommentService<T
         return Task.CompletedTask;
     }
 
-    private T Find(int commentId) => store.Comments.OfType<T>().FirstOrDefault(e => e.Id == commentId) ?? throw Feed.Refuse("Comment not found");
+    private T Find(int commentId) => store.Comments.OfType<T>().FirstOrDefault(e => e.Id == commentId) ?? throw Session.Refuse("Comment not found");
 
     private T Copy(T comment) => new()
     {

@@ -17,14 +17,13 @@ internal static class Feed
 {
     public const string DefaultBlacklist = "blacklist-default";
 
-    public static ApiException Refuse(string message) => new(new ErrorDetails { Message = message });
 
     public static bool IsAdmin(Account? account) => account?.User.Role == UserRole.Admin;
 
     /// <summary>Published: listed in feeds and open to everyone.</summary>
     public static bool IsPublished(Post post) => (post.Status & PostStatus.Ready) != 0;
 
-    public static Post FindPost(Store store, int id) => store.Posts.FirstOrDefault(e => e.Id == id) ?? throw Refuse("Post not found");
+    public static Post FindPost(Store store, int id) => store.Posts.FirstOrDefault(e => e.Id == id) ?? throw Session.Refuse("Post not found");
 
     /// <summary>The tag with this value as an address gives it, ignoring case.</summary>
     public static Tag? FindTag(Store store, string value)

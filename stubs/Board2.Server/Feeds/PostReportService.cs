@@ -15,7 +15,7 @@ public class PostReportService(Store store, Session session) : IPostReportServic
             session.RequireSelf(id);
         var message = request.Message?.Trim() ?? "";
         if (message.Length is 0 or > 1000)
-            throw Feed.Refuse("A report has 1 to 1000 characters");
+            throw Session.Refuse("A report has 1 to 1000 characters");
         lock (store.Lock)
         {
             Feed.FindPost(store, request.PostId);
@@ -59,7 +59,7 @@ public class PostReportService(Store store, Session session) : IPostReportServic
         session.RequireAdmin();
         lock (store.Lock)
         {
-            var report = store.PostReports.FirstOrDefault(e => e.Id == reportId) ?? throw Feed.Refuse("Report not found");
+            var report = store.PostReports.FirstOrDefault(e => e.Id == reportId) ?? throw Session.Refuse("Report not found");
             report.Status = status;
             if (status == PostReportStatus.Delete)
             {

@@ -33,9 +33,9 @@ public class PostSearchService(Store store, Session session) : IPostSearchServic
     /// <summary>The playlist's posts in its order; a private playlist only for its owner and admins.</summary>
     public Task<SearchPostsResponse?> SearchPlaylistItem(SearchPostsRequest request, int playlistId) => Search(request, caller =>
     {
-        var playlist = store.Playlists.FirstOrDefault(e => e.Id == playlistId) ?? throw Feed.Refuse("Playlist not found");
+        var playlist = store.Playlists.FirstOrDefault(e => e.Id == playlistId) ?? throw Session.Refuse("Playlist not found");
         if (playlist.IsPrivate && playlist.UserId != caller?.User.Id && !Feed.IsAdmin(caller))
-            throw Feed.Refuse("This playlist is private");
+            throw Session.Refuse("This playlist is private");
         var posts = (store.PlaylistPosts.GetValueOrDefault(playlistId) ?? []).Select(id => store.Posts.FirstOrDefault(e => e.Id == id)).OfType<Post>();
         return Feed.SortListed(Feed.Filter(store, caller, request, posts), request);
     });

@@ -88,7 +88,7 @@ public class PostUserActionService(Store store, Session session) : IPostUserActi
     {
         var post = Feed.FindPost(store, postId);
         if (set && !Feed.IsPublished(post))
-            throw Feed.Refuse("The post is not published");
+            throw Session.Refuse("The post is not published");
         if (set && !marks.Any(e => e.PostId == postId && e.UserId == userId))
             marks.Add(new PostMark(userId, postId, DateTime.UtcNow));
         else if (!set)
@@ -149,7 +149,7 @@ public class PostUserSearchesService(Store store, Session session) : IPostUserSe
         session.RequireSelf(userId);
         lock (store.Lock)
         {
-            var search = store.UserSearches.FirstOrDefault(e => e.Id == id && e.UserId == userId) ?? throw Feed.Refuse("Search not found");
+            var search = store.UserSearches.FirstOrDefault(e => e.Id == id && e.UserId == userId) ?? throw Session.Refuse("Search not found");
             search.Data = new SearchPostsRequest
             {
                 IncludeTags = data.IncludeTags?.ToList(), ExcludeTags = data.ExcludeTags?.ToList(), Type = data.Type,

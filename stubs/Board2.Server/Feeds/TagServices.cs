@@ -56,12 +56,12 @@ public class TagService(Store store, Session session) : ITagService
         session.RequireSelf(userId);
         var value = request.Value.FormatTagFromUrl();
         if (value.Length == 0)
-            throw Feed.Refuse("Enter the tag");
+            throw Session.Refuse("Enter the tag");
         return Read(counts =>
         {
             var tag = Feed.FindTag(store, value);
             if (tag is not null && store.TagGroups.GetValueOrDefault("prohibited")?.Contains(tag.Id) == true)
-                throw Feed.Refuse("This tag is prohibited");
+                throw Session.Refuse("This tag is prohibited");
             if (tag is null)
                 store.Tags.Add(tag = new Tag { Id = store.NextId(), Value = value, Type = request.Type });
             return Feed.Copy(tag, counts);
@@ -74,9 +74,9 @@ public class TagService(Store store, Session session) : ITagService
         session.RequireAdmin();
         lock (store.Lock)
         {
-            var tag = store.Tags.FirstOrDefault(e => e.Id == request.TagId) ?? throw Feed.Refuse("Tag not found");
+            var tag = store.Tags.FirstOrDefault(e => e.Id == request.TagId) ?? throw Session.Refuse("Tag not found");
             if (request.UserId is { } userId && store.FindAccount(userId) is null)
-                throw Feed.Refuse("User not found");
+                throw Session.Refuse("User not found");
             tag.Type = request.Type;
             tag.UserId = request.UserId;
         }
@@ -99,7 +99,7 @@ public class TagSubscriptionService(Store store, Session session) : ITagSubscrip
 
     public Task<TagSubscribeResult> Subscribe(int tagId, int userId) => Run(userId, () =>
     {
-        var tag = store.Tags.FirstOrDefault(e => e.Id == tagId) ?? throw Feed.Refuse("Tag not found");
+        var tag = store.Tags.FirstOrDefault(e => e.Id == tagId) ?? throw Session.Refuse("Tag not found");
         var own = store.TagSubscriptions.Where(e => e.UserId == userId).ToList();
         if (own.All(e => e.TagId != tagId))
         {
