@@ -119,6 +119,12 @@ public abstract class ClientTest : BunitContext, IClassFixture<WebApplicationFac
     protected static byte[] Png => Convert.FromBase64String(
         "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
 
+    /// <summary>Uploads the test picture as the signed-in user.</summary>
+    protected Task<Board2.Shared.Models.Moderation.PostModeration> Upload(params string[] tags) => Get<IApiClient>().PostUpload.Upload(new CreatePostWithFileRequest
+    {
+        Tags = tags, Stream = new MemoryStream(Png), FileName = "picture.png"
+    });
+
     /// <summary>
     /// Publishes a picture the way the program does: a new user uploads it and the admin approves
     /// its moderation entry. Whoever was signed in before is signed in again afterwards.
@@ -127,12 +133,7 @@ public abstract class ClientTest : BunitContext, IClassFixture<WebApplicationFac
     {
         var before = UserState.GetUser() is { } user ? new AuthResponse<User> { User = user, Token = UserState.GetJwtToken()! } : null;
         await SignUp("uploader");
-        var moderation = await Services.GetRequiredService<IApiClient>().PostUpload.Upload(new CreatePostWithFileRequest
-        {
-            Tags = tags,
-            Stream = new MemoryStream(Png),
-            FileName = "picture.png"
-        });
+        var moderation = await Upload(tags);
         await SignInAdmin();
         var moderationService = Services.GetRequiredService<IPostModerationService>();
         await moderationService.SetStatus(moderation.Id, PostModerationStatus.Approved);

@@ -44,11 +44,6 @@ public abstract class ContentTest(WebApplicationFactory<Program> server) : Clien
     /// <summary>The newest open dialog.</summary>
     protected static IElement Dialog(IRenderedComponent<App> app) => app.WaitForElements(".b-dialog", Wait).Last();
 
-    /// <summary>Uploads the test picture as the signed-in user.</summary>
-    protected Task<PostModeration> Upload(params string[] tags) => Get<IApiClient>().PostUpload.Upload(new CreatePostWithFileRequest
-    {
-        Tags = tags, Stream = new MemoryStream(Png), FileName = "picture.png"
-    });
 }
 
 public class UploadModerationTests(WebApplicationFactory<Program> server) : ContentTest(server)
