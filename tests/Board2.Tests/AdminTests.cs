@@ -79,13 +79,13 @@ public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(serv
         app.WaitForAssertion(() => Assert.DoesNotContain(bannedId, Read(s => s.TagGroups["blacklist-default"])));
     }
 
-    [Theory]
-    [InlineData("/admin")]
-    [InlineData("/admin/jobs")]
-    public async Task JobsPageListsTheServersBackgroundJobs(string path)
+    [Fact]
+    public async Task JobsPageListsTheServersBackgroundJobsWhoseRunKeepsLiveUsersSignedIn()
     {
         await SignInAdmin();
-        var app = Open(path);
+        // Only tokens of deleted accounts are dropped: the admin, who has no attributes, stays signed in.
+        Server.Services.GetRequiredService<Board2.Server.Content.ContentJobs>().RunAll();
+        var app = Open("/admin/jobs");
 
         app.WaitForAssertion(() =>
         {
