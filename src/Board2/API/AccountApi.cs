@@ -2,8 +2,15 @@ using System.Net.Http.Json;
 
 namespace Board2.API;
 
-public class AccountApi(HttpClient http)
+public class AccountApi
 {
+    private readonly HttpClient _http;
+
+    public AccountApi(HttpClient http)
+    {
+        _http = http;
+    }
+
     /// <summary>Has the server mail a link that sets a new password.</summary>
     public Task RequestRestorePassword(string email) => Post("api/account/restore-password", JsonContent.Create(new { email }, options: ServiceRoute.Json));
 
@@ -13,5 +20,5 @@ public class AccountApi(HttpClient http)
     /// <summary>Deletes that user's account (admin).</summary>
     public Task DeleteAccount(int userId) => Post($"api/account/delete/{userId}", null);
 
-    private async Task Post(string url, HttpContent? content) => await ApiResponse.EnsureSuccess(await http.PostAsync(url, content));
+    private async Task Post(string url, HttpContent? content) => await ApiResponse.EnsureSuccess(await _http.PostAsync(url, content));
 }

@@ -7,8 +7,14 @@ public interface IApiClient
     PostUploadApi PostUpload { get; }
 }
 
-public class ApiClient(HttpClient http) : IApiClient
+public class ApiClient : IApiClient
 {
-    public AccountApi Account { get; } = new(http);
-    public PostUploadApi PostUpload { get; } = new(http);
+    public ApiClient(HttpClient http)
+    {
+        Account = new(http);
+        PostUpload = new(http);
+    }
+
+    public AccountApi Account { get; }
+    public PostUploadApi PostUpload { get; }
 }

@@ -9,9 +9,15 @@ namespace Board2.API;
 /// array; the answer is the method's result as JSON. A refused call raises ApiException with the
 /// server's ErrorDetails.
 /// </summary>
-public abstract class ServiceClient<TService>(HttpClient http)
+public abstract class ServiceClient<TService>
 {
+    private readonly HttpClient _http;
     private readonly string _service = ServiceRoute.Name(typeof(TService));
+
+    protected ServiceClient(HttpClient http)
+    {
+        _http = http;
+    }
 
     protected async Task<T> Call<T>(string method, params object?[] args)
     {
@@ -35,7 +41,7 @@ public abstract class ServiceClient<TService>(HttpClient http)
                 args[i] = bytes.ToArray();
             }
         }
-        var response = await http.PostAsJsonAsync($"api/{_service}/{method}", args, ServiceRoute.Json);
+        var response = await _http.PostAsJsonAsync($"api/{_service}/{method}", args, ServiceRoute.Json);
         await ApiResponse.EnsureSuccess(response);
         return response;
     }

@@ -4,8 +4,10 @@ using Board2.Shared.Models;
 
 namespace Board2.API.Clients;
 
-public class AccountServiceClient(HttpClient http) : ServiceClient<IAccountService>(http), IAccountService
+public class AccountServiceClient : ServiceClient<IAccountService>, IAccountService
 {
+    public AccountServiceClient(HttpClient http) : base(http) { }
+
     public Task<User?> GetById(int userId) => Call<User?>(nameof(GetById), userId);
     public Task<User?> GetByUserName(string userName) => Call<User?>(nameof(GetByUserName), userName);
     public Task<string?> GetUserEmail(int userId) => Call<string?>(nameof(GetUserEmail), userId);

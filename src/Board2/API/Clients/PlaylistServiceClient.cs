@@ -4,8 +4,10 @@ using Board2.Shared.Models.Playlists;
 
 namespace Board2.API.Clients;
 
-public class PlaylistServiceClient(HttpClient http) : ServiceClient<IPlaylistService>(http), IPlaylistService
+public class PlaylistServiceClient : ServiceClient<IPlaylistService>, IPlaylistService
 {
+    public PlaylistServiceClient(HttpClient http) : base(http) { }
+
     public Task<Playlist?> Get(int id, int? userId) => Call<Playlist?>(nameof(Get), id, userId);
     public Task<Playlist> Create(CreatePlaylistRequest request, int userId) => Call<Playlist>(nameof(Create), request, userId);
     public Task Update(UpdatePlaylistRequest request, int userId) => Call(nameof(Update), request, userId);

@@ -6,8 +6,10 @@ using Core.Models.Range;
 
 namespace Board2.API.Clients;
 
-public class PostModerationServiceClient(HttpClient http) : ServiceClient<IPostModerationService>(http), IPostModerationService
+public class PostModerationServiceClient : ServiceClient<IPostModerationService>, IPostModerationService
 {
+    public PostModerationServiceClient(HttpClient http) : base(http) { }
+
     public Task<PostModeration> Get(int id) => Call<PostModeration>(nameof(Get), id);
     public Task<PostModerationModel?> GetModel(int id) => Call<PostModerationModel?>(nameof(GetModel), id);
     public Task<RangeResponse<PostModeration>> List(SearchPostModerationRequest request) => Call<RangeResponse<PostModeration>>(nameof(List), request);

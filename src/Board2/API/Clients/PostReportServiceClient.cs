@@ -6,8 +6,10 @@ using Core.Models.Range;
 
 namespace Board2.API.Clients;
 
-public class PostReportServiceClient(HttpClient http) : ServiceClient<IPostReportService>(http), IPostReportService
+public class PostReportServiceClient : ServiceClient<IPostReportService>, IPostReportService
 {
+    public PostReportServiceClient(HttpClient http) : base(http) { }
+
     public Task Create(CreatePostReportDto request, int? userId) => Call(nameof(Create), request, userId);
     public Task<RangeResponse<PostReport>> List(ListPostReportDto request) => Call<RangeResponse<PostReport>>(nameof(List), request);
     public Task SetStatus(int reportId, PostReportStatus status) => Call(nameof(SetStatus), reportId, status);

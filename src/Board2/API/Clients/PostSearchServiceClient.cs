@@ -4,8 +4,10 @@ using Board2.Shared.Interfaces;
 
 namespace Board2.API.Clients;
 
-public class PostSearchServiceClient(HttpClient http) : ServiceClient<IPostSearchService>(http), IPostSearchService
+public class PostSearchServiceClient : ServiceClient<IPostSearchService>, IPostSearchService
 {
+    public PostSearchServiceClient(HttpClient http) : base(http) { }
+
     public Task<SearchPostsResponse?> SearchRoot(SearchPostsRequest request) => Call<SearchPostsResponse?>(nameof(SearchRoot), request);
     public Task<SearchPostsResponse?> SearchHot(SearchPostsRequest request, PostHotType type) => Call<SearchPostsResponse?>(nameof(SearchHot), request, type);
     public Task<SearchPostsResponse?> SearchLiked(SearchPostsRequest request, int userId) => Call<SearchPostsResponse?>(nameof(SearchLiked), request, userId);

@@ -3,8 +3,10 @@ using Board2.Shared.Models.Posts;
 
 namespace Board2.API.Clients;
 
-public class PostUserActionServiceClient(HttpClient http) : ServiceClient<IPostUserActionService>(http), IPostUserActionService
+public class PostUserActionServiceClient : ServiceClient<IPostUserActionService>, IPostUserActionService
 {
+    public PostUserActionServiceClient(HttpClient http) : base(http) { }
+
     public Task<UserActionsState> GetState(int postId, int userId) => Call<UserActionsState>(nameof(GetState), postId, userId);
     public Task<Dictionary<int, UserActionsState>> GetStates(List<int> postIds, int userId) => Call<Dictionary<int, UserActionsState>>(nameof(GetStates), postIds, userId);
     public Task<UserActionsState> Like(int postId, int userId) => Call<UserActionsState>(nameof(Like), postId, userId);

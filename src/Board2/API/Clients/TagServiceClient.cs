@@ -4,8 +4,10 @@ using Board2.Shared.Models.Tags;
 
 namespace Board2.API.Clients;
 
-public class TagServiceClient(HttpClient http) : ServiceClient<ITagService>(http), ITagService
+public class TagServiceClient : ServiceClient<ITagService>, ITagService
 {
+    public TagServiceClient(HttpClient http) : base(http) { }
+
     public Task<Tag?> Get(string value) => Call<Tag?>(nameof(Get), value);
     public Task<List<Tag>> Get(string[] values) => Call<List<Tag>>(nameof(Get), (object)values);
     public Task<List<Tag>> Search(string? text) => Call<List<Tag>>(nameof(Search), text);

@@ -3,8 +3,10 @@ using Core.Enums;
 
 namespace Board2.API.Clients;
 
-public class UserAttributeServiceClient(HttpClient http) : ServiceClient<IUserAttributeService>(http), IUserAttributeService
+public class UserAttributeServiceClient : ServiceClient<IUserAttributeService>, IUserAttributeService
 {
+    public UserAttributeServiceClient(HttpClient http) : base(http) { }
+
     public Task<List<UserAttribute>> GetAsync(int userId) => Call<List<UserAttribute>>(nameof(GetAsync), userId);
     public Task Change(int userId, UserAttribute[] attributes) => Call(nameof(Change), userId, attributes);
 }

@@ -2,7 +2,9 @@ using Board2.Shared.Interfaces;
 
 namespace Board2.API.Clients;
 
-public class UserFeedServiceClient(HttpClient http) : ServiceClient<IUserFeedService>(http), IUserFeedService
+public class UserFeedServiceClient : ServiceClient<IUserFeedService>, IUserFeedService
 {
+    public UserFeedServiceClient(HttpClient http) : base(http) { }
+
     public Task MarkSubscriptionsAsViewed(int userId) => Call(nameof(MarkSubscriptionsAsViewed), userId);
 }

@@ -3,7 +3,9 @@ using Board2.Shared.Models;
 
 namespace Board2.API.Clients;
 
-public class UserLimitationsServiceClient(HttpClient http) : ServiceClient<IUserLimitationsService>(http), IUserLimitationsService
+public class UserLimitationsServiceClient : ServiceClient<IUserLimitationsService>, IUserLimitationsService
 {
+    public UserLimitationsServiceClient(HttpClient http) : base(http) { }
+
     public Task<UserLimitationsStrict> GetAsync(int? userId) => Call<UserLimitationsStrict>(nameof(GetAsync), userId);
 }

@@ -3,8 +3,10 @@ using Core.Models.Range;
 
 namespace Board2.API.Clients;
 
-public class UserRelationServiceClient<T>(HttpClient http) : ServiceClient<IUserRelationService<T>>(http), IUserRelationService<T>
+public class UserRelationServiceClient<T> : ServiceClient<IUserRelationService<T>>, IUserRelationService<T>
 {
+    public UserRelationServiceClient(HttpClient http) : base(http) { }
+
     public Task<bool> Exists(int targetId, int userId) => Call<bool>(nameof(Exists), targetId, userId);
     public Task Add(int targetId, int userId) => Call(nameof(Add), targetId, userId);
     public Task Remove(int targetId, int userId) => Call(nameof(Remove), targetId, userId);

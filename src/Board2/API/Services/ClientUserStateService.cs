@@ -14,26 +14,36 @@ namespace Board2.API.Services;
 /// The signed-in user and its token, kept in memory and in storage ("jwt", "user"); while signed in
 /// the token goes with every API call as the shared HttpClient's bearer header.
 /// </summary>
-public class ClientUserStateService(HttpClient http, IApplicationStorage storage, IServiceScopeFactory scopes) : IUserStateService
+public class ClientUserStateService : IUserStateService
 {
     private const string TokenKey = "jwt";
     private const string UserKey = "user";
+    private readonly HttpClient _http;
+    private readonly IApplicationStorage _storage;
+    private readonly IServiceScopeFactory _scopes;
     private string? _token;
+
+    public ClientUserStateService(HttpClient http, IApplicationStorage storage, IServiceScopeFactory scopes)
+    {
+        _http = http;
+        _storage = storage;
+        _scopes = scopes;
+    }
 
     public User? User { get; private set; }
     public event Action<User?>? UserChanged;
 
     public async Task Init()
     {
-        var token = await storage.Get<string>(TokenKey);
-        var user = token is null ? null : await storage.Get<User>(UserKey);
+        var token = await _storage.Get<string>(TokenKey);
+        var user = token is null ? null : await _storage.Get<User>(UserKey);
         if (token is null || user is null)
             return;
         Set(user, token);
         User? fresh;
         try
         {
-            using var scope = scopes.CreateScope();
+            using var scope = _scopes.CreateScope();
             fresh = await scope.ServiceProvider.GetRequiredService<IAccountService>().GetById(user.Id);
         }
         catch (ApiException)
@@ -56,22 +66,22 @@ public class ClientUserStateService(HttpClient http, IApplicationStorage storage
     public async Task SaveUser(AuthResponse<User> auth)
     {
         Set(auth.User, auth.Token);
-        await storage.Save(TokenKey, auth.Token);
-        await storage.Save(UserKey, auth.User);
+        await _storage.Save(TokenKey, auth.Token);
+        await _storage.Save(UserKey, auth.User);
         UserChanged?.Invoke(User);
     }
 
     public async Task SaveUserData(User user)
     {
         User = user;
-        await storage.Save(UserKey, user);
+        await _storage.Save(UserKey, user);
         UserChanged?.Invoke(User);
     }
 
     public async Task SignOut()
     {
         Set(null, null);
-        await storage.Clear();
+        await _storage.Clear();
         UserChanged?.Invoke(null);
     }
 
@@ -79,6 +89,6 @@ public class ClientUserStateService(HttpClient http, IApplicationStorage storage
     {
         User = user;
         _token = token;
-        http.DefaultRequestHeaders.Authorization = token is null ? null : new AuthenticationHeaderValue("Bearer", token);
+        _http.DefaultRequestHeaders.Authorization = token is null ? null : new AuthenticationHeaderValue("Bearer", token);
     }
 }
