@@ -14,9 +14,6 @@ public partial class Store
     public List<PostMark> PostBookmarks { get; } = new();
     public List<PostMark> PostViews { get; } = new();
     public List<TagSubscription> TagSubscriptions { get; } = new();
-    /// <summary>User id → when the user last opened the subscriptions feed.</summary>
-    public Dictionary<int, DateTime> SubscriptionsViewed { get; } = new();
-    public List<PostUserSearch> UserSearches { get; } = new();
     /// <summary>Post and playlist comments; the comment's type tells its target.</summary>
     public List<Comment> Comments { get; } = new();
     /// <summary>Comment id → ids of the users who liked it.</summary>

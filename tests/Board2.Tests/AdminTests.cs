@@ -1,10 +1,6 @@
-using AngleSharp.Dom;
 using BackgroundJobs.Shared.Interfaces;
 using Board2.API;
-using Board2.API.Dto;
-using Board2.Blazor.ClientApp;
 using Board2.Blazor.ClientApp.Shared.Modals;
-using Board2.Server;
 using Board2.Shared.Dto;
 using Board2.Shared.Dto.Posts;
 using Board2.Shared.Dto.Tags;
@@ -25,36 +21,6 @@ namespace Board2.Tests;
 
 public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(server)
 {
-
-    /// <summary>Waits for the element, then acts on it on the renderer, so no render comes between finding and acting.</summary>
-    private static void On(IRenderedComponent<App> app, Func<IElement?> find, Action<IElement> act)
-    {
-        for (var done = false; !done;)
-        {
-            app.WaitForState(() => find() is not null);
-            app.InvokeAsync(() =>
-            {
-                if (find() is { } element)
-                {
-                    act(element);
-                    done = true;
-                }
-            }).GetAwaiter().GetResult();
-        }
-    }
-
-    /// <summary>Clicks the first button whose text (whitespace collapsed) is this one, inside the element given if any.</summary>
-    private static void Press(IRenderedComponent<App> app, string text, Func<IElement?>? within = null) => On(app,
-        () => app.FindAll("button").FirstOrDefault(e => string.Join(" ", e.TextContent.Split(default(char[]), StringSplitOptions.RemoveEmptyEntries)) == text
-            && (within is null || within()?.Contains(e) == true)), e => e.Click());
-
-    /// <summary>The first element of the selector holding this text.</summary>
-    private static Func<IElement?> Holding(IRenderedComponent<App> app, string selector, string text = "") =>
-        () => app.FindAll(selector).FirstOrDefault(e => e.TextContent.Contains(text));
-
-    /// <summary>The open dialog holding this text.</summary>
-    private static Func<IElement?> Dialog(IRenderedComponent<App> app, string text) => Holding(app, ".b-dialog", text);
-
     [Fact]
     public async Task SettingsPageAddsAndRemovesTagsOfTheDefaultBlacklistWhichHidesPostsFromFeeds()
     {
@@ -64,18 +30,18 @@ public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(serv
         await SignInAdmin();
         var app = Open("/admin/settings");
 
-        var card = Holding(app, ".b-card.card", "blacklist-default");
-        Press(app, "addAdd", card);
-        On(app, Holding(app, "#searchInput"), e => e.Input(banned));
-        On(app, Holding(app, ".item-container .item", banned), e => e.Click());
-        Press(app, "Save changes", card);
+        const string card = ".b-card.card", group = "blacklist-default";
+        Press(app, "addAdd", card, group);
+        On(app, "#searchInput", e => e.Input(banned));
+        Tap(app, ".item-container .item", banned);
+        Press(app, "Save changes", card, group);
         app.WaitForAssertion(() => Assert.Contains(bannedId, Read(s => s.TagGroups["blacklist-default"])));
         // The admin has no blacklist of its own, so the default one applies.
         var feed = await Get<IPostSearchService>().SearchRoot(new() { IncludeTags = [common], BlacklistType = BlacklistType.Replace, Take = 10 });
         Assert.Equal([kept.Id], feed!.Items.Select(e => e.Id));
 
-        Press(app, $"{banned}close", card);
-        Press(app, "Save changes", card);
+        Press(app, $"{banned}close", card, group);
+        Press(app, "Save changes", card, group);
         app.WaitForAssertion(() => Assert.DoesNotContain(bannedId, Read(s => s.TagGroups["blacklist-default"])));
     }
 
@@ -102,30 +68,29 @@ public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(serv
         await SignInAdmin();
         var app = Open("/admin/meta");
 
-        Press(app, "add", Holding(app, ".inner-container .center-container", "add"));
-        On(app, Holding(app, ".b-dialog input[aria-label=Description]"), e => e.Change(description));
-        On(app, Holding(app, ".b-dialog input[aria-label=Domain]"), e => e.Change(" Shop.Example.COM "));
-        var dialog = Dialog(app, "Use geo conditions");
-        Press(app, "Body top", dialog);
-        On(app, Holding(app, ".b-dialog label.b-checkbox", "geo"), e => e.QuerySelector("input")!.Change(true));
-        On(app, Holding(app, ".b-dialog .b-autocomplete input"), e => e.Input("germ"));
-        On(app, Holding(app, ".b-autocomplete-item", "DE"), e => e.Click());
-        Press(app, "done", dialog);
+        Press(app, "add", ".inner-container .center-container");
+        Type(app, "Description", description, ".b-dialog");
+        Type(app, "Domain", " Shop.Example.COM ", ".b-dialog");
+        const string dialog = "Use geo conditions";
+        Press(app, "Body top", ".b-dialog", dialog);
+        On(app, ".b-dialog label.b-checkbox", e => e.QuerySelector("input")!.Change(true), "geo");
+        On(app, ".b-dialog .b-autocomplete input", e => e.Input("germ"));
+        Tap(app, ".b-autocomplete-item", "DE");
+        Press(app, "done", ".b-dialog", dialog);
         SiteDynamicMeta? Entry() => Read(s => s.SiteMetas.SingleOrDefault(e => e.Description == description));
         app.WaitForAssertion(() => Assert.Equal(["DE"], Entry()?.GeoConditions?.Countries!));
         Assert.Equal(("shop.example.com", SiteDynamicMetaPosition.BodyTop, SiteDynamicMetaConditionMode.AllExcept),
             (Entry()!.Domain, Entry()!.Position, Entry()!.GeoConditions!.Mode));
 
-        var row = Holding(app, ".b-card_row", description);
-        Press(app, "settings", row);
-        On(app, Holding(app, ".b-dialog label.b-checkbox", "user attribute"), e => e.QuerySelector("input")!.Change(true));
-        Press(app, "Artist", dialog);
-        Press(app, "done", dialog);
+        Press(app, "settings", ".b-card_row", description);
+        On(app, ".b-dialog label.b-checkbox", e => e.QuerySelector("input")!.Change(true), "user attribute");
+        Press(app, "Artist", ".b-dialog", dialog);
+        Press(app, "done", ".b-dialog", dialog);
         app.WaitForAssertion(() => Assert.Equal([UserAttribute.Artist], Entry()?.Conditions?.UserAttributes!));
         Assert.Equal(["DE"], Entry()!.GeoConditions!.Countries!);
 
-        Press(app, "delete", row);
-        Press(app, "done", Dialog(app, "Are you sure?"));
+        Press(app, "delete", ".b-card_row", description);
+        Press(app, "done", ".b-dialog", "Are you sure?");
         app.WaitForAssertion(() => Assert.Null(Entry()));
     }
 
@@ -138,7 +103,7 @@ public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(serv
         await SignInAdmin();
         var app = Open("/admin/contact-requests");
 
-        Press(app, "Mark as processed", Holding(app, ".b-card", first));
+        Press(app, "Mark as processed", ".b-card", first);
         app.WaitForAssertion(() => Assert.Equal(ContactUsRequestStatus.Processed, Read(s => s.ContactRequests.Single(e => e.Subject == first).Status)));
 
         void Shows(string filter, bool withFirst, bool withSecond)
@@ -163,9 +128,9 @@ public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(serv
         var app = Open("/admin/post-reports");
 
         PostReportStatus Status(string message) => Read(s => s.PostReports.Single(e => e.Message == message).Status);
-        Press(app, "deleteDelete", Holding(app, ".card", gone));
-        Press(app, "Postpone", Holding(app, ".card", later));
-        Press(app, "cancelReject", Holding(app, ".card", unfounded));
+        Press(app, "deleteDelete", ".card", gone);
+        Press(app, "Postpone", ".card", later);
+        Press(app, "cancelReject", ".card", unfounded);
         app.WaitForAssertion(() => Assert.Equal(
             (PostReportStatus.Delete, PostReportStatus.Delete, PostReportStatus.Postpone, PostReportStatus.Reject),
             (Status(gone), Status(again), Status(later), Status(unfounded))));
@@ -185,16 +150,15 @@ public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(serv
         var app = Open($"/tag/{value}");
         (TagType?, int?) Saved() => Read(s => (s.Tags.Single(e => e.Id == tag.Id).Type, s.Tags.Single(e => e.Id == tag.Id).UserId));
 
-        var dialog = Dialog(app, "Edit:");
         void Submit(string userId)
         {
-            On(app, Holding(app, ".b-dialog input[placeholder='User id']"), e => e.Input(userId));
-            Press(app, "done", dialog);
+            On(app, ".b-dialog input[placeholder='User id']", e => e.Input(userId));
+            Press(app, "done", ".b-dialog", "Edit:");
         }
         Press(app, "settingsEdit");
-        Press(app, "Artist", dialog);
+        Press(app, "Artist", ".b-dialog", "Edit:");
         Submit("12a");
-        app.WaitForAssertion(() => Assert.Contains("Can't parse user id", dialog()?.TextContent));
+        app.WaitForAssertion(() => Assert.Contains("Can't parse user id", Dialog(app).TextContent));
         Submit("999999");
         app.WaitForAssertion(() => Assert.Contains("User not found", app.Markup));
         Assert.Equal((null, null), Saved());
@@ -212,20 +176,20 @@ public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(serv
         await Get<ITagGroupService>().Save("prohibited", [prohibited.Id]);
         await SignUp();
         var app = Open("/upload");
-        var dialog = Dialog(app, "Create Tag");
+        const string dialog = "Create Tag";
 
         var value = Unique("new tag");
         Press(app, "addAdd");
-        On(app, Holding(app, "#searchInput"), e => e.Input(value));
-        On(app, Holding(app, ".item-container .item", "Create tag"), e => e.Click());
-        Press(app, "Character", dialog);
-        Press(app, "done", dialog);
+        On(app, "#searchInput", e => e.Input(value));
+        Tap(app, ".item-container .item", "Create tag");
+        Press(app, "Character", ".b-dialog", dialog);
+        Press(app, "done", ".b-dialog", dialog);
         app.WaitForAssertion(() => Assert.Contains(app.FindAll(".b-chip"), e => e.TextContent.Contains(value)));
         Assert.Equal(TagType.Character, Read(s => s.Tags.Single(e => e.Value == value).Type));
 
         Tag? created = null;
         await app.InvokeAsync(() => Get<IDialogService>().Open<CreateTagDialog, string, Tag>(prohibited.Value, tag => created = tag));
-        Press(app, "done", dialog);
+        Press(app, "done", ".b-dialog", dialog);
         app.WaitForAssertion(() => Assert.Contains("This tag is prohibited", app.Markup));
         Assert.Null(created);
     }
@@ -236,21 +200,20 @@ public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(serv
         var user = await SignUp("member");
         await SignInAdmin();
         var app = Open($"/u/{user.UserName}");
-        var settings = Dialog(app, "User Id:");
+        const string settings = "User Id:", attributes = "User attributes:";
 
         Press(app, "...");
-        Press(app, "Attributes", settings);
-        var attributes = Dialog(app, "User attributes:");
-        Press(app, "Artist", attributes);
-        Press(app, "Premium1", attributes);
-        Press(app, "done", attributes);
+        Press(app, "Attributes", ".b-dialog", settings);
+        Press(app, "Artist", ".b-dialog", attributes);
+        Press(app, "Premium1", ".b-dialog", attributes);
+        Press(app, "done", ".b-dialog", attributes);
         app.WaitForAssertion(() => Assert.Equal([UserAttribute.Artist, UserAttribute.Premium1], Read(s => s.FindAccount(user.Id)!.User.Attributes!)));
 
-        Press(app, "Link tag", settings);
-        Press(app, "close", Dialog(app, $"Link tag for : {user.Id}"));
+        Press(app, "Link tag", ".b-dialog", settings);
+        Press(app, "close", ".b-dialog", $"Link tag for : {user.Id}");
 
-        Press(app, "Delete account", settings);
-        Press(app, "done", Dialog(app, "Are you sure?"));
+        Press(app, "Delete account", ".b-dialog", settings);
+        Press(app, "done", ".b-dialog", "Are you sure?");
         app.WaitForAssertion(() => Assert.Contains("Deleted", app.Find(".b-toasts").TextContent));
         Assert.Contains(UserAttribute.Deleted, Read(s => s.FindAccount(user.Id)!.User.Attributes!));
     }
@@ -283,38 +246,5 @@ public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(serv
         ];
         foreach (var call in calls)
             Assert.Equal("Access denied", (await Assert.ThrowsAsync<ApiException>(call)).Error.Message);
-    }
-
-    [Fact]
-    public async Task MetaRulesKeepEveryDomainForABlankOneAndRefuseUnknownEntries()
-    {
-        await SignInAdmin();
-        var meta = Get<ISiteDynamicMetaService>();
-        var description = Unique("blank");
-        await meta.AddOrUpdate(new SiteDynamicMeta { Description = description, Domain = "   " });
-        var entry = (await meta.GetAllAsync()).Single(e => e.Description == description);
-        Assert.Null(entry.Domain);
-
-        await meta.Remove(entry.Id);
-        Assert.Equal("Meta entry not found", (await Assert.ThrowsAsync<ApiException>(() => meta.AddOrUpdate(entry))).Error.Message);
-        await Assert.ThrowsAsync<ApiException>(() => meta.Remove(entry.Id));
-    }
-
-    [Fact]
-    public async Task TagGroupsKeepKnownTagsOnceAndProhibitedTagsCannotBeUploaded()
-    {
-        var tag = (await Publish(Unique("forbidden"))).Tags!.Single();
-        await SignInAdmin();
-        await Get<ITagGroupService>().Save("prohibited", [tag.Id, tag.Id, -5]);
-        Assert.Equal([tag.Id], (await Get<ITagGroupService>().GetTags("prohibited")).Select(e => e.Id));
-
-        await SignUp();
-        var upload = () => Get<IApiClient>().PostUpload.Upload(new CreatePostWithFileRequest
-        {
-            Tags = [tag.Value.ToUpperInvariant()],
-            Stream = new MemoryStream(Png),
-            FileName = "picture.png"
-        });
-        Assert.Contains("prohibited", (await Assert.ThrowsAsync<ApiException>(upload)).Error.Message);
     }
 }

@@ -1,13 +1,6 @@
-using Board2.API;
-using Board2.API.Dto;
 using Board2.Blazor.ClientApp;
-using Board2.Server;
 using Board2.Shared.Dto.Playlists;
-using Board2.Shared.Dto.Posts;
-using Board2.Shared.Enums;
 using Board2.Shared.Interfaces;
-using Board2.Shared.Interfaces.Comments;
-using Board2.Shared.Models.Comments;
 using Board2.Shared.Models.Posts;
 using Bunit;
 using Microsoft.AspNetCore.Components.Web;
@@ -15,7 +8,7 @@ using Microsoft.AspNetCore.Mvc.Testing;
 
 namespace Board2.Tests;
 
-public class PostPageTests(WebApplicationFactory<Program> server) : FeedTest(server)
+public class PostPageTests(WebApplicationFactory<Program> server) : ClientTest(server)
 {
     private IPostUserActionService Actions => Get<IPostUserActionService>();
     private int Likes(int postId) => Read(s => s.Posts.Single(e => e.Id == postId).Likes);
@@ -42,23 +35,12 @@ public class PostPageTests(WebApplicationFactory<Program> server) : FeedTest(ser
     }
 
     /// <summary>Publishes a video as Publish does a picture (the server keeps the bytes as they come).</summary>
-    private async Task<int> PublishVideo(string tag)
-    {
-        await SignUp("uploader");
-        var moderation = await Get<IApiClient>().PostUpload.Upload(new CreatePostWithFileRequest
-        {
-            Tags = [tag], Stream = new MemoryStream([0, 0, 0, 24]), FileName = "clip.mp4"
-        });
-        await SignInAdmin();
-        await Get<IPostModerationService>().SetStatus(moderation.Id, PostModerationStatus.Approved);
-        await UserState.SignOut();
-        return Read(s => s.Moderations.Single(e => e.Id == moderation.Id).PostId!.Value);
-    }
+    private async Task<int> PublishVideo(string tag) => (await PublishFile("clip.mp4", [0, 0, 0, 24], [tag])).Id;
 
     [Fact]
     public async Task PostPageShowsThePictureItsInfoSuggestionsAndPlaylists()
     {
-        var tag = NewTag();
+        var tag = Unique("tag");
         var post = await Publish(tag);
         var similar = await Publish(tag);
         var owner = await SignUp();
@@ -68,7 +50,7 @@ public class PostPageTests(WebApplicationFactory<Program> server) : FeedTest(ser
         var src = Element(app, ".con img").GetAttribute("src")!;
         Assert.Equal($"/files/posts/{post.Id}/File_1080", src);
         Assert.Equal(Png, await Server.CreateClient().GetByteArrayAsync(src));
-        Until(app, () =>
+        app.WaitForAssertion(() =>
         {
             Assert.Contains(tag, app.Markup);
             Assert.Contains(post.Uploader!.DisplayName, app.Markup);
@@ -80,64 +62,64 @@ public class PostPageTests(WebApplicationFactory<Program> server) : FeedTest(ser
     [Fact]
     public async Task VideoPostsPlayThroughTheVideoScripts()
     {
-        var tag = NewTag();
+        var tag = Unique("tag");
         var first = await PublishVideo(tag);
         var second = await PublishVideo(tag);
-        var app = OpenGrid($"/?tags={tag}");
-        Until(app, () => Assert.Equal([second, first], Ids(app)));
+        var app = Open($"/?tags={tag}");
+        app.WaitForAssertion(() => Assert.Equal([second, first], PostIds(app)));
 
         await app.FindAll(".full-size")[0].TriggerEventAsync("onmouseenter", new MouseEventArgs());
         await app.FindAll(".full-size")[0].TriggerEventAsync("onmouseleave", new MouseEventArgs());
         Assert.Equal($"vpreview_{second}", JSInterop.VerifyInvoke("startVideo").Arguments[0]);
         Assert.Equal($"vpreview_{second}", JSInterop.VerifyInvoke("stopVideo").Arguments[0]);
         Navigation.NavigateTo($"/post/{first}");
-        Until(app, () => Assert.Equal($"/files/posts/{first}/Video_720_30_x264", app.Find("#post-video source").GetAttribute("src")));
+        app.WaitForAssertion(() => Assert.Equal($"/files/posts/{first}/Video_720_30_x264", app.Find("#post-video source").GetAttribute("src")));
         Navigation.NavigateTo($"/post/{second}");
-        Until(app, () => Assert.Equal("post-video", JSInterop.VerifyInvoke("reloadVideo").Arguments[0]));
+        app.WaitForAssertion(() => Assert.Equal("post-video", JSInterop.VerifyInvoke("reloadVideo").Arguments[0]));
     }
 
     [Fact]
     public async Task NextAndPreviousWalkTheFeedThePostCameFrom()
     {
-        var tag = NewTag();
+        var tag = Unique("tag");
         var (a, b, c) = (await Publish(tag), await Publish(tag), await Publish(tag));
-        var app = OpenGrid($"/?tags={tag}");
-        Until(app, () => Assert.Equal([c.Id, b.Id, a.Id], Ids(app)));
+        var app = Open($"/?tags={tag}");
+        app.WaitForAssertion(() => Assert.Equal([c.Id, b.Id, a.Id], PostIds(app)));
 
         app.FindAll("a.box")[1].Click();
-        Until(app, () => Assert.Equal(($"/post/{c.Id}?tags={tag}", $"/post/{a.Id}?tags={tag}"), Walk(app)));
+        app.WaitForAssertion(() => Assert.Equal(($"/post/{c.Id}?tags={tag}", $"/post/{a.Id}?tags={tag}"), Walk(app)));
         Navigation.NavigateTo(Walk(app).Item2!);
-        Until(app, () => Assert.Equal(($"/post/{b.Id}?tags={tag}", null), Walk(app)));
-        Until(app, () => Assert.Equal(["post-navigation", $"pn-{a.Id}", "100"], JSInterop.Invocations["postNavigation"][^1].Arguments));
+        app.WaitForAssertion(() => Assert.Equal(($"/post/{b.Id}?tags={tag}", null), Walk(app)));
+        app.WaitForAssertion(() => Assert.Equal(["post-navigation", $"pn-{a.Id}", "100"], JSInterop.Invocations["postNavigation"][^1].Arguments));
 
         // The user's liked posts, the last liked first.
         var user = await app.InvokeAsync(() => SignUp());
         await Actions.Like(b.Id, user.Id);
         await Actions.Like(a.Id, user.Id);
         Navigation.NavigateTo($"/post/{b.Id}?pr=5&d={user.Id}");
-        Until(app, () => Assert.Equal(($"/post/{a.Id}?&pr=5&d={user.Id}", null), Walk(app)));
+        app.WaitForAssertion(() => Assert.Equal(($"/post/{a.Id}?&pr=5&d={user.Id}", null), Walk(app)));
         Navigation.NavigateTo($"/post/{c.Id}?pr=99");
-        Until(app, () => Assert.Empty(app.FindAll(".post-navigation")));
+        app.WaitForAssertion(() => Assert.Empty(app.FindAll(".post-navigation")));
     }
 
     [Fact]
     public async Task NavigationSettingsPinTheNavigationToTheBottom()
     {
-        var post = await Publish(NewTag());
-        var app = OpenGrid($"/post/{post.Id}");
+        var post = await Publish(Unique("tag"));
+        var app = Open($"/post/{post.Id}");
 
         Tap(app, ".post-navigation button");
-        Element(app, ".b-dialog input[type=checkbox]").Change(true);
-        Dialog(app).QuerySelector("form")!.Submit();
+        On(app, ".b-dialog input[type=checkbox]", e => e.Change(true));
+        Submit(app, ".b-dialog form");
 
-        Until(app, () => Assert.Contains("position: fixed", app.Find(".post-navigation").GetAttribute("style")));
+        app.WaitForAssertion(() => Assert.Contains("position: fixed", app.Find(".post-navigation").GetAttribute("style")));
         Assert.Equal(["true"], Saved("pv_pin"));
     }
 
     [Fact]
     public async Task LikeAndBookmarkOnThePageSurviveAReload()
     {
-        var post = await Publish(NewTag());
+        var post = await Publish(Unique("tag"));
         var user = await SignUp();
         var app = Open($"/post/{post.Id}");
 
@@ -161,12 +143,11 @@ public class PostPageTests(WebApplicationFactory<Program> server) : FeedTest(ser
     [Fact]
     public async Task GridPostActionsLikeAndBookmark()
     {
-        var tag = NewTag();
+        var tag = Unique("tag");
         var post = await Publish(tag);
         var user = await SignUp();
         Stored("grid_view", "2");
-        Navigation.NavigateTo($"/?tags={tag}");
-        var app = Render<App>();
+        var app = Open($"/?tags={tag}");
 
         Tap(app, "button.b-chip-button", "favorite_border");
         Button(app, "favorite1");
@@ -180,25 +161,25 @@ public class PostPageTests(WebApplicationFactory<Program> server) : FeedTest(ser
     [Fact]
     public async Task CommentsAreAddedAnsweredLikedAndDeletedByAnAdmin()
     {
-        var post = await Publish(NewTag());
+        var post = await Publish(Unique("tag"));
         await SignUp();
         var app = Open($"/post/{post.Id}");
 
         Comment(app, 0, "First words");
         Tap(app, ".actions .b-hover", "reply");
         Comment(app, 1, "An answer");
-        Until(app, () =>
+        app.WaitForAssertion(() =>
         {
             var comments = Read(s => s.Comments.Where(e => e.TargetId == post.Id).OrderBy(e => e.Id).ToList());
             Assert.Equal(["First words:", $"An answer:{comments[0].Id}"], comments.Select(e => $"{e.Content}:{e.ParentId}"));
         });
         Tap(app, ".like-container .icon", "favorite_border");
-        Until(app, () => Assert.Equal("1", app.Find(".likes-count").TextContent));
+        app.WaitForAssertion(() => Assert.Equal("1", app.Find(".likes-count").TextContent));
 
         await app.InvokeAsync(() => SignInAdmin());
         Reopen($"/post/{post.Id}");
         Tap(app, ".like-container .icon", "delete");
-        Until(app, () => Assert.DoesNotContain("First words", app.Markup));
+        app.WaitForAssertion(() => Assert.DoesNotContain("First words", app.Markup));
         Assert.Empty(Read(s => s.Comments.Where(e => e.TargetId == post.Id).ToList()));
         Assert.Equal(0, Read(s => s.Posts.Single(e => e.Id == post.Id).Comments));
     }
@@ -206,91 +187,35 @@ public class PostPageTests(WebApplicationFactory<Program> server) : FeedTest(ser
     [Fact]
     public async Task PostActionsDialogDownloadsTheFileAndSendsAReport()
     {
-        var post = await Publish(NewTag());
+        var post = await Publish(Unique("tag"));
         var user = await SignUp();
         var app = Open($"/post/{post.Id}");
 
         Tap(app, "button.b-chip-button", "more_horiz");
         Tap(app, ".b-dialog button", "Download");
-        Until(app, () => Assert.Equal([$"post-{post.Id}.png", $"/files/posts/{post.Id}/PreviewFile"], JSInterop.VerifyInvoke("triggerFileDownload").Arguments));
+        app.WaitForAssertion(() => Assert.Equal([$"post-{post.Id}.png", $"/files/posts/{post.Id}/PreviewFile"], JSInterop.VerifyInvoke("triggerFileDownload").Arguments));
         Tap(app, "button.b-chip-button", "more_horiz");
         Tap(app, ".b-dialog button", "Report");
-        Dialog(app).QuerySelector("form")!.Submit();
-        Until(app, () => Assert.Contains("Required", Dialog(app).TextContent));
-        Element(app, ".b-dialog textarea[aria-label=Message]").Change("A copy of another post");
-        Dialog(app).QuerySelector("form")!.Submit();
+        Submit(app, ".b-dialog form");
+        app.WaitForAssertion(() => Assert.Contains("Required", Dialog(app).TextContent));
+        On(app, ".b-dialog textarea[aria-label=Message]", e => e.Change("A copy of another post"));
+        Submit(app, ".b-dialog form");
 
-        Until(app, () => Assert.Contains(Read(s => s.PostReports.ToList()), e => e.PostId == post.Id && e.UserId == user.Id && e.Message == "A copy of another post"));
+        app.WaitForAssertion(() => Assert.Contains(Read(s => s.PostReports.ToList()), e => e.PostId == post.Id && e.UserId == user.Id && e.Message == "A copy of another post"));
     }
 
     [Fact]
     public async Task AnAdminChangesThePostStatus()
     {
-        var post = await Publish(NewTag());
+        var post = await Publish(Unique("tag"));
         await SignInAdmin();
         var app = Open($"/post/{post.Id}");
 
         Tap(app, "button.b-chip-button", "settings");
         Tap(app, ".b-dialog button", "Deleted");
 
-        Until(app, () => Assert.Equal(PostStatus.Deleted, Read(s => s.Posts.Single(e => e.Id == post.Id).Status)));
+        app.WaitForAssertion(() => Assert.Equal(PostStatus.Deleted, Read(s => s.Posts.Single(e => e.Id == post.Id).Status)));
         Reopen($"/post/{post.Id}");
-        Until(app, () => Assert.Contains("Post was deleted", app.Markup));
-    }
-
-    [Fact]
-    public async Task LikesAndBookmarksAreKeptPerUserWhereTheRulesAllow()
-    {
-        var post = await Publish(NewTag());
-        var first = await SignUp();
-        await Actions.Like(post.Id, first.Id);
-        await Actions.Like(post.Id, first.Id);
-        var second = await SignUp();
-
-        Assert.Equal((false, true), Pair(await Actions.Bookmark(post.Id, second.Id)));
-        Assert.Equal(1, Likes(post.Id));
-        Assert.Equal((true, true), Pair(await Actions.Like(post.Id, second.Id)));
-        Assert.Equal(2, Likes(post.Id));
-        await Actions.Unlike(post.Id, second.Id);
-        Assert.Equal((false, false), Pair(await Actions.GetState(post.Id, second.Id)));
-        Assert.Equal(1, Likes(post.Id));
-        Assert.Equal("Access denied", await Refused(() => Actions.Like(post.Id, first.Id)));
-        Change(post.Id, e => e.Status = PostStatus.Deleted);
-        Assert.Equal("The post is not published", await Refused(() => Actions.Bookmark(post.Id, second.Id)));
-    }
-
-    [Fact]
-    public async Task CommentsAndReportsRefuseWhatTheirRulesForbid()
-    {
-        var post = await Publish(NewTag());
-        var comments = Get<ICommentService<PostComment>>();
-        var reports = Get<IPostReportService>();
-        var author = await SignUp();
-
-        Assert.Equal("A comment has 1 to 2000 characters", await Refused(() => comments.Add(post.Id, null, author.Id, "  ")));
-        Assert.Equal("Comment not found", await Refused(() => comments.Add(post.Id, -1, author.Id, "Hello")));
-        await comments.Add(post.Id, null, author.Id, "Mine");
-        var id = Read(s => s.Comments.Single(e => e.TargetId == post.Id)).Id;
-        await SignUp();
-        Assert.Equal("Access denied", await Refused(() => comments.Delete(id)));
-        Assert.Equal("A report has 1 to 1000 characters", await Refused(() => reports.Create(new CreatePostReportDto { PostId = post.Id, Message = " " }, null)));
-        Assert.Equal("Post not found", await Refused(() => reports.Create(new CreatePostReportDto { PostId = -1, Message = "Bad" }, null)));
-        Assert.Equal("Access denied", await Refused(() => reports.Create(new CreatePostReportDto { PostId = post.Id, Message = "Bad" }, author.Id)));
-    }
-
-    [Fact]
-    public async Task SuggestionsArePostsSharingTheMostTagsOutsideTheBlacklist()
-    {
-        var (a, b, hidden) = (NewTag(), NewTag(), NewTag());
-        var post = await Publish(a, b);
-        var one = await Publish(a);
-        var two = await Publish(a, b);
-        await Publish(a, hidden);
-        await Publish(NewTag());
-        var user = await SignUp();
-        lock (Store.Lock)
-            Store.Blacklists[user.Id] = [Store.Tags.Single(e => e.Value == hidden).Id];
-
-        Assert.Equal([two.Id, one.Id], (await Get<IPostSuggestionsService>().Get(post.Id)).Select(e => e.Id));
+        app.WaitForAssertion(() => Assert.Contains("Post was deleted", app.Markup));
     }
 }

@@ -15,8 +15,6 @@ public static partial class AccountRules
 
     [GeneratedRegex(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,4}$")]
     private static partial Regex EmailPattern();
-    [GeneratedRegex("^[A-Za-z0-9_-]{3,32}$")]
-    private static partial Regex UserNamePattern();
     // The link pattern of the client's AddLinkDialog.
     [GeneratedRegex(@"^(?:http(s)?:\/\/)?[\w.-]+(?:\.[\w\.-]+)+[\w\-\._~:/?#[\]@!\$&'\(\)\*\+,;=.]+$")]
     private static partial Regex LinkPattern();
@@ -32,16 +30,9 @@ public static partial class AccountRules
     public static string CheckPassword(string? password) =>
         password is { Length: >= 8 and <= 32 } ? password : throw Session.Refuse("Password must have 8 to 32 characters");
 
-    /// <summary>User names (the /u/{name} address) have 3 to 32 letters, digits, '_' or '-'.</summary>
-    public static string CheckUserName(string? userName) =>
-        userName?.Trim() is { } value && UserNamePattern().IsMatch(value) ? value
-            : throw Session.Refuse("User name must have 3 to 32 letters, digits, '_' or '-'");
-
     public static string[] CheckLinks(string[]? urls)
     {
         var links = (urls ?? []).Select(e => e.Trim()).Where(e => e.Length > 0).Distinct().ToArray();
-        if (links.Length > 10)
-            throw Session.Refuse("Maximum 10 links");
         return links.FirstOrDefault(e => e.Length > 256 || !LinkPattern().IsMatch(e)) is { } bad ? throw Session.Refuse($"Invalid link: {bad}") : links;
     }
 

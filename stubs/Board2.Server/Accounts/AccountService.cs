@@ -42,20 +42,14 @@ public class AccountService(Store store, Session session, ILogger<AccountService
         return Task.CompletedTask;
     }
 
-    /// <summary>Display names have 1 to 64 characters.</summary>
-    public Task<User> ChangeDisplayName(int userId, string displayName) => Change(userId, user =>
-        user.DisplayName = displayName?.Trim() is { Length: > 0 and <= 64 } name ? name : throw Session.Refuse("Display name must have 1 to 64 characters"));
+    public Task<User> ChangeDisplayName(int userId, string displayName) => Change(userId, user => user.DisplayName = displayName);
 
-    public Task<User> ChangeUserName(int userId, string userName)
+    public Task<User> ChangeUserName(int userId, string userName) => Change(userId, user =>
     {
-        var name = AccountRules.CheckUserName(userName);
-        return Change(userId, user =>
-        {
-            if (store.FindAccountByUserName(name) is { } other && other.User.Id != userId)
-                throw Session.Refuse("This user name is already taken");
-            user.UserName = name;
-        });
-    }
+        if (store.FindAccountByUserName(userName) is { } other && other.User.Id != userId)
+            throw Session.Refuse("This user name is already taken");
+        user.UserName = userName;
+    });
 
     /// <summary>The same image is served at each avatar size; the upload time makes a new address.</summary>
     public async Task<User> UploadAvatar(int userId, Stream image)
@@ -80,8 +74,6 @@ public class AccountService(Store store, Session session, ILogger<AccountService
     public Task DeleteAccount(int userId, DeleteAccountRequest request)
     {
         session.RequireSelf(userId);
-        if (request.Reason?.Length > 1000)
-            throw Session.Refuse("Maximum 1000 characters");
         lock (store.Lock)
             AccountRules.Delete(store, AccountRules.Get(store, userId));
         logger.LogInformation("Account {UserId} deleted; reason: {Reason}", userId, request.Reason ?? "(none)");

@@ -22,7 +22,6 @@ public static class AccountsArea
         .AddApi<ITagBlacklistService, TagBlacklistService>()
         .AddApi<IUserAttributeService, UserAttributeService>()
         .AddApi<IUserLimitationsService, UserLimitationsService>()
-        .AddApi<IPremiumService, PremiumService>()
         .AddApi<IUserRelationService<UserFollow>, UserFollowService>();
 
     private record EmailRequest(string? Email);

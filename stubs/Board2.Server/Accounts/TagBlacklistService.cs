@@ -16,7 +16,7 @@ public class TagBlacklistService(Store store, Session session) : ITagBlacklistSe
         }
     }
 
-    /// <summary>Replaces the list; known tags only, at most the user's MaxBlockTags.</summary>
+    /// <summary>Replaces the list; at most the user's MaxBlockTags.</summary>
     public Task Save(int userId, List<int> tagIds)
     {
         session.RequireSelf(userId);
@@ -26,8 +26,6 @@ public class TagBlacklistService(Store store, Session session) : ITagBlacklistSe
             var limit = UserLimitationsService.For(AccountRules.Get(store, userId).User).MaxBlockTags;
             if (ids.Count > limit)
                 throw Session.Refuse($"Maximum {limit} tags");
-            if (ids.Where(id => store.Tags.All(e => e.Id != id)).Select(id => (int?)id).FirstOrDefault() is { } unknown)
-                throw Session.Refuse($"Unknown tag {unknown}");
             store.Blacklists[userId] = ids;
         }
         return Task.CompletedTask;

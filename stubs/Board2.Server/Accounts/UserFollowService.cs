@@ -1,8 +1,6 @@
 // Stand-in for the Board2 back end: users following users (IUserRelationService<UserFollow>), kept in Store.UserFollows.
-using Board2.Shared.Extensions;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models.UserRelations;
-using Core.Enums;
 using Core.Models.Range;
 
 namespace Board2.Server.Accounts;
@@ -18,14 +16,8 @@ public class UserFollowService(Store store, Session session) : IUserRelationServ
     public Task Add(int targetId, int userId)
     {
         session.RequireSelf(userId);
-        if (targetId == userId)
-            throw Session.Refuse("You cannot follow yourself");
         lock (store.Lock)
-        {
-            if (AccountRules.Get(store, targetId).User.HasAttribute(UserAttribute.Deleted))
-                throw Session.Refuse("Account was deleted");
             AccountRules.SetFollow(store, userId, targetId, true);
-        }
         return Task.CompletedTask;
     }
 

@@ -1,20 +1,15 @@
 // Stand-in for the Board2 back end: how many tags a user may include in a search and block (IUserLimitationsService).
-using Board2.Shared.Extensions;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models;
-using Core.Enums;
 
 namespace Board2.Server.Accounts;
 
 public class UserLimitationsService(Store store) : IUserLimitationsService
 {
-    /// <summary>A guest may include 3 tags and keeps no blacklist; a user 5 and 30; a premium user 10 and 100.</summary>
-    public static UserLimitationsStrict For(User? user) => user switch
-    {
-        null => new() { MaxIncludeTags = 3, MaxBlockTags = 0 },
-        _ when user.HasAttribute(UserAttribute.Premium1) => new() { MaxIncludeTags = 10, MaxBlockTags = 100 },
-        _ => new() { MaxIncludeTags = 5, MaxBlockTags = 30 }
-    };
+    /// <summary>A guest may include 3 tags and keeps no blacklist; a user 5 and 30.</summary>
+    public static UserLimitationsStrict For(User? user) => user is null
+        ? new() { MaxIncludeTags = 3, MaxBlockTags = 0 }
+        : new() { MaxIncludeTags = 5, MaxBlockTags = 30 };
 
     public Task<UserLimitationsStrict> GetAsync(int? userId)
     {

@@ -30,14 +30,6 @@ internal static class PlaylistRules
         return playlist.UserId == userId ? playlist : throw Session.Refuse("You have no permissions to edit this");
     }
 
-    public static void Validate(string title, string? description)
-    {
-        if (string.IsNullOrWhiteSpace(title) || title.Trim().Length > 100)
-            throw Session.Refuse("The title takes 1 to 100 characters");
-        if (description?.Length > 1000)
-            throw Session.Refuse("The description takes up to 1000 characters");
-    }
-
     /// <summary>Keeps the owner's playlist counts.</summary>
     public static void CountPlaylists(this Store store, User user)
     {
@@ -73,7 +65,6 @@ public class PlaylistService(Store store, Session session) : IPlaylistService
     public Task<Playlist> Create(CreatePlaylistRequest request, int userId)
     {
         session.RequireSelf(userId);
-        PlaylistRules.Validate(request.Title, request.Description);
         lock (store.Lock)
         {
             var owner = store.FindAccount(userId)?.User ?? throw Session.Refuse("User not found");
@@ -99,7 +90,6 @@ public class PlaylistService(Store store, Session session) : IPlaylistService
 
     public Task Update(UpdatePlaylistRequest request, int userId)
     {
-        PlaylistRules.Validate(request.Title, request.Description);
         lock (store.Lock)
         {
             var playlist = store.OwnPlaylist(session, request.Id, userId);

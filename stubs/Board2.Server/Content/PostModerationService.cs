@@ -70,8 +70,6 @@ public class PostModerationService(Store store, Session session) : IPostModerati
     public Task<PostModerationVote> Vote(int id, int userId, PostModerationVoteType type)
     {
         var account = session.RequireSelf(userId);
-        if (!Enum.IsDefined(type))
-            throw Session.Refuse("Unknown vote");
         lock (store.Lock)
         {
             var entry = Find(id);
@@ -96,7 +94,7 @@ public class PostModerationService(Store store, Session session) : IPostModerati
     public Task SetStatus(int id, PostModerationStatus status)
     {
         session.RequireAdmin();
-        if (status is PostModerationStatus.All || !Enum.IsDefined(status))
+        if (status is PostModerationStatus.All)
             throw Session.Refuse("Choose a status");
         lock (store.Lock)
             Change(Find(id), status, null);

@@ -26,9 +26,6 @@ public class CommentService<T>(Store store, Session session) : ICommentService<T
     public Task Add(int targetId, int? parentId, int userId, string text)
     {
         session.RequireSelf(userId);
-        text = text?.Trim() ?? "";
-        if (text.Length is 0 or > 2000)
-            throw Session.Refuse("A comment has 1 to 2000 characters");
         lock (store.Lock)
         {
             var exists = OnPlaylist ? store.Playlists.Any(e => e.Id == targetId) : store.Posts.Any(e => e.Id == targetId && Feed.IsPublished(e));

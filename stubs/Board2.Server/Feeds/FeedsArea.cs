@@ -13,7 +13,6 @@ public static class FeedsArea
         .AddApi<IPostService, PostService>()
         .AddApi<IPostUserActionService, PostUserActionService>()
         .AddApi<IPostSuggestionsService, PostSuggestionsService>()
-        .AddApi<IPostUserSearchesService, PostUserSearchesService>()
         .AddApi<IUserFeedService, UserFeedService>()
         .AddApi<ITagService, TagService>()
         .AddApi<ITagSubscriptionService, TagSubscriptionService>()

@@ -13,15 +13,12 @@ public class PostReportService(Store store, Session session) : IPostReportServic
     {
         if (userId is { } id)
             session.RequireSelf(id);
-        var message = request.Message?.Trim() ?? "";
-        if (message.Length is 0 or > 1000)
-            throw Session.Refuse("A report has 1 to 1000 characters");
         lock (store.Lock)
         {
             Feed.FindPost(store, request.PostId);
             store.PostReports.Add(new PostReport
             {
-                Id = store.NextId(), PostId = request.PostId, UserId = userId, Message = message, Created = DateTime.UtcNow
+                Id = store.NextId(), PostId = request.PostId, UserId = userId, Message = request.Message, Created = DateTime.UtcNow
             });
         }
         return Task.CompletedTask;

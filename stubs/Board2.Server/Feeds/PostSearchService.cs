@@ -46,7 +46,7 @@ public class PostSearchService(Store store, Session session) : IPostSearchServic
         session.RequireSelf(userId);
         return (await Search(request, caller =>
         {
-            var tags = store.TagSubscriptions.Where(e => e.UserId == userId && e.IsActive).Select(e => e.TagId).ToHashSet();
+            var tags = store.TagSubscriptions.Where(e => e.UserId == userId).Select(e => e.TagId).ToHashSet();
             var posts = store.Posts.Where(e => e.Tags?.Any(t => tags.Contains(t.Id)) == true);
             return Feed.Sort(Feed.Filter(store, caller, request, posts), request);
         }))!;

@@ -1,4 +1,4 @@
-// Stand-in for the Board2 back end: a post's page (the post, likes and bookmarks, suggestions) and the user's saved searches.
+// Stand-in for the Board2 back end: a post's page (the post, likes and bookmarks, suggestions); the subscriptions feed marked as viewed.
 using Board2.Shared.Dto.Posts;
 using Board2.Shared.Enums;
 using Board2.Shared.Interfaces;
@@ -87,8 +87,6 @@ public class PostUserActionService(Store store, Session session) : IPostUserActi
     private void Mark(List<PostMark> marks, int postId, int userId, bool set)
     {
         var post = Feed.FindPost(store, postId);
-        if (set && !Feed.IsPublished(post))
-            throw Session.Refuse("The post is not published");
         if (set && !marks.Any(e => e.PostId == postId && e.UserId == userId))
             marks.Add(new PostMark(userId, postId, DateTime.UtcNow));
         else if (!set)
@@ -125,48 +123,12 @@ public class PostSuggestionsService(Store store, Session session) : IPostSuggest
     }
 }
 
-/// <summary>The user's saved searches; only their owner reads or changes them.</summary>
-public class PostUserSearchesService(Store store, Session session) : IPostUserSearchesService
+public class UserFeedService(Session session) : IUserFeedService
 {
-    public Task<List<PostUserSearchShort>> GetShortShort(int userId)
-    {
-        session.RequireSelf(userId);
-        lock (store.Lock)
-            return Task.FromResult(store.UserSearches.Where(e => e.UserId == userId)
-                .Select(e => new PostUserSearchShort { Id = e.Id, Title = e.Title }).ToList());
-    }
-
-    public Task<PostUserSearch?> Get(int id, int userId)
-    {
-        session.RequireSelf(userId);
-        lock (store.Lock)
-            return Task.FromResult(store.UserSearches.FirstOrDefault(e => e.Id == id && e.UserId == userId));
-    }
-
-    /// <summary>Keeps the user's filter (tags, type, sort) of the search; paging and feed fields are not kept.</summary>
-    public Task UpdateData(SearchPostsRequest data, int id, int userId)
-    {
-        session.RequireSelf(userId);
-        lock (store.Lock)
-        {
-            var search = store.UserSearches.FirstOrDefault(e => e.Id == id && e.UserId == userId) ?? throw Session.Refuse("Search not found");
-            search.Data = new SearchPostsRequest
-            {
-                IncludeTags = data.IncludeTags?.ToList(), ExcludeTags = data.ExcludeTags?.ToList(), Type = data.Type,
-                SortBy = data.SortBy, SortOrder = data.SortOrder
-            };
-        }
-        return Task.CompletedTask;
-    }
-}
-
-public class UserFeedService(Store store, Session session) : IUserFeedService
-{
+    /// <summary>Nothing reads when the feed was viewed, so nothing is kept.</summary>
     public Task MarkSubscriptionsAsViewed(int userId)
     {
         session.RequireSelf(userId);
-        lock (store.Lock)
-            store.SubscriptionsViewed[userId] = DateTime.UtcNow;
         return Task.CompletedTask;
     }
 }

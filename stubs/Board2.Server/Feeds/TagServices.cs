@@ -105,7 +105,7 @@ public class TagSubscriptionService(Store store, Session session) : ITagSubscrip
         {
             if (own.Count >= Limit)
                 return new TagSubscribeResult { Type = TagSubscribeResultType.LimitReached, State = State(tagId, userId) };
-            store.TagSubscriptions.Add(new TagSubscription { UserId = userId, TagId = tagId, Tag = tag, IsActive = true });
+            store.TagSubscriptions.Add(new TagSubscription { UserId = userId, TagId = tagId, Tag = tag });
         }
         return new TagSubscribeResult { Type = TagSubscribeResultType.Success, State = State(tagId, userId) };
     });
@@ -119,19 +119,19 @@ public class TagSubscriptionService(Store store, Session session) : ITagSubscrip
     public Task<List<Tag>> GetActiveSubscriptions(int userId) => Run(userId, () =>
     {
         var counts = Feed.TagCounts(store);
-        return store.TagSubscriptions.Where(e => e.UserId == userId && e.IsActive).Select(e => Feed.Copy(e.Tag, counts)).ToList();
+        return store.TagSubscriptions.Where(e => e.UserId == userId).Select(e => Feed.Copy(e.Tag, counts)).ToList();
     });
 
     public Task<List<TagSubscription>> GetAll(int userId) => Run(userId, () =>
     {
         var counts = Feed.TagCounts(store);
         return store.TagSubscriptions.Where(e => e.UserId == userId)
-            .Select(e => new TagSubscription { UserId = userId, TagId = e.TagId, Tag = Feed.Copy(e.Tag, counts), IsActive = e.IsActive }).ToList();
+            .Select(e => new TagSubscription { UserId = userId, TagId = e.TagId, Tag = Feed.Copy(e.Tag, counts) }).ToList();
     });
 
     private TagSubscriptionStateDto State(int tagId, int userId) =>
         store.TagSubscriptions.FirstOrDefault(e => e.UserId == userId && e.TagId == tagId) is { } subscription
-            ? new TagSubscriptionStateDto { IsSubscribed = true, IsSubscriptionActive = subscription.IsActive }
+            ? new TagSubscriptionStateDto { IsSubscribed = true, IsSubscriptionActive = true }
             : TagSubscriptionStateDto.Empty;
 
     private Task<T> Run<T>(int userId, Func<T> action)

@@ -5,8 +5,5 @@ namespace Board2.Shared.API;
 /// <summary>Where the server serves post files; the file resolver builds its URLs from here.</summary>
 public static class FileRoutes
 {
-    /// <summary>GET /files/posts/{postId}/{type}: the post's file of that PostFileType, by name.</summary>
-    public const string PostFile = "/files/posts/{postId:int}/{type}";
-
     public static string GetPostFile(int postId, PostFileType type) => $"/files/posts/{postId}/{type}";
 }

@@ -6,6 +6,5 @@ namespace Board2.Shared.Dto;
 public class CommentRequest
 {
     [Required(ErrorMessage = "Required")]
-    [MaxLength(2000, ErrorMessage = "Maximum 2000 characters")]
     public string? Text { get; set; }
 }

@@ -6,6 +6,4 @@ public class TagSubscription
     public int UserId { get; set; }
     public int TagId { get; set; }
     public Tag Tag { get; set; } = null!;
-    /// <summary>False for subscriptions kept over the user's limit, which bring no posts.</summary>
-    public bool IsActive { get; set; }
 }
