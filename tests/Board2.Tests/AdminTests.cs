@@ -12,7 +12,6 @@ using Board2.Shared.Models.Posts;
 using Board2.Shared.Models.Tags;
 using Bunit;
 using Core.Enums;
-using Core.Exceptions;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Renrorix.Blazor.UI.Controls.Interfaces;
@@ -222,7 +221,7 @@ public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(serv
     public async Task AdminPagesAndCallsAreRefusedToAUser()
     {
         var jobs = Get<IBackgroundJobsService>();
-        Assert.Equal("Sign in first", (await Assert.ThrowsAsync<ApiException>(() => jobs.GetJobs())).Error.Message);
+        Assert.Equal("Sign in first", await Refused(jobs.GetJobs));
         var user = await SignUp();
         foreach (var path in new[] { "/admin/jobs", "/admin/meta", "/admin/contact-requests", "/admin/post-reports" })
         {
@@ -245,6 +244,6 @@ public class AdminTests(WebApplicationFactory<Program> server) : ClientTest(serv
             () => Get<IApiClient>().Account.DeleteAccount(user.Id)
         ];
         foreach (var call in calls)
-            Assert.Equal("Access denied", (await Assert.ThrowsAsync<ApiException>(call)).Error.Message);
+            Assert.Equal("Access denied", await Refused(call));
     }
 }

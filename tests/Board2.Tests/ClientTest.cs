@@ -142,7 +142,7 @@ public abstract class ClientTest : BunitContext, IClassFixture<WebApplicationFac
     protected static void Press(IRenderedComponent<App> app, string text, string scope = "", string holding = "") => Tap(app, "button", text, true, scope, holding);
 
     /// <summary>Waits for the button whose text is this one.</summary>
-    protected static IElement Button(IRenderedComponent<App> app, string text, string scope = "") => Element(app, "button", text, true, scope);
+    protected static IElement Button(IRenderedComponent<App> app, string text) => Element(app, "button", text, true);
 
     protected static void Type(IRenderedComponent<App> app, string label, string value, string scope = "") => On(app, $"[aria-label='{label}']", e => e.Change(value), scope: scope);
 

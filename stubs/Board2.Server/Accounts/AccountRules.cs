@@ -2,9 +2,7 @@
 using System.Text.RegularExpressions;
 using Board2.Shared.Enums;
 using Board2.Shared.Models;
-using Core;
 using Core.Enums;
-using Core.Exceptions;
 
 namespace Board2.Server.Accounts;
 

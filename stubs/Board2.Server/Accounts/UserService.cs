@@ -2,9 +2,7 @@
 using System.Security.Cryptography;
 using Auth.Common.Dto;
 using Board2.Shared.Common.Auth.Interfaces;
-using Board2.Shared.Extensions;
 using Board2.Shared.Models;
-using Core.Enums;
 
 namespace Board2.Server.Accounts;
 

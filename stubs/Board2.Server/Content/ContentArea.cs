@@ -5,9 +5,7 @@ using Board2.Shared.Interfaces;
 using Board2.Shared.Models.Moderation;
 using Board2.Shared.Models.Posts;
 using Board2.Shared.Models.UserRelations;
-using Core;
 using Core.Exceptions;
-using Core.Models.Range;
 using Microsoft.AspNetCore.Http.Features;
 using Microsoft.AspNetCore.StaticFiles;
 

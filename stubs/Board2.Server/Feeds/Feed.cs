@@ -6,10 +6,8 @@ using Board2.Shared.Extensions;
 using Board2.Shared.Models;
 using Board2.Shared.Models.Posts;
 using Board2.Shared.Models.Tags;
-using Core;
 using Core.Exceptions;
 using Core.Models.Auth;
-using Core.Models.Range;
 
 namespace Board2.Server.Feeds;
 

@@ -1,5 +1,4 @@
 // Stand-in for the Board2 back end: a post's page (the post, likes and bookmarks, suggestions); the subscriptions feed marked as viewed.
-using Board2.Shared.Dto.Posts;
 using Board2.Shared.Enums;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models.Posts;

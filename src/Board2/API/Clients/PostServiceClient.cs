@@ -1,4 +1,3 @@
-using Board2.Shared.Enums;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models.Posts;
 
