@@ -256,6 +256,19 @@ public class AccountTests(WebApplicationFactory<Program> server) : ClientTest(se
 
         app.WaitForAssertion(() => Assert.Equal((false, true), (PostIds(app).Contains(hidden.Id), PostIds(app).Contains(kept.Id))));
         Assert.Equal([Read(s => s.Tags.Single(e => e.Value == tag).Id)], Read(s => s.Blacklists[UserState.GetUser()!.Id]));
+
+        // A save the server refuses (the session ended) keeps the dialog open with the change.
+        Press(app, "filter_alt Filters");
+        // Chosen once the dialog has loaded its default mode.
+        Element(app, ".b-dialog .b-radio.selected", "Default", true);
+        Press(app, "Custom");
+        Press(app, $"{tag}close", ".b-dialog");
+        lock (Store.Lock)
+            Store.Tokens.Remove(UserState.GetJwtToken()!);
+        Press(app, "done");
+        app.WaitForAssertion(() => Assert.Contains("Sign in again", app.Markup));
+        Assert.DoesNotContain(tag, Dialog(app).TextContent);
+        Assert.Single(Read(s => s.Blacklists[UserState.GetUser()!.Id]));
     }
 
     /// <summary>Opens the filters' info dialog of the chosen blacklist mode and closes it again.</summary>

@@ -66,8 +66,8 @@ public static class NavigationManagerExtensions
         
         action(query);
         
-        // Keys and values are joined without encoding; a multi-value key is written as its
-        // comma-joined form, e.g. tag=a,b.
-        return new UriBuilder(uri) { Query = string.Join("&", query.Select(kv => $"{kv.Key}={kv.Value}")) }.ToString();
+        // Keys and values are encoded again; a multi-value key is written once per value, e.g.
+        // tag=a&tag=b.
+        return new UriBuilder(uri) { Query = Microsoft.AspNetCore.WebUtilities.QueryHelpers.AddQueryString("", query) }.ToString();
     }
 }

@@ -66,7 +66,10 @@ public abstract class LoadableItemsProviderBase<T> : ILoadableItemsProvider<T>
     public void Init(RangeResponse<T> response)
     {
         Items.Clear();
-        Items.AddRange(response.Items);
+        if (response.Items != null)
+        {
+            Items.AddRange(response.Items);
+        }
         _cursor = response.Cursor;
         CanLoadMore = response.Items?.Count == _take;
     }

@@ -162,11 +162,11 @@ public abstract class PostProviderBase : IPostProvider
         var service = scope2.ServiceProvider.GetRequiredService<IPostSearchService>();
         var response = await Search(service, request);
 
-        _cursor = response!.Cursor;
+        _cursor = response?.Cursor;
 
         // A full page keeps loading enabled, so a last page of exactly Take items costs one more,
-        // empty request.
-        CanLoadMore = response.Items.Count >= Take;
+        // empty request; a null response, as in Init, ends loading.
+        CanLoadMore = (response?.Items?.Count ?? 0) >= Take;
         return response;
     }
     #endregion

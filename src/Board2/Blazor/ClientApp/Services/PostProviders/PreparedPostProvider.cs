@@ -31,6 +31,7 @@ public class PreparedPostProvider : IPostProvider
         _posts.AddRange(posts);
 
         _skip = 0;
+        CanLoadMore = true;
 
         FilterChanged?.Invoke();
     }
@@ -60,6 +61,7 @@ public class PreparedPostProvider : IPostProvider
     public void Reset()
     {
         _skip = 0;
+        CanLoadMore = true;
     }
 
     public Task<SearchPostsResponse?> LoadMore()

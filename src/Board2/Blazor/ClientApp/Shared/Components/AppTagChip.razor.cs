@@ -61,7 +61,7 @@ public class AppTagChip : ComponentBase
         builder.CloseComponent();
     }
 
-    private async void TagClicked()
+    private async Task TagClicked()
     {
         // A disabled chip still receives clicks from the chip, so the callback is suppressed here.
         if (Disabled) return;

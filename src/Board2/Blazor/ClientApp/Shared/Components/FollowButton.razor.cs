@@ -71,9 +71,8 @@ public class FollowButton<TUserRelation> : ComponentBase where TUserRelation : U
             using var scope = ServiceScopeFactory.CreateScope();
             var service = scope.ServiceProvider.GetRequiredService<IUserRelationService<TUserRelation>>();
 
-            // The cache key holds only the relation type, not the target or user, so every button
-            // of the same type shares one cached answer.
-            IsFollowed = await Cache.Get("/isFollow_" + typeof(TUserRelation).Name, async () =>
+            // The cache key holds the relation type, the target and the user.
+            IsFollowed = await Cache.Get($"/isFollow_{typeof(TUserRelation).Name}/{TargetId}/{currentUser.Id}", async () =>
                     await service.Exists(TargetId, currentUser.Id))
                 ;
         }

@@ -89,9 +89,9 @@ public class LoadableItems<TItem> : ComponentBase, IDisposable
 
         try
         {
-            // The first page is cached under a key built only from the item type name, so
-            // different providers of the same item type share it.
-            var response = await CacheState.Get("/loadable_" + typeof(TItem).Name,
+            // The first page is cached under a key built from the item type and the provider type,
+            // so lists of different providers keep their own entries.
+            var response = await CacheState.Get("/loadable_" + typeof(TItem).Name + "_" + Provider.GetType().Name,
                 async () => await Provider.LoadMore());
             
             if (response != null)

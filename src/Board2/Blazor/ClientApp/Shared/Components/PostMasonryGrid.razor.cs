@@ -166,6 +166,7 @@ public class PostMasonryGrid : ComponentBase, IDisposable
     /// </summary>
     private async void RebuildMasonryItems()
     {
+        var resizeTime = _windowResizeTime;
         IsLoading = true;
         try
         {
@@ -228,8 +229,9 @@ public class PostMasonryGrid : ComponentBase, IDisposable
         finally
         {
             // Clearing the resize time stops the timer from rebuilding again until the next
-            // resize, even if this pass returned early.
-            _windowResizeTime = default;
+            // resize, even if this pass returned early; a resize during this pass stays marked.
+            if (_windowResizeTime == resizeTime)
+                _windowResizeTime = default;
 
             IsLoading = false;
             StateHasChanged();

@@ -38,9 +38,8 @@ public class SuggestedPosts : ComponentBase
         using (var scope = ServiceScopeFactory.CreateScope())
         {
             var service = scope.ServiceProvider.GetRequiredService<IPostSuggestionsService>();
-            // The cache key is fixed, not tied to PostId, so what a change of PostId returns
-            // depends on how CacheState treats an existing key.
-            var posts = await CacheState.Get<List<Post>>("/suggested_posts", async () => await service.Get(PostId));
+            // Cached per PostId.
+            var posts = await CacheState.Get<List<Post>>($"/suggested_posts/{PostId}", async () => await service.Get(PostId));
             // The provider is made once and refilled afterwards, so the grid keeps the same
             // provider instance across parameter changes.
             if (PostProvider == null)

@@ -196,8 +196,9 @@ public class UserTagBlacklist : ComponentBase
             }
             catch(Exception e)
             {
-                // Save failures are only logged to the console; the caller is not told.
+                // Save failures are logged and handed on, so the caller can keep the changes.
                 Console.WriteLine($"{nameof(UserTagBlacklist)}->{nameof(SaveChanges)} : {e.Message}");      
+                throw;
             }
         }
     }

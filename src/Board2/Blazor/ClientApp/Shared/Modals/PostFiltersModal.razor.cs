@@ -105,9 +105,17 @@ public class PostFiltersModal : DialogWithDataAndResult<PostFiltersModalData, Se
     private async Task Done()
     {
         // Custom blacklist edits are saved before the type is checked, even if the chosen type is
-        // no longer Custom.
-        if (UserTagBlacklistControl != null)
-            await UserTagBlacklistControl.SaveChanges();
+        // no longer Custom. A failed save keeps the dialog open with the edits.
+        try
+        {
+            if (UserTagBlacklistControl != null)
+                await UserTagBlacklistControl.SaveChanges();
+        }
+        catch (Exception e)
+        {
+            ToastService.ShowError(e);
+            return;
+        }
 
         try
         {

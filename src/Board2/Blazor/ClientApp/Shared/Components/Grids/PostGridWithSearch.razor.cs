@@ -430,9 +430,8 @@ public partial class PostGridWithSearch : IDisposable
                 {
                     using var scope = ServiceScopeFactory.CreateScope();
                     var service = scope.ServiceProvider.GetRequiredService<IPostUserSearchesService>();
-                    // Cached under one fixed key regardless of id, so a different SearchId in the
-                    // URL can still return the cached search. Errors are logged and yield null.
-                    return await CacheState.Get("user_search", async () => await service.Get(id, user.Id));
+                    // Cached per id. Errors are logged and yield null.
+                    return await CacheState.Get($"user_search/{id}", async () => await service.Get(id, user.Id));
                 }
                 catch (Exception e)
                 {
