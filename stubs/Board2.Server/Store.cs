@@ -11,7 +11,8 @@ public class Account
 {
     public required User User { get; set; }
     public required string Email { get; set; }
-    public required string Password { get; set; }
+    /// <summary>A salted hash of the password (AccountRules.HashPassword); the password itself is not kept.</summary>
+    public required string PasswordHash { get; set; }
 }
 
 /// <summary>A file the server serves back at its path.</summary>

@@ -45,7 +45,8 @@ public class AccountTests(WebApplicationFactory<Program> server) : ClientTest(se
         };
     }
 
-    private static string NewEmail(string name) => $"{name}-{Guid.NewGuid():N}@example.com";
+    /// <summary>A unique address with a plus sign and a long top-level domain, both valid.</summary>
+    private static string NewEmail(string name) => $"{name}+{Guid.NewGuid():N}@example.museum";
 
     [Fact]
     public void SignUpPageCreatesTheAccountAndSignsIn()
@@ -154,14 +155,19 @@ public class AccountTests(WebApplicationFactory<Program> server) : ClientTest(se
     }
 
     [Fact]
-    public async Task PasswordPageShowsTheCurrentOneAndChangesIt()
+    public async Task PasswordPageChangesItOnlyWithTheCurrentOne()
     {
         var user = await SignUp();
         var app = Open("/account/settings/password");
         Press(app, "Show me my current password");
-        app.WaitForAssertion(() => Assert.Contains("password1", app.Find("main").TextContent));
+        app.WaitForAssertion(() => Assert.Contains("can't be shown", app.Markup));
+        Assert.DoesNotContain("password1", app.Find("main").TextContent);
         Type(app, "New password", "changed123");
         Type(app, "Repeat password", "changed123");
+        Type(app, "Current password", "password9");
+        Submit(app);
+        app.WaitForAssertion(() => Assert.Contains("Wrong current password", app.Find(".b-form-error").TextContent));
+        Type(app, "Current password", "password1");
         Submit(app);
 
         app.WaitForAssertion(() => Assert.EndsWith("/account", Navigation.Uri));

@@ -140,6 +140,25 @@ public class FeedTests(WebApplicationFactory<Program> server) : ClientTest(serve
     }
 
     [Fact]
+    public async Task TagPageFollowsTheRouteToAnotherTag()
+    {
+        var (owned, plain) = (Unique("tag"), Unique("tag"));
+        await Publish(owned);
+        await Publish(plain);
+        var owner = await SignUp("owner");
+        lock (Store.Lock)
+            Store.Tags.Single(e => e.Value == owned).UserId = owner.Id;
+        var app = Open($"/tag/{Unique("none")}");
+        app.WaitForAssertion(() => Assert.Contains("Tag not found", app.Markup));
+
+        Navigation.NavigateTo($"/tag/{owned}");
+        app.WaitForAssertion(() => Assert.Contains(owner.DisplayName, app.Find(".header .title").TextContent));
+        Assert.DoesNotContain("Tag not found", app.Markup);
+        Navigation.NavigateTo($"/tag/{plain}");
+        app.WaitForAssertion(() => Assert.Equal(plain, app.Find(".header .title").TextContent.Trim()));
+    }
+
+    [Fact]
     public async Task TagPageShowsRelatedTags()
     {
         var (tag, related) = (Unique("tag"), Unique("tag"));

@@ -79,8 +79,6 @@ public class PlaylistTests(WebApplicationFactory<Program> server) : ClientTest(s
         var fan = await SignUp("fan");
         await Get<IUserRelationService<PlaylistFollow>>().Add(playlist.Id, fan.Id);
 
-        var refused = Open($"/playlist/{secret.Id}");
-        refused.WaitForAssertion(() => Assert.Contains("This playlist is private, you have no access", refused.Markup));
         var app = Open($"/playlist/{playlist.Id}");
         app.WaitForAssertion(() => Assert.Contains("Posts (2)", app.Markup));
         app.WaitForAssertion(() => Assert.All(posts, e => Assert.Contains($"/post/{e.Id}", app.Markup)));
@@ -93,6 +91,8 @@ public class PlaylistTests(WebApplicationFactory<Program> server) : ClientTest(s
         app.WaitForAssertion(() => Assert.Equal(1, Find(playlist.Id)!.Comments));
         var comments = await Get<ICommentService<PlaylistComment>>().List(new() { Take = 10 }, playlist.Id, null);
         Assert.Equal(fan.Id, comments.Items.Single().UserId);
+        Navigation.NavigateTo($"/playlist/{secret.Id}");
+        app.WaitForAssertion(() => Assert.Contains("This playlist is private, you have no access", app.Markup));
     }
 
     [Fact]

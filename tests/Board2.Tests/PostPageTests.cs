@@ -2,6 +2,7 @@ using Board2.Blazor.ClientApp;
 using Board2.Shared.Dto.Playlists;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models.Posts;
+using Board2.Shared.Settings;
 using Bunit;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -45,6 +46,7 @@ public class PostPageTests(WebApplicationFactory<Program> server) : ClientTest(s
         var similar = await Publish(tag);
         var owner = await SignUp();
         var playlist = await Get<IPlaylistService>().Create(new CreatePlaylistRequest { Title = Unique("Holding"), PostId = post.Id }, owner.Id);
+        var head = Render<HeadOutlet>();
         var app = Open($"/post/{post.Id}");
 
         var src = Element(app, ".con img").GetAttribute("src")!;
@@ -57,6 +59,7 @@ public class PostPageTests(WebApplicationFactory<Program> server) : ClientTest(s
             Assert.Contains(playlist.Title, app.Markup);
             Assert.Contains(app.FindAll("a.box"), e => e.GetAttribute("href") == $"/post/{similar.Id}");
         });
+        head.WaitForAssertion(() => Assert.Equal($"{Get<ClientAppSettings>().SiteUrl}/post/{post.Id}", head.Find("meta[property='og:url']").GetAttribute("content")));
     }
 
     [Fact]
@@ -74,8 +77,15 @@ public class PostPageTests(WebApplicationFactory<Program> server) : ClientTest(s
         Assert.Equal($"vpreview_{second}", JSInterop.VerifyInvoke("stopVideo").Arguments[0]);
         Navigation.NavigateTo($"/post/{first}");
         app.WaitForAssertion(() => Assert.Equal($"/files/posts/{first}/Video_720_30_x264", app.Find("#post-video source").GetAttribute("src")));
+        // The video is reloaded once the new post's source is on the page.
+        var reloaded = new List<string>();
+        JSInterop.SetupVoid("reloadVideo", e =>
+        {
+            reloaded.Add($"{e.Arguments[0]} {app.FindAll("#post-video source").SingleOrDefault()?.GetAttribute("src")}");
+            return true;
+        }).SetVoidResult();
         Navigation.NavigateTo($"/post/{second}");
-        app.WaitForAssertion(() => Assert.Equal("post-video", JSInterop.VerifyInvoke("reloadVideo").Arguments[0]));
+        app.WaitForAssertion(() => Assert.Equal($"post-video /files/posts/{second}/Video_720_30_x264", reloaded.LastOrDefault()));
     }
 
     [Fact]

@@ -100,7 +100,14 @@ public class UploadModerationTests(WebApplicationFactory<Program> server) : Clie
         Press(app, "Reject");
         Submit(app, ".b-dialog form");
         app.WaitForAssertion(() => Assert.Contains("You must provide message", Dialog(app).TextContent));
+        // A refused reject (the session ended) leaves the reason open for another try.
+        lock (Store.Lock)
+            Store.Tokens.Remove(UserState.GetJwtToken()!);
         On(app, "textarea[aria-label=Message]", e => e.Change("Blurry"));
+        Submit(app, ".b-dialog form");
+        app.WaitForAssertion(() => Assert.Contains("Sign in again", app.Markup));
+        app.WaitForAssertion(() => Assert.False(app.Find(".b-dialog textarea").HasAttribute("disabled")));
+        await app.InvokeAsync(() => SignInAdmin());
         Submit(app, ".b-dialog form");
 
         app.WaitForAssertion(() => Assert.Equal((PostModerationStatus.Rejected, "Blurry"), (Entry(entry.Id).Status, Entry(entry.Id).Error)));

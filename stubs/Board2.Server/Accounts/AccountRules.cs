@@ -1,5 +1,6 @@
 // Stand-in for the Board2 back end: the accounts area's rules (checks of input, images, follows, deletion).
 using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Identity;
 using Board2.Shared.Enums;
 using Board2.Shared.Models;
 using Core.Enums;
@@ -11,7 +12,7 @@ public static partial class AccountRules
     /// <summary>The largest image a user may upload (the client crops to at most this).</summary>
     public const int MaxImageBytes = 2048000;
 
-    [GeneratedRegex(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,4}$")]
+    [GeneratedRegex(@"^[\w-\.+]+@([\w-]+\.)+[\w-]{2,}$")]
     private static partial Regex EmailPattern();
     // The link pattern of the client's AddLinkDialog.
     [GeneratedRegex(@"^(?:http(s)?:\/\/)?[\w.-]+(?:\.[\w\.-]+)+[\w\-\._~:/?#[\]@!\$&'\(\)\*\+,;=.]+$")]
@@ -27,6 +28,14 @@ public static partial class AccountRules
     /// <summary>Passwords have 8 to 32 characters, as the client's forms say.</summary>
     public static string CheckPassword(string? password) =>
         password is { Length: >= 8 and <= 32 } ? password : throw Session.Refuse("Password must have 8 to 32 characters");
+
+    private static readonly PasswordHasher<Account> Hasher = new();
+
+    /// <summary>The form a password is stored in: a salted hash, from which it can't be read back.</summary>
+    public static string HashPassword(string password) => Hasher.HashPassword(null!, password);
+
+    public static bool PasswordMatches(Account account, string? password) =>
+        password is not null && Hasher.VerifyHashedPassword(account, account.PasswordHash, password) != PasswordVerificationResult.Failed;
 
     public static string[] CheckLinks(string[]? urls)
     {

@@ -24,21 +24,21 @@ public class AccountService(Store store, Session session, ILogger<AccountService
             return Task.FromResult<string?>(AccountRules.Get(store, userId).Email);
     }
 
-    /// <summary>Only the user may see their own password (the password page offers to show it).</summary>
-    public Task<string?> GetUserPassword(int userId)
-    {
-        if (session.RequireUser().User.Id != userId)
-            throw Session.Refuse("Access denied");
-        lock (store.Lock)
-            return Task.FromResult<string?>(AccountRules.Get(store, userId).Password);
-    }
+    /// <summary>Passwords are kept only as salted hashes, so none can be given back.</summary>
+    public Task<string?> GetUserPassword(int userId) => throw Session.Refuse("Your password is kept only as a hash and can't be shown");
 
+    /// <summary>Sets a new password once the current one is given.</summary>
     public Task ChangePassword(int userId, ChangePasswordRequest request)
     {
         session.RequireSelf(userId);
-        var password = AccountRules.CheckPassword(request.Password);
+        var hash = AccountRules.HashPassword(AccountRules.CheckPassword(request.Password));
         lock (store.Lock)
-            AccountRules.Get(store, userId).Password = password;
+        {
+            var account = AccountRules.Get(store, userId);
+            if (!AccountRules.PasswordMatches(account, request.OldPassword))
+                throw Session.Refuse("Wrong current password");
+            account.PasswordHash = hash;
+        }
         return Task.CompletedTask;
     }
 

@@ -100,7 +100,7 @@ public static class AccountsArea
             store.Accounts.Add(new Account
             {
                 Email = email.Trim(),
-                Password = password,
+                PasswordHash = AccountRules.HashPassword(password),
                 User = new User { Id = store.NextId(), UserName = name, DisplayName = name, Role = UserRole.Admin, Data = new() }
             });
         }

@@ -13,7 +13,7 @@ public class UserService(Store store) : IUserService<User>
         lock (store.Lock)
         {
             var account = store.FindAccountByEmail(request.Email ?? "");
-            if (account is null || account.Password != request.Password)
+            if (account is null || !AccountRules.PasswordMatches(account, request.Password))
                 throw Session.Refuse("Wrong email or password");
             return Task.FromResult(SignedIn(account));
         }
@@ -23,7 +23,7 @@ public class UserService(Store store) : IUserService<User>
     public Task<AuthResponse<User>> SignUp(AuthRequest request)
     {
         var email = AccountRules.CheckEmail(request.Email);
-        var password = AccountRules.CheckPassword(request.Password);
+        var hash = AccountRules.HashPassword(AccountRules.CheckPassword(request.Password));
         lock (store.Lock)
         {
             if (store.FindAccountByEmail(email) is not null)
@@ -32,7 +32,7 @@ public class UserService(Store store) : IUserService<User>
             var account = new Account
             {
                 Email = email,
-                Password = password,
+                PasswordHash = hash,
                 User = new User { Id = store.NextId(), UserName = name, DisplayName = name, Data = new() }
             };
             store.Accounts.Add(account);

@@ -25,7 +25,7 @@ public class WebCallbackService(Store store) : IWebCallbackService
             switch (callback.Type)
             {
                 case WebCallbackType.RestorePassword:
-                    account.Password = AccountRules.CheckPassword(password);
+                    account.PasswordHash = AccountRules.HashPassword(AccountRules.CheckPassword(password));
                     // A restored password signs the account out everywhere.
                     foreach (var token in store.Tokens.Where(e => e.Value == account.User.Id).Select(e => e.Key).ToList())
                         store.Tokens.Remove(token);

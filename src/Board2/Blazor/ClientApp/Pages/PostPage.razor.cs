@@ -66,6 +66,7 @@ public class PostPage : ComponentBase, IDisposable
     public Post? Post { get; set; }
     public Exception? Ex { get; set; }
     public bool IsBrowser { get; set; }
+    private bool _reloadVideo;
 
     /// <summary>
     /// Loads the post and the signed-in user's action state each time parameters change, including
@@ -116,11 +117,8 @@ public class PostPage : ComponentBase, IDisposable
             Ex = null;
 
             // IsBrowser is false until the first render completes, so the first load never calls
-            // into JavaScript; later loads reload the video so a new source plays.
-            if (IsBrowser)
-            {
-                await JsRuntime.ReloadVideoElement("post-video");
-            }
+            // into JavaScript; later loads reload the video once the new source is rendered.
+            _reloadVideo = IsBrowser;
         }
         catch (Exception ex)
         {
@@ -133,8 +131,7 @@ public class PostPage : ComponentBase, IDisposable
     }
 
     /// <summary>
-    /// Marks that a render has reached the browser, which gates the JavaScript call in
-    /// OnParametersSetAsync.
+    /// Marks that a render has reached the browser, which gates the video reload of later loads.
     /// </summary>
     protected override void OnAfterRender(bool firstRender)
     {
@@ -144,6 +141,18 @@ public class PostPage : ComponentBase, IDisposable
         }
         
         base.OnAfterRender(firstRender);
+    }
+
+    /// <summary>
+    /// Reloads the video after the render that shows a newly loaded post.
+    /// </summary>
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        if (_reloadVideo)
+        {
+            _reloadVideo = false;
+            await JsRuntime.ReloadVideoElement("post-video");
+        }
     }
 
     /// <summary>

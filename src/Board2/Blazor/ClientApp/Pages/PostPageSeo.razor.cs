@@ -125,7 +125,7 @@ public class PostPageSeo : ComponentBase
 
         builder.OpenElement(28, "meta");
         builder.AddAttribute(29, "property", "og:url");
-        builder.AddAttribute(30, "content", AppSettings.SiteUrl);
+        builder.AddAttribute(30, "content", GetCanonical());
         builder.CloseElement();
         builder.AddMarkupContent(31, "\n    ");
 

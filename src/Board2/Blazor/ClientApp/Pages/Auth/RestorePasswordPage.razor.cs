@@ -17,7 +17,7 @@ namespace Board2.Blazor.ClientApp.Pages.Auth
 	public class RestorePasswordPageModel
 	{
 		[Required(ErrorMessage = "Required")]
-		[RegularExpression(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,4}$",
+		[RegularExpression(@"^[\w-\.+]+@([\w-]+\.)+[\w-]{2,}$",
 			 ErrorMessage = "Invalid email"
 		 )]
 		public string? Email { get; set; }

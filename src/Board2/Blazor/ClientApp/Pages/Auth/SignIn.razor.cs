@@ -12,7 +12,7 @@ namespace Board2.Blazor.ClientApp.Pages.Auth {
 
     public class SignInFormContext {
         [Required(ErrorMessage = "Required")]
-        [RegularExpression(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,4}$", ErrorMessage = "Invalid email")]
+        [RegularExpression(@"^[\w-\.+]+@([\w-]+\.)+[\w-]{2,}$", ErrorMessage = "Invalid email")]
         public string Email { get; set; } = null!;
         [Required(ErrorMessage = "Required")]
         [MinLength(8, ErrorMessage = "Minimum 8 characters")]

@@ -68,8 +68,8 @@ public class CallbackPage : ComponentBase
 			return;
 		}
 
-		// Result is cached under a fixed key, not per id.
-		Callback = await CacheState.Get("/callback", async () => {
+		// Result is cached per id.
+		Callback = await CacheState.Get($"/callback/{guid}", async () => {
 			return await WebCallbackService.Get(guid);
 		});
 

@@ -70,9 +70,9 @@ public class BestPosts : ComponentBase
 
     protected override void OnParametersSet()
     {
-        // True on every call after the first, so any parameter set after creation resets the
-        // provider even if the values are unchanged.
-        var postFilterChanged = PostProvider != null;
+        // True only after the first call and when the sort or range differs from the provider's,
+        // so parameters set again with the same values keep the loaded results.
+        var postFilterChanged = PostProvider != null && (PostProvider.Sort != Sort || PostProvider.Time != Time);
         
         if (PostProvider == null)
         {

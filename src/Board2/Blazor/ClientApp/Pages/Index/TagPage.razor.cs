@@ -50,6 +50,8 @@ public partial class TagPage : ComponentBase
         try
         {
             var user = UserStateService.GetUser();
+            Error = null;
+            TagUser = null;
 
             Tag = await CacheState.Get("/tag_" + TagValue,
                 async () => await TagService.Get(TagValue));
@@ -66,7 +68,7 @@ public partial class TagPage : ComponentBase
                 if (user != null)
                 {
                     SubscriptionState = await CacheState.Get(
-                        "/tag/state/" + TagValue,
+                        "/tag/state/" + TagValue + "/" + user.Id,
                         async () => await TagSubscriptionService.GetState(
                             Tag.Id,
                             user.Id));

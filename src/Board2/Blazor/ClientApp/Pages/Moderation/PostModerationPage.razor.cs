@@ -96,7 +96,7 @@ namespace Board2.Blazor.ClientApp.Pages.Moderation
             IsLoading = true;
             try
             {
-                Model = await CacheState.Get("/moderation_post", async () =>
+                Model = await CacheState.Get($"/moderation_post/{Id}", async () =>
                 {
                     var res = await PostModeration.GetModel(Id);
                     return res;
@@ -108,7 +108,7 @@ namespace Board2.Blazor.ClientApp.Pages.Moderation
                 {
                     // Without a signed-in user this is skipped, Vote keeps its last value, and
                     // neither button shows as Primary.
-                    Vote = await CacheState.Get("/moderation_post_vote", async () =>
+                    Vote = await CacheState.Get($"/moderation_post_vote/{Id}", async () =>
                     {
                         var res = await PostModeration.GetUserVote(Id, currentUser.Id);
                         return res;

@@ -51,7 +51,7 @@ public partial class PlaylistEditPage : ComponentBase
 
             var currentUser = UserStateService.User;
 
-            Playlist = await CacheState.Get("/playlist", async () =>
+            Playlist = await CacheState.Get($"/playlist/{PlaylistId}", async () =>
                 await PlaylistService.Get((int)PlaylistId, currentUser?.Id));
 
             if (Playlist is null)

@@ -73,7 +73,8 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
         {
             await LikeCore(isLike: true);
 
-            if (Model != null)
+            // IsLiked stays false when no like was saved, e.g. for a guest sent to sign in.
+            if (Model != null && IsLiked)
                 await ClientAnalytics.TrackEvent("playlist_like", "Playlist", new Dictionary<string, object?>
                 {
                     { "playlist_id", Model.Id }
@@ -177,12 +178,25 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
             return null;
         }
 
+        private string? _loadedIdStr;
+
         /// <summary>
         /// Any early return leaves Model null, which the renderer turns into the not-found error;
-        /// thrown exceptions land in Ex and win over that.
+        /// thrown exceptions land in Ex and win over that. Runs again when the route moves to
+        /// another playlist; a change of the sub page alone keeps what was loaded.
         /// </summary>
-        protected override async Task OnInitializedAsync()
+        protected override async Task OnParametersSetAsync()
         {
+            if (_loadedIdStr is not null && _loadedIdStr == PlaylistIdStr)
+                return;
+
+            _loadedIdStr = PlaylistIdStr;
+            Model = null;
+            Ex = null;
+            PlaylistId = null;
+            CanEdit = false;
+            IsLiked = false;
+            CanReloadPage = true;
             IsLoading = true;
 
             try
@@ -200,9 +214,8 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
 
                 #region Model
 
-                // Cached under a fixed key, not one per id, so the stored value is shared by
-                // whatever playlist the key was filled for.
-                Model = await Cache.Get("/playlist", async () => await PlaylistService.Get(id, currentUser?.Id));
+                // Cached per id.
+                Model = await Cache.Get($"/playlist/{id}", async () => await PlaylistService.Get(id, currentUser?.Id));
                 if (Model == null)
                     return;
 
@@ -243,22 +256,21 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
                         using (var scope = ServiceScopeFactory.CreateScope())
                         {
                             var sPlaylistLike = scope.ServiceProvider.GetRequiredService<IUserRelationService<PlaylistLike>>();
-                            // Also cached under a fixed key, shared the same way as the playlist
-                            // entry.
-                            IsLiked = await Cache.Get("/playlist_IsLiked", async () => await sPlaylistLike.Exists(id, currentUser.Id));
+                            // Also cached per id, as the playlist entry.
+                            IsLiked = await Cache.Get($"/playlist_IsLiked/{id}", async () => await sPlaylistLike.Exists(id, currentUser.Id));
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine($"{nameof(PlaylistPage)}->{nameof(OnInitializedAsync)}->get_playlist_like : {ex.Message}");
+                    Console.WriteLine($"{nameof(PlaylistPage)}->{nameof(OnParametersSetAsync)}->get_playlist_like : {ex.Message}");
                 }
                 #endregion
             }
             catch (Exception ex)
             {
                 Ex = ex;
-                Console.WriteLine($"{nameof(PlaylistPage)}->{nameof(OnInitializedAsync)} : {ex.Message}");
+                Console.WriteLine($"{nameof(PlaylistPage)}->{nameof(OnParametersSetAsync)} : {ex.Message}");
             }
             finally
             {
@@ -267,7 +279,7 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
                 IsLoading = false;
             }
 
-            await base.OnInitializedAsync();
+            await base.OnParametersSetAsync();
         }
 
         public List<AppTabsItem> GetNavLinks()

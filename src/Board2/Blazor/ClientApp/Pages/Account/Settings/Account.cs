@@ -99,7 +99,7 @@ namespace Board2.Blazor.ClientApp.Pages.Account.Settings
         /// Sign out finishes before navigating, so the home page is reached with the signed-out
         /// state already in place.
         /// </summary>
-        public async void SignOut()
+        public async Task SignOut()
         {
             await UserStateService.SignOut();
             NavigationManager.NavigateTo("/", false, false);
@@ -330,9 +330,8 @@ namespace Board2.Blazor.ClientApp.Pages.Account.Settings
                 builder.AddAttribute(117, CssScope);
                 builder.OpenElement(118, "div");
                 builder.AddAttribute(119, "class", "b-card_row b-hover");
-                // Cast to Action so the handler is bound as a plain callback without event
-                // arguments.
-                builder.AddAttribute(120, "onclick", (Action)SignOut);
+                // Bound as an awaited callback, so a failed sign-out reaches the renderer.
+                builder.AddAttribute(120, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, SignOut));
                 builder.AddAttribute(121, CssScope);
                 builder.AddMarkupContent(122, "<span class=\"b-card_row-title\" b-gkj157gr9n>Sign out</span>\n                        <span class=\"b-card_row-value\" b-gkj157gr9n></span>\n                        ");
                 builder.AddMarkupContent(123, ArrowMarkup);

@@ -30,7 +30,7 @@ namespace Board2.Blazor.ClientApp.Pages.Account.Settings;
 public class ChangeEmailModel
 {
     [Required(ErrorMessage = "Required")]
-    [RegularExpression(@"^[\w-\.]+@([\w-]+\.)+[\w-]{2,4}$",
+    [RegularExpression(@"^[\w-\.+]+@([\w-]+\.)+[\w-]{2,}$",
         ErrorMessage = "Invalid email")]
     public string Email { get; set; }
 }

@@ -61,7 +61,8 @@ public class ChangePassword : ComponentBase
         {
             await AccountService.ChangePassword(user.Id, new ChangePasswordRequest
             {
-                Password = Model.NewPassword!
+                Password = Model.NewPassword!,
+                OldPassword = Model.OldPassword!
             });
             
             NavigationManager.NavigateTo("/account", forceLoad: false);
@@ -143,15 +144,25 @@ public class ChangePassword : ComponentBase
             formBuilder.CloseComponent();
             formBuilder.AddMarkupContent(33, "\n");
 
-            formBuilder.OpenComponent<FormError>(34);
-            formBuilder.AddAttribute(35, "Error", Error);
+            formBuilder.OpenComponent<AppInput>(34);
+            formBuilder.AddAttribute(35, "Label", "Current password");
+            formBuilder.AddAttribute(36, "Type", "password");
+            formBuilder.AddAttribute(37, "ValidationFor", (Expression<Func<string?>>)(() => Model.OldPassword));
+            formBuilder.AddAttribute(38, "Value", Model.OldPassword);
+            formBuilder.AddAttribute(39, "ValueChanged", EventCallback.Factory.Create<string>(this, value => { Model.OldPassword = value; }));
+            formBuilder.AddAttribute(40, "ValueExpression", (Expression<Func<string?>>)(() => Model.OldPassword));
             formBuilder.CloseComponent();
-            formBuilder.AddMarkupContent(36, "\n");
+            formBuilder.AddMarkupContent(41, "\n");
 
-            formBuilder.OpenComponent<AppButton>(37);
-            formBuilder.AddAttribute(38, "Text", "SAVE");
-            formBuilder.AddAttribute(39, "InnerClass", "full-width mt-16 mb-16");
-            formBuilder.AddAttribute(40, "IsLoading", IsLoading);
+            formBuilder.OpenComponent<FormError>(42);
+            formBuilder.AddAttribute(43, "Error", Error);
+            formBuilder.CloseComponent();
+            formBuilder.AddMarkupContent(44, "\n");
+
+            formBuilder.OpenComponent<AppButton>(45);
+            formBuilder.AddAttribute(46, "Text", "SAVE");
+            formBuilder.AddAttribute(47, "InnerClass", "full-width mt-16 mb-16");
+            formBuilder.AddAttribute(48, "IsLoading", IsLoading);
             formBuilder.CloseComponent();
         }));
         builder.CloseComponent();
@@ -188,5 +199,8 @@ public class ChangePassword : ComponentBase
         [MinLength(8, ErrorMessage = "Minimum 8 characters")]
         [MaxLength(32, ErrorMessage = "Maximum 32 characters")]
         public string? RepeatPassword { get; set; }
+
+        [Required(ErrorMessage = "Required")]
+        public string? OldPassword { get; set; }
     }
 }

@@ -22,10 +22,9 @@ public class RejectPostModeration : Renrorix.Blazor.UI.Controls.Modals.DialogWit
     public RejectPostModerationModel Model { get; set; } = new RejectPostModerationModel();
 
     /// <summary>
-    /// async void because it is bound as a form callback; exceptions are caught here since nothing
-    /// awaits this method.
+    /// Bound as a form callback, which awaits it and renders the dialog again once it ends.
     /// </summary>
-    private async void OnSubmit()
+    private async Task OnSubmit()
     {
         IsLoading = true;
         try
