@@ -116,8 +116,8 @@ public class PostPage : ComponentBase, IDisposable
             Post = post;
             Ex = null;
 
-            // IsBrowser is false until the first render completes, so the first load never calls
-            // into JavaScript; later loads reload the video once the new source is rendered.
+            // Once a render has reached the browser (IsBrowser), the video is reloaded after the
+            // render that shows this post's source.
             _reloadVideo = IsBrowser;
         }
         catch (Exception ex)
