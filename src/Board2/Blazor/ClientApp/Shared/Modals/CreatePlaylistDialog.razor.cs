@@ -53,7 +53,9 @@ namespace Board2.Blazor.ClientApp.Shared.Modals
 
         private async Task OnSubmit()
         {
-            // IsLoading disables the inputs for as long as the request runs.
+            // IsLoading disables the inputs, and ignores another submit, for as long as the
+            // request runs.
+            if (IsLoading) return;
             IsLoading = true;
             try
             {

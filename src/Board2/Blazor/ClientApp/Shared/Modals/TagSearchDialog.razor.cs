@@ -59,7 +59,7 @@ public partial class TagSearchDialog : DialogWithDataAndResult<TagSearchDialogDa
 
     /// <summary>
     /// Runs fire-and-forget from the SearchText setter, so overlapping searches can finish in any
-    /// order; whichever finishes last fills Items.
+    /// order; a search whose text is no longer the current one leaves Items alone.
     /// </summary>
     private async void Search(string value)
     {
@@ -77,6 +77,7 @@ public partial class TagSearchDialog : DialogWithDataAndResult<TagSearchDialogDa
         {
             // The service receives the stored text after FormatTagFromUrl, not the raw parameter.
             var items = await TagService.Search(_searchText?.FormatTagFromUrl());
+            if (value != _searchText) return;
             // NoMatches is set only for a non-blank search; a blank search clears it so the
             // create-tag row never shows for empty input.
             NoMatches = items.Count == 0;
@@ -176,8 +177,8 @@ public partial class TagSearchDialog : DialogWithDataAndResult<TagSearchDialogDa
             return AllHistoryItems;
         }
 
-        // The search text is lowercased but tag values are not, so capitalised values never match.
-        return AllHistoryItems.Where(e => e.Value.Contains(searchText)).ToArray();
+        // Both the search text and the tag values are lowercased, so the match ignores case.
+        return AllHistoryItems.Where(e => e.Value.ToLower().Contains(searchText)).ToArray();
     }
 
     private async Task RemoveHistory(Tag tag)

@@ -60,6 +60,8 @@ public partial class AppComments<TComment> : ComponentBase where TComment : Comm
         try
         {
             await CommentService.Add(TargetId, ParentId, user.Id, Model.Text!);
+            // The text is cleared only once it was saved, so a failed submit keeps it.
+            Model.Text = null;
         }
         catch (Exception e)
         {
@@ -70,7 +72,5 @@ public partial class AppComments<TComment> : ComponentBase where TComment : Comm
         await Provider.Reset();
         
         IsLoading = false;
-        // The text is cleared only after the reload, in both the success and the error case.
-        Model.Text = null;
     }
 }

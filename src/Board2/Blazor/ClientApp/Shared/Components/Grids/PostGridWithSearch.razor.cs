@@ -453,6 +453,7 @@ public partial class PostGridWithSearch : IDisposable
     {
         // A null selection falls back to the enum default, the same value RemoveSort uses.
         SearchModel.SortBy = sortBy ?? default;
+        MarkSearchChanged();
         SetSearchModel(SearchModel);
         StateHasChanged();
     }

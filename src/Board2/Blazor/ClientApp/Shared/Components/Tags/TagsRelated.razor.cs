@@ -47,6 +47,7 @@ public partial class TagsRelated
         try
         {
             IsLoading = true;
+            Error = null;
 
             var relatedTags = await TryGetRelatedTags();
             if (relatedTags is not null)
@@ -58,8 +59,7 @@ public partial class TagsRelated
         }
         catch (Exception e)
         {
-            // Once set, Error is never cleared, so a later successful load is still hidden by the
-            // first failure.
+            // Error is cleared at the start of each load, so a later successful load shows again.
             Error = e.Message;
         }
         finally
