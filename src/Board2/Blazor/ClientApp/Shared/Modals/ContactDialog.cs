@@ -111,6 +111,8 @@ public class ContactDialog
     /// </summary>
     private async void OnSubmit()
     {
+        // A second submit while the request runs is ignored.
+        if (IsLoading) return;
         IsLoading = true;
         
         try
