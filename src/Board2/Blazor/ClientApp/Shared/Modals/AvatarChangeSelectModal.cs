@@ -6,6 +6,7 @@ using Renrorix.Blazor.UI.Controls.Interfaces;
 using Renrorix.Blazor.UI.Controls.Modals;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
 
 namespace Board2.Blazor.ClientApp.Shared.Modals;
 
@@ -27,22 +28,22 @@ public class AvatarChangeSelectModal
     [Inject]
     private IDialogService DialogService { get; set; } = default!;
     
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "b-modal-content");
-        __builder.OpenElement(2, "button");
-        __builder.AddAttribute(3, "class", "b-modal-row b-hover");
-        __builder.AddAttribute(4, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, new Action(OnSelectAvatar)));
-        __builder.AddMarkupContent(5, "<span class=\"text\">Select Image</span>");
-        __builder.CloseElement();
-        __builder.AddMarkupContent(6, "\n    <div class=\"divider\"></div>\n    ");
-        __builder.OpenElement(7, "button");
-        __builder.AddAttribute(8, "class", "b-modal-row b-hover");
-        __builder.AddAttribute(9, "onclick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>((object) this, new Action(OnDelete)));
-        __builder.AddMarkupContent(10, "<span class=\"text text-danger\">Delete</span>");
-        __builder.CloseElement();
-        __builder.CloseElement();
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "b-modal-content");
+        builder.OpenElement(2, "button");
+        builder.AddAttribute(3, "class", "b-modal-row b-hover");
+        builder.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnSelectAvatar));
+        builder.AddMarkupContent(5, "<span class=\"text\">Select Image</span>");
+        builder.CloseElement();
+        builder.AddMarkupContent(6, "\n    <div class=\"divider\"></div>\n    ");
+        builder.OpenElement(7, "button");
+        builder.AddAttribute(8, "class", "b-modal-row b-hover");
+        builder.AddAttribute(9, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnDelete));
+        builder.AddMarkupContent(10, "<span class=\"text text-danger\">Delete</span>");
+        builder.CloseElement();
+        builder.CloseElement();
     }
 
     public void OnSelectAvatar()

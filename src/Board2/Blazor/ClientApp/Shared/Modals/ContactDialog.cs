@@ -6,9 +6,9 @@ using Board2.Shared.Interfaces;
 using Renrorix.Blazor.UI.Controls.Interfaces;
 using Renrorix.Blazor.UI.Controls.Modals;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
+using System.Linq.Expressions;
 
 namespace Board2.Blazor.ClientApp.Shared.Modals;
 
@@ -38,71 +38,71 @@ public class ContactDialog
         Subject = string.Empty
     };
     
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-         __builder.OpenComponent<EditForm>(0);
-         __builder.AddAttribute(1, "Model", RuntimeHelpers.TypeCheck<object>(Model));
+         builder.OpenComponent<EditForm>(0);
+         builder.AddAttribute(1, "Model", Model);
          // OnSubmit runs only after the data annotations on the model pass validation.
-         __builder.AddAttribute<EditContext>(2, "OnValidSubmit", RuntimeHelpers.TypeCheck<EventCallback<EditContext>>(EventCallback.Factory.Create<EditContext>((object) this, new Action(OnSubmit))));
-         __builder.AddAttribute(3, "ChildContent", (RenderFragment<EditContext>) ((EditContext context) => (RenderFragment) (__builder2 =>
+         builder.AddAttribute(2, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, OnSubmit));
+         builder.AddAttribute(3, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder =>
          {
-             __builder2.OpenComponent<DataAnnotationsValidator>(4);
-             __builder2.CloseComponent();
-             __builder2.AddMarkupContent(5, "\n    ");
-             __builder2.AddMarkupContent(6, "<div class=\"b-dialog-header big\">How can we help?</div>\n    ");
-             __builder2.AddMarkupContent(7, "<div class=\"b-dialog-subheader big\">Messages are processed within 7 days.</div>\n    ");
-             __builder2.OpenElement(8, "div");
-             __builder2.AddAttribute(9, "class", "b-dialog-content scrollbar");
-             __builder2.OpenComponent<AppInput>(10);
-             __builder2.AddAttribute(11, "Label", "Email");
+             formBuilder.OpenComponent<DataAnnotationsValidator>(4);
+             formBuilder.CloseComponent();
+             formBuilder.AddMarkupContent(5, "\n    ");
+             formBuilder.AddMarkupContent(6, "<div class=\"b-dialog-header big\">How can we help?</div>\n    ");
+             formBuilder.AddMarkupContent(7, "<div class=\"b-dialog-subheader big\">Messages are processed within 7 days.</div>\n    ");
+             formBuilder.OpenElement(8, "div");
+             formBuilder.AddAttribute(9, "class", "b-dialog-content scrollbar");
+             formBuilder.OpenComponent<AppInput>(10);
+             formBuilder.AddAttribute(11, "Label", "Email");
              // Inputs are disabled while a request is in flight, so the model is not edited
              // mid-submit.
-             __builder2.AddAttribute(12, "Disabled", RuntimeHelpers.TypeCheck<bool>(IsLoading));
-             __builder2.AddAttribute(13, "ValidationFor", RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<Func<string>>>((System.Linq.Expressions.Expression<Func<string>>) (() => Model.Email)));
-             __builder2.AddAttribute(14, "Value", RuntimeHelpers.TypeCheck<string>(Model.Email));
+             formBuilder.AddAttribute(12, "Disabled", IsLoading);
+             formBuilder.AddAttribute(13, "ValidationFor", (Expression<Func<string>>)(() => Model.Email));
+             formBuilder.AddAttribute(14, "Value", Model.Email);
              // Two-way binding: each change writes straight into Model, which the form submits as
              // is.
-             __builder2.AddAttribute<string>(15, "ValueChanged", RuntimeHelpers.TypeCheck<EventCallback<string>>(EventCallback.Factory.Create<string>((object) this, RuntimeHelpers.CreateInferredEventCallback<string>((object) this, __value => Model.Email = __value, Model.Email))));
-             __builder2.AddAttribute(16, "ValueExpression", RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<Func<string>>>((System.Linq.Expressions.Expression<Func<string>>) (() => Model.Email)));
-             __builder2.CloseComponent();
-             __builder2.AddMarkupContent(17, "\n        \n        ");
-             __builder2.OpenComponent<AppInput>(18);
-             __builder2.AddAttribute(19, "Label", "Subject");
-             __builder2.AddAttribute(20, "Disabled", RuntimeHelpers.TypeCheck<bool>(IsLoading));
-             __builder2.AddAttribute(21, "ValidationFor", RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<Func<string>>>((System.Linq.Expressions.Expression<Func<string>>) (() => Model.Subject)));
-             __builder2.AddAttribute(22, "Value", RuntimeHelpers.TypeCheck<string>(Model.Subject));
-             __builder2.AddAttribute<string>(23, "ValueChanged", RuntimeHelpers.TypeCheck<EventCallback<string>>(EventCallback.Factory.Create<string>((object) this, RuntimeHelpers.CreateInferredEventCallback<string>((object) this, __value => Model.Subject = __value, Model.Subject))));
-             __builder2.AddAttribute(24, "ValueExpression", RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<Func<string>>>((System.Linq.Expressions.Expression<Func<string>>) (() => Model.Subject)));
-             __builder2.CloseComponent();
-             __builder2.AddMarkupContent(25, "\n\n        ");
-             __builder2.OpenComponent<AppAreaInput>(26);
-             __builder2.AddAttribute(27, "Label", "Message");
-             __builder2.AddAttribute(28, "Disabled", RuntimeHelpers.TypeCheck<bool>(IsLoading));
-             __builder2.AddAttribute(29, "ValidationFor", RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<Func<string>>>((System.Linq.Expressions.Expression<Func<string>>) (() => Model.Message)));
-             __builder2.AddAttribute(30, "Value", RuntimeHelpers.TypeCheck<string>(Model.Message));
-             __builder2.AddAttribute<string>(31, "ValueChanged", RuntimeHelpers.TypeCheck<EventCallback<string>>(EventCallback.Factory.Create<string>((object) this, RuntimeHelpers.CreateInferredEventCallback<string>((object) this, __value => Model.Message = __value, Model.Message))));
-             __builder2.AddAttribute(32, "ValueExpression", RuntimeHelpers.TypeCheck<System.Linq.Expressions.Expression<Func<string>>>((System.Linq.Expressions.Expression<Func<string>>) (() => Model.Message)));
-             __builder2.CloseComponent();
-             __builder2.CloseElement();
-             __builder2.AddMarkupContent(33, "\n    <div class=\"divider\"></div>\n    ");
-             __builder2.OpenElement(34, "div");
-             __builder2.AddAttribute(35, "class", "b-dialog-actions");
-             __builder2.OpenComponent<AppIconButton>(36);
-             __builder2.AddAttribute(37, "CssClass", "b-card_row-arrow ml-8");
-             __builder2.AddAttribute(38, "Icon", "done");
+             formBuilder.AddAttribute(15, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Model.Email = value));
+             formBuilder.AddAttribute(16, "ValueExpression", (Expression<Func<string>>)(() => Model.Email));
+             formBuilder.CloseComponent();
+             formBuilder.AddMarkupContent(17, "\n        \n        ");
+             formBuilder.OpenComponent<AppInput>(18);
+             formBuilder.AddAttribute(19, "Label", "Subject");
+             formBuilder.AddAttribute(20, "Disabled", IsLoading);
+             formBuilder.AddAttribute(21, "ValidationFor", (Expression<Func<string>>)(() => Model.Subject));
+             formBuilder.AddAttribute(22, "Value", Model.Subject);
+             formBuilder.AddAttribute(23, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Model.Subject = value));
+             formBuilder.AddAttribute(24, "ValueExpression", (Expression<Func<string>>)(() => Model.Subject));
+             formBuilder.CloseComponent();
+             formBuilder.AddMarkupContent(25, "\n\n        ");
+             formBuilder.OpenComponent<AppAreaInput>(26);
+             formBuilder.AddAttribute(27, "Label", "Message");
+             formBuilder.AddAttribute(28, "Disabled", IsLoading);
+             formBuilder.AddAttribute(29, "ValidationFor", (Expression<Func<string>>)(() => Model.Message));
+             formBuilder.AddAttribute(30, "Value", Model.Message);
+             formBuilder.AddAttribute(31, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Model.Message = value));
+             formBuilder.AddAttribute(32, "ValueExpression", (Expression<Func<string>>)(() => Model.Message));
+             formBuilder.CloseComponent();
+             formBuilder.CloseElement();
+             formBuilder.AddMarkupContent(33, "\n    <div class=\"divider\"></div>\n    ");
+             formBuilder.OpenElement(34, "div");
+             formBuilder.AddAttribute(35, "class", "b-dialog-actions");
+             formBuilder.OpenComponent<AppIconButton>(36);
+             formBuilder.AddAttribute(37, "CssClass", "b-card_row-arrow ml-8");
+             formBuilder.AddAttribute(38, "Icon", "done");
              // Submits the EditForm, which validates before OnValidSubmit fires; the close button
              // uses Click and skips validation.
-             __builder2.AddAttribute(39, "IsSubmit", RuntimeHelpers.TypeCheck<bool>(true));
-             __builder2.CloseComponent();
-             __builder2.AddMarkupContent(40, "\n        ");
-             __builder2.OpenComponent<AppIconButton>(41);
-             __builder2.AddAttribute(42, "CssClass", "b-card_row-arrow");
-             __builder2.AddAttribute(43, "Icon", "close");
-             __builder2.AddAttribute(44, "Click", RuntimeHelpers.TypeCheck<EventCallback>(EventCallback.Factory.Create((object) this, new Action(Close))));
-             __builder2.CloseComponent();
-             __builder2.CloseElement();
-         })));
-         __builder.CloseComponent();
+             formBuilder.AddAttribute(39, "IsSubmit", true);
+             formBuilder.CloseComponent();
+             formBuilder.AddMarkupContent(40, "\n        ");
+             formBuilder.OpenComponent<AppIconButton>(41);
+             formBuilder.AddAttribute(42, "CssClass", "b-card_row-arrow");
+             formBuilder.AddAttribute(43, "Icon", "close");
+             formBuilder.AddAttribute(44, "Click", EventCallback.Factory.Create(this, Close));
+             formBuilder.CloseComponent();
+             formBuilder.CloseElement();
+         }));
+         builder.CloseComponent();
     }
 
     /// <summary>

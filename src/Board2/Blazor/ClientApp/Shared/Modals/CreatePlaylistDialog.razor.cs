@@ -94,7 +94,7 @@ namespace Board2.Blazor.ClientApp.Shared.Modals
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<EditForm>(0);
-            builder.AddAttribute(1, "Model", (object)Model);
+            builder.AddAttribute(1, "Model", Model);
             // OnSubmit runs only after the data annotations on CreatePlaylistRequest pass, so
             // empty or invalid fields never reach the service.
             builder.AddAttribute(2, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, OnSubmit));

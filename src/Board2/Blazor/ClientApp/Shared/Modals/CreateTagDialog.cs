@@ -8,7 +8,6 @@ using Board2.Shared.Models.Tags;
 using Renrorix.Blazor.UI.Controls.Interfaces;
 using Renrorix.Blazor.UI.Controls.Modals;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Rendering;
 
 namespace Board2.Blazor.ClientApp.Shared.Modals;
@@ -34,18 +33,18 @@ public class CreateTagDialog
     /// </summary>
     public TagType Type { get; set; } = TagType.Default;
     
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.AddMarkupContent(0, "<div class=\"b-dialog-header\">Create Tag</div>\n\n");
-        __builder.OpenElement(1, "div");
-        __builder.AddAttribute(2, "class", "b-dialog-content");
-        __builder.OpenElement(3, "span");
-        __builder.AddAttribute(4, "class", "b-text-primary");
-        __builder.AddContent(5, Data);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(6, "\n\n    ");
-        __builder.OpenElement(7, "div");
-        __builder.AddAttribute(8, "class", "flow-root mt-8");
+        builder.AddMarkupContent(0, "<div class=\"b-dialog-header\">Create Tag</div>\n\n");
+        builder.OpenElement(1, "div");
+        builder.AddAttribute(2, "class", "b-dialog-content");
+        builder.OpenElement(3, "span");
+        builder.AddAttribute(4, "class", "b-text-primary");
+        builder.AddContent(5, Data);
+        builder.CloseElement();
+        builder.AddMarkupContent(6, "\n\n    ");
+        builder.OpenElement(7, "div");
+        builder.AddAttribute(8, "class", "flow-root mt-8");
         // One chip per tag type; the chip equal to Type shows as selected with a done icon.
         TagType[] valueArray = TagTypeExtensions.GetValues();
         for (int index = 0; index < valueArray.Length; ++index)
@@ -54,37 +53,36 @@ public class CreateTagDialog
             var type = valueArray[index];
             // Every chip reuses sequence 9; the renderer treats them as repeats of one frame
             // position in the loop.
-            __builder.OpenComponent<AppChip>(9);
-            __builder.AddAttribute(10, "Title", RuntimeHelpers.TypeCheck<string>(type.ToStringFast()));
-            __builder.AddAttribute(11, "InnerClass", "mr-8 mb-8 left");
-            __builder.AddAttribute(12, "Selected", RuntimeHelpers.TypeCheck<bool>(type == Type));
-            __builder.AddAttribute(13, "IconEnd", RuntimeHelpers.TypeCheck<string?>(type == Type ? "done" : (string) null));
-            Action action = (Action) (() => ChangeType(type));
-            __builder.AddAttribute(14, "Click", RuntimeHelpers.TypeCheck<EventCallback>(EventCallback.Factory.Create((object) this, action)));
-            __builder.CloseComponent();
+            builder.OpenComponent<AppChip>(9);
+            builder.AddAttribute(10, "Title", type.ToStringFast());
+            builder.AddAttribute(11, "InnerClass", "mr-8 mb-8 left");
+            builder.AddAttribute(12, "Selected", type == Type);
+            builder.AddAttribute(13, "IconEnd", type == Type ? "done" : null);
+            builder.AddAttribute(14, "Click", EventCallback.Factory.Create(this, () => ChangeType(type)));
+            builder.CloseComponent();
         }
-        __builder.CloseElement();
-        __builder.AddMarkupContent(15, "\n\n    ");
-        __builder.OpenComponent<FormError>(16);
+        builder.CloseElement();
+        builder.AddMarkupContent(15, "\n\n    ");
+        builder.OpenComponent<FormError>(16);
         // Error comes from the base dialog; this component only displays it.
-        __builder.AddAttribute(17, "Error", RuntimeHelpers.TypeCheck<Core.ErrorDetails?>(Error));
-        __builder.CloseComponent();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(18, "\n<div class=\"divider\"></div>\n");
-        __builder.OpenElement(19, "div");
-        __builder.AddAttribute(20, "class", "b-dialog-actions");
-        __builder.OpenComponent<AppIconButton>(21);
-        __builder.AddAttribute(22, "CssClass", "b-card_row-arrow ml-8");
-        __builder.AddAttribute(23, "Icon", "done");
-        __builder.AddAttribute(24, "Click", RuntimeHelpers.TypeCheck<EventCallback>(EventCallback.Factory.Create((object) this, new Func<Task>(Submit))));
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(25, "\n    ");
-        __builder.OpenComponent<AppIconButton>(26);
-        __builder.AddAttribute(27, "CssClass", "b-card_row-arrow");
-        __builder.AddAttribute(28, "Icon", "close");
-        __builder.AddAttribute(29, "Click", RuntimeHelpers.TypeCheck<EventCallback>(EventCallback.Factory.Create((object) this, new Action(Close))));
-        __builder.CloseComponent();
-        __builder.CloseElement();
+        builder.AddAttribute(17, "Error", Error);
+        builder.CloseComponent();
+        builder.CloseElement();
+        builder.AddMarkupContent(18, "\n<div class=\"divider\"></div>\n");
+        builder.OpenElement(19, "div");
+        builder.AddAttribute(20, "class", "b-dialog-actions");
+        builder.OpenComponent<AppIconButton>(21);
+        builder.AddAttribute(22, "CssClass", "b-card_row-arrow ml-8");
+        builder.AddAttribute(23, "Icon", "done");
+        builder.AddAttribute(24, "Click", EventCallback.Factory.Create(this, Submit));
+        builder.CloseComponent();
+        builder.AddMarkupContent(25, "\n    ");
+        builder.OpenComponent<AppIconButton>(26);
+        builder.AddAttribute(27, "CssClass", "b-card_row-arrow");
+        builder.AddAttribute(28, "Icon", "close");
+        builder.AddAttribute(29, "Click", EventCallback.Factory.Create(this, Close));
+        builder.CloseComponent();
+        builder.CloseElement();
     }
     
     private void ChangeType(TagType type)

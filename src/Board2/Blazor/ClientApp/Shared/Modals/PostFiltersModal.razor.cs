@@ -326,7 +326,7 @@ public class PostFiltersModal : DialogWithDataAndResult<PostFiltersModalData, Se
         builder.OpenComponent<AppIconButton>(99);
         builder.AddAttribute(100, "CssClass", "b-card_row-arrow");
         builder.AddAttribute(101, "Icon", "close");
-        builder.AddAttribute(102, "Click", EventCallback.Factory.Create(this, new Action(Close)));
+        builder.AddAttribute(102, "Click", EventCallback.Factory.Create(this, Close));
         builder.CloseComponent();
         builder.CloseElement();
     }

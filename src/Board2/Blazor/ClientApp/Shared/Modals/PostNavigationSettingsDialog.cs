@@ -2,7 +2,6 @@ using LibApplicationStorage.Common;
 using Renrorix.Blazor.UI.Controls.Components;
 using Renrorix.Blazor.UI.Controls.Modals;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 
@@ -33,43 +32,43 @@ public class PostNavigationSettingsDialog
         await base.OnInitializedAsync();
     }
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<EditForm>(0);
-        __builder.AddAttribute(1, "Model", RuntimeHelpers.TypeCheck<object>(Model));
-        __builder.AddAttribute<EditContext>(2, "OnValidSubmit", RuntimeHelpers.TypeCheck<EventCallback<EditContext>>(EventCallback.Factory.Create<EditContext>((object) this, new Func<Task>(OnSubmit))));
-        __builder.AddAttribute(3, "ChildContent", (RenderFragment<EditContext>) ((EditContext context) => (RenderFragment) (__builder2 =>
+        builder.OpenComponent<EditForm>(0);
+        builder.AddAttribute(1, "Model", Model);
+        builder.AddAttribute(2, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, OnSubmit));
+        builder.AddAttribute(3, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder =>
         {
-            __builder2.OpenComponent<DataAnnotationsValidator>(4);
-            __builder2.CloseComponent();
-            __builder2.AddMarkupContent(5, "\n    ");
-            __builder2.AddMarkupContent(6, "<div class=\"b-dialog-header\">Settings</div>\n    ");
-            __builder2.OpenElement(7, "div");
-            __builder2.AddAttribute(8, "class", "b-dialog-content");
-            __builder2.OpenComponent<AppCheckbox>(9);
-            __builder2.AddAttribute(10, "CssClass", "mb-8 mt-8");
-            __builder2.AddAttribute(11, "Title", "Pin to bottom");
-            __builder2.AddAttribute(12, "Value", RuntimeHelpers.TypeCheck<bool>(Model.IsPinned));
-            __builder2.AddAttribute<bool>(13, "ValueChanged", RuntimeHelpers.TypeCheck<EventCallback<bool>>(EventCallback.Factory.Create<bool>((object) this, RuntimeHelpers.CreateInferredEventCallback<bool>((object) this, __value => Model.IsPinned = __value, Model.IsPinned))));
-            __builder2.CloseComponent();
-            __builder2.CloseElement();
-            __builder2.AddMarkupContent(14, "\n    <div class=\"divider\"></div>\n    ");
-            __builder2.OpenElement(15, "div");
-            __builder2.AddAttribute(16, "class", "b-dialog-actions");
-            __builder2.OpenComponent<AppIconButton>(17);
-            __builder2.AddAttribute(18, "CssClass", "b-card_row-arrow ml-8");
-            __builder2.AddAttribute(19, "Icon", "done");
-            __builder2.AddAttribute(20, "IsSubmit", RuntimeHelpers.TypeCheck<bool>(true));
-            __builder2.CloseComponent();
-            __builder2.AddMarkupContent(21, "\n        ");
-            __builder2.OpenComponent<AppIconButton>(22);
-            __builder2.AddAttribute(23, "CssClass", "b-card_row-arrow");
-            __builder2.AddAttribute(24, "Icon", "close");
-            __builder2.AddAttribute(25, "Click", RuntimeHelpers.TypeCheck<EventCallback>(EventCallback.Factory.Create((object) this, new Action(Close))));
-            __builder2.CloseComponent();
-            __builder2.CloseElement();
-        })));
-        __builder.CloseComponent();
+            formBuilder.OpenComponent<DataAnnotationsValidator>(4);
+            formBuilder.CloseComponent();
+            formBuilder.AddMarkupContent(5, "\n    ");
+            formBuilder.AddMarkupContent(6, "<div class=\"b-dialog-header\">Settings</div>\n    ");
+            formBuilder.OpenElement(7, "div");
+            formBuilder.AddAttribute(8, "class", "b-dialog-content");
+            formBuilder.OpenComponent<AppCheckbox>(9);
+            formBuilder.AddAttribute(10, "CssClass", "mb-8 mt-8");
+            formBuilder.AddAttribute(11, "Title", "Pin to bottom");
+            formBuilder.AddAttribute(12, "Value", Model.IsPinned);
+            formBuilder.AddAttribute(13, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => Model.IsPinned = value));
+            formBuilder.CloseComponent();
+            formBuilder.CloseElement();
+            formBuilder.AddMarkupContent(14, "\n    <div class=\"divider\"></div>\n    ");
+            formBuilder.OpenElement(15, "div");
+            formBuilder.AddAttribute(16, "class", "b-dialog-actions");
+            formBuilder.OpenComponent<AppIconButton>(17);
+            formBuilder.AddAttribute(18, "CssClass", "b-card_row-arrow ml-8");
+            formBuilder.AddAttribute(19, "Icon", "done");
+            formBuilder.AddAttribute(20, "IsSubmit", true);
+            formBuilder.CloseComponent();
+            formBuilder.AddMarkupContent(21, "\n        ");
+            formBuilder.OpenComponent<AppIconButton>(22);
+            formBuilder.AddAttribute(23, "CssClass", "b-card_row-arrow");
+            formBuilder.AddAttribute(24, "Icon", "close");
+            formBuilder.AddAttribute(25, "Click", EventCallback.Factory.Create(this, Close));
+            formBuilder.CloseComponent();
+            formBuilder.CloseElement();
+        }));
+        builder.CloseComponent();
     }
 
     private async Task OnSubmit()

@@ -3,6 +3,7 @@ using Board2.Shared.Dto.Posts;
 using Board2.Shared.Interfaces;
 using Renrorix.Blazor.UI.Controls.Components;
 using Renrorix.Blazor.UI.Controls.Interfaces;
+using Renrorix.Blazor.UI.Controls.Modals;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -10,7 +11,7 @@ using System.Linq.Expressions;
 
 namespace Board2.Blazor.ClientApp.Shared.Modals;
 
-public class PostReportDialog : Renrorix.Blazor.UI.Controls.Modals.DialogWithData<int>
+public class PostReportDialog : DialogWithData<int>
 {
 	public CreatePostReportDto Model { get; set; } = new();
 

@@ -18,46 +18,46 @@ public class ChangePostStatusDialog : DialogWithData<Post>
     public required IToastService ToastService { get; set; }
 
     /// <inheritdoc />
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // One button per enum value, so a status added to PostStatus appears here without edits.
         // The current status is highlighted with the primary text class.
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "b-modal-content");
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "b-modal-content");
         PostStatus[] statuses = Enum.GetValues<PostStatus>();
         for (int i = 0; i < statuses.Length; i++)
         {
             PostStatus status = statuses[i];
-            __builder.OpenElement(2, "button");
-            __builder.AddAttribute(3, "class", "b-modal-row b-hover");
+            builder.OpenElement(2, "button");
+            builder.AddAttribute(3, "class", "b-modal-row b-hover");
             // The lambda captures the per-iteration copy, not the loop index, so each button sends
             // its own status.
-            __builder.AddAttribute(4, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, async () =>
+            builder.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, async () =>
             {
                 await ChangeStatus(status);
             }));
             if (base.Data.Status == status)
             {
-                __builder.OpenElement(5, "span");
-                __builder.AddAttribute(6, "class", "b-text-primary");
-                __builder.AddContent(7, status);
-                __builder.CloseElement();
+                builder.OpenElement(5, "span");
+                builder.AddAttribute(6, "class", "b-text-primary");
+                builder.AddContent(7, status);
+                builder.CloseElement();
             }
             else
             {
-                __builder.OpenElement(8, "span");
-                __builder.AddAttribute(9, "class", "b-text-secondary");
-                __builder.AddContent(10, status);
-                __builder.CloseElement();
+                builder.OpenElement(8, "span");
+                builder.AddAttribute(9, "class", "b-text-secondary");
+                builder.AddContent(10, status);
+                builder.CloseElement();
             }
-            __builder.CloseElement();
+            builder.CloseElement();
             // Dividers go only between rows, so N statuses give N-1 dividers.
             if (i < statuses.Length - 1)
             {
-                __builder.AddMarkupContent(11, "<div class=\"divider\"></div>");
+                builder.AddMarkupContent(11, "<div class=\"divider\"></div>");
             }
         }
-        __builder.CloseElement();
+        builder.CloseElement();
     }
 
     /// <summary>

@@ -130,72 +130,72 @@ public class EditTagDialog : DialogWithData<Tag>
     }
 
     /// <inheritdoc />
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         if (_request == null)
         {
             return;
         }
 
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "b-dialog-header");
-        __builder.AddContent(2, "Edit: ");
-        __builder.AddContent(3, Data.Id);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(4, "\n    ");
-        __builder.OpenElement(5, "div");
-        __builder.AddAttribute(6, "class", "b-dialog-content");
-        __builder.OpenElement(7, "div");
-        __builder.AddAttribute(8, "class", "mt-8 mb-8");
-        __builder.OpenElement(9, "span");
-        __builder.AddAttribute(10, "class", "b-text-primary");
-        __builder.AddContent(11, Data.Value);
-        __builder.CloseElement();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(12, "\n        \n        ");
-        __builder.OpenComponent<ScrollbarContainer>(13);
-        __builder.AddAttribute(14, "ChildContent", (RenderFragment)(__builder2 =>
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "b-dialog-header");
+        builder.AddContent(2, "Edit: ");
+        builder.AddContent(3, Data.Id);
+        builder.CloseElement();
+        builder.AddMarkupContent(4, "\n    ");
+        builder.OpenElement(5, "div");
+        builder.AddAttribute(6, "class", "b-dialog-content");
+        builder.OpenElement(7, "div");
+        builder.AddAttribute(8, "class", "mt-8 mb-8");
+        builder.OpenElement(9, "span");
+        builder.AddAttribute(10, "class", "b-text-primary");
+        builder.AddContent(11, Data.Value);
+        builder.CloseElement();
+        builder.CloseElement();
+        builder.AddMarkupContent(12, "\n        \n        ");
+        builder.OpenComponent<ScrollbarContainer>(13);
+        builder.AddAttribute(14, "ChildContent", (RenderFragment)(contentBuilder =>
         {
-            __builder2.OpenElement(15, "div");
-            __builder2.AddAttribute(16, "class", "mt-8 mb-8");
-            __builder2.OpenComponent<AppRadioGroup<TagType?>>(17);
-            __builder2.AddAttribute(18, "Items", RadioGroupItem);
-            __builder2.AddAttribute(19, "Value", _request.Type);
+            contentBuilder.OpenElement(15, "div");
+            contentBuilder.AddAttribute(16, "class", "mt-8 mb-8");
+            contentBuilder.OpenComponent<AppRadioGroup<TagType?>>(17);
+            contentBuilder.AddAttribute(18, "Items", RadioGroupItem);
+            contentBuilder.AddAttribute(19, "Value", _request.Type);
             // The radio group writes straight into the request, so the chosen type is sent on
             // submit without further copying.
-            __builder2.AddAttribute(20, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<TagType?>(this, value => _request.Type = value));
-            __builder2.CloseComponent();
-            __builder2.CloseElement();
+            contentBuilder.AddAttribute(20, "ValueChanged", EventCallback.Factory.Create<TagType?>(this, value => _request.Type = value));
+            contentBuilder.CloseComponent();
+            contentBuilder.CloseElement();
         }));
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(21, "\n\n        ");
-        __builder.OpenElement(22, "div");
-        __builder.AddAttribute(23, "class", "mt-8 mb-8");
-        __builder.OpenComponent<AppSimpleInput>(24);
-        __builder.AddAttribute(25, "Placeholder", "User id");
-        __builder.AddAttribute(26, "Text", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String?>(UserIdStr));
-        __builder.AddAttribute(27, "TextChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.String>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this, value => UserIdStr = value)));
-        __builder.CloseComponent();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(28, "\n\n        ");
-        __builder.OpenComponent<FormError>(29);
-        __builder.AddAttribute(30, "Error", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Core.ErrorDetails?>(Error));
-        __builder.CloseComponent();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(31, "\n    <div class=\"divider\"></div>\n    ");
-        __builder.OpenElement(32, "div");
-        __builder.AddAttribute(33, "class", "b-dialog-actions");
-        __builder.OpenComponent<AppIconButton>(34);
-        __builder.AddAttribute(35, "CssClass", "b-card_row-arrow ml-8");
-        __builder.AddAttribute(36, "Icon", "done");
-        __builder.AddAttribute(37, "Click", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, new System.Action(OnSubmit))));
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(38, "\n        ");
-        __builder.OpenComponent<AppIconButton>(39);
-        __builder.AddAttribute(40, "CssClass", "b-card_row-arrow");
-        __builder.AddAttribute(41, "Icon", "close");
-        __builder.AddAttribute(42, "Click", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, new System.Action(Close))));
-        __builder.CloseComponent();
-        __builder.CloseElement();
+        builder.CloseComponent();
+        builder.AddMarkupContent(21, "\n\n        ");
+        builder.OpenElement(22, "div");
+        builder.AddAttribute(23, "class", "mt-8 mb-8");
+        builder.OpenComponent<AppSimpleInput>(24);
+        builder.AddAttribute(25, "Placeholder", "User id");
+        builder.AddAttribute(26, "Text", UserIdStr);
+        builder.AddAttribute(27, "TextChanged", EventCallback.Factory.Create<string>(this, value => UserIdStr = value));
+        builder.CloseComponent();
+        builder.CloseElement();
+        builder.AddMarkupContent(28, "\n\n        ");
+        builder.OpenComponent<FormError>(29);
+        builder.AddAttribute(30, "Error", Error);
+        builder.CloseComponent();
+        builder.CloseElement();
+        builder.AddMarkupContent(31, "\n    <div class=\"divider\"></div>\n    ");
+        builder.OpenElement(32, "div");
+        builder.AddAttribute(33, "class", "b-dialog-actions");
+        builder.OpenComponent<AppIconButton>(34);
+        builder.AddAttribute(35, "CssClass", "b-card_row-arrow ml-8");
+        builder.AddAttribute(36, "Icon", "done");
+        builder.AddAttribute(37, "Click", EventCallback.Factory.Create(this, OnSubmit));
+        builder.CloseComponent();
+        builder.AddMarkupContent(38, "\n        ");
+        builder.OpenComponent<AppIconButton>(39);
+        builder.AddAttribute(40, "CssClass", "b-card_row-arrow");
+        builder.AddAttribute(41, "Icon", "close");
+        builder.AddAttribute(42, "Click", EventCallback.Factory.Create(this, Close));
+        builder.CloseComponent();
+        builder.CloseElement();
     }
 }

@@ -22,48 +22,48 @@ public class UserAdminSettingsDialog : DialogWithData<int>
     public required IToastService ToastService { get; set; }
 
     /// <inheritdoc />
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // The dialog only holds the user id and opens further dialogs for that user; it loads no
         // user data itself.
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "b-dialog-header");
-        __builder.AddContent(2, "User Id: ");
-        __builder.AddContent(3, Data);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(4, "\n");
-        __builder.OpenElement(5, "div");
-        __builder.AddAttribute(6, "class", "b-dialog-content scrollbar flow-root");
-        __builder.OpenComponent<AppButton>(7);
-        __builder.AddAttribute(8, "Click", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, OpenLinkTagDialog)));
-        __builder.AddAttribute(9, "Style", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<AppButtonStyle>(AppButtonStyle.Secondary));
-        __builder.AddAttribute(10, "Text", "Link tag");
-        __builder.AddAttribute(11, "InnerClass", "mr-8 mb-8 left");
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(12, "\n    ");
-        __builder.OpenComponent<AppButton>(13);
-        __builder.AddAttribute(14, "Click", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, OpenAttributes)));
-        __builder.AddAttribute(15, "Style", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<AppButtonStyle>(AppButtonStyle.Secondary));
-        __builder.AddAttribute(16, "Text", "Attributes");
-        __builder.AddAttribute(17, "InnerClass", "mr-8 mb-8 left");
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(18, "\n    ");
-        __builder.OpenComponent<AppButton>(19);
-        __builder.AddAttribute(20, "Click", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, DeleteAccount)));
-        __builder.AddAttribute(21, "Style", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<AppButtonStyle>(AppButtonStyle.Secondary));
-        __builder.AddAttribute(22, "Text", "Delete account");
-        __builder.AddAttribute(23, "InnerClass", "mr-8 mb-8 left");
-        __builder.CloseComponent();
-        __builder.CloseElement();
-        __builder.AddMarkupContent(24, "\n<div class=\"divider\"></div>\n");
-        __builder.OpenElement(25, "div");
-        __builder.AddAttribute(26, "class", "b-dialog-actions");
-        __builder.OpenComponent<AppIconButton>(27);
-        __builder.AddAttribute(28, "CssClass", "b-card_row-arrow");
-        __builder.AddAttribute(29, "Icon", "close");
-        __builder.AddAttribute(30, "Click", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, new System.Action(Close))));
-        __builder.CloseComponent();
-        __builder.CloseElement();
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "b-dialog-header");
+        builder.AddContent(2, "User Id: ");
+        builder.AddContent(3, Data);
+        builder.CloseElement();
+        builder.AddMarkupContent(4, "\n");
+        builder.OpenElement(5, "div");
+        builder.AddAttribute(6, "class", "b-dialog-content scrollbar flow-root");
+        builder.OpenComponent<AppButton>(7);
+        builder.AddAttribute(8, "Click", EventCallback.Factory.Create(this, OpenLinkTagDialog));
+        builder.AddAttribute(9, "Style", AppButtonStyle.Secondary);
+        builder.AddAttribute(10, "Text", "Link tag");
+        builder.AddAttribute(11, "InnerClass", "mr-8 mb-8 left");
+        builder.CloseComponent();
+        builder.AddMarkupContent(12, "\n    ");
+        builder.OpenComponent<AppButton>(13);
+        builder.AddAttribute(14, "Click", EventCallback.Factory.Create(this, OpenAttributes));
+        builder.AddAttribute(15, "Style", AppButtonStyle.Secondary);
+        builder.AddAttribute(16, "Text", "Attributes");
+        builder.AddAttribute(17, "InnerClass", "mr-8 mb-8 left");
+        builder.CloseComponent();
+        builder.AddMarkupContent(18, "\n    ");
+        builder.OpenComponent<AppButton>(19);
+        builder.AddAttribute(20, "Click", EventCallback.Factory.Create(this, DeleteAccount));
+        builder.AddAttribute(21, "Style", AppButtonStyle.Secondary);
+        builder.AddAttribute(22, "Text", "Delete account");
+        builder.AddAttribute(23, "InnerClass", "mr-8 mb-8 left");
+        builder.CloseComponent();
+        builder.CloseElement();
+        builder.AddMarkupContent(24, "\n<div class=\"divider\"></div>\n");
+        builder.OpenElement(25, "div");
+        builder.AddAttribute(26, "class", "b-dialog-actions");
+        builder.OpenComponent<AppIconButton>(27);
+        builder.AddAttribute(28, "CssClass", "b-card_row-arrow");
+        builder.AddAttribute(29, "Icon", "close");
+        builder.AddAttribute(30, "Click", EventCallback.Factory.Create(this, Close));
+        builder.CloseComponent();
+        builder.CloseElement();
     }
 
     /// <summary>

@@ -98,49 +98,49 @@ public class UserAttributeDialog : DialogWithData<int>
     }
 
     /// <inheritdoc />
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "b-dialog-header");
-        __builder.AddContent(2, "User attributes: ");
-        __builder.AddContent(3, Data);
-        __builder.CloseElement();
-        __builder.AddMarkupContent(4, "\n");
-        __builder.OpenElement(5, "div");
-        __builder.AddAttribute(6, "class", "b-dialog-content scrollbar flow-root");
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "b-dialog-header");
+        builder.AddContent(2, "User attributes: ");
+        builder.AddContent(3, Data);
+        builder.CloseElement();
+        builder.AddMarkupContent(4, "\n");
+        builder.OpenElement(5, "div");
+        builder.AddAttribute(6, "class", "b-dialog-content scrollbar flow-root");
         // One chip per enum value, so new attributes appear here without edits; the chip title is
         // the enum name.
         UserAttribute[] allAttributes = Enum.GetValues<UserAttribute>();
         for (int i = 0; i < allAttributes.Length; i++)
         {
             UserAttribute attr = allAttributes[i];
-            __builder.OpenComponent<AppChip>(7);
-            __builder.AddAttribute(8, "InnerClass", "mr-8 mb-8 left");
-            __builder.AddAttribute(9, "Title", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(attr.ToString()));
-            __builder.AddAttribute(10, "Selected", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(IsSelected(attr)));
+            builder.OpenComponent<AppChip>(7);
+            builder.AddAttribute(8, "InnerClass", "mr-8 mb-8 left");
+            builder.AddAttribute(9, "Title", attr.ToString());
+            builder.AddAttribute(10, "Selected", IsSelected(attr));
             // The lambda captures the per-iteration attr, so each chip toggles its own attribute;
             // the change lives only in memory until Done.
-            __builder.AddAttribute(11, "Click", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () =>
+            builder.AddAttribute(11, "Click", EventCallback.Factory.Create(this, () =>
             {
                 Switch(attr);
-            })));
-            __builder.CloseComponent();
+            }));
+            builder.CloseComponent();
         }
-        __builder.CloseElement();
-        __builder.AddMarkupContent(12, "\n<div class=\"divider\"></div>\n");
-        __builder.OpenElement(13, "div");
-        __builder.AddAttribute(14, "class", "b-dialog-actions");
-        __builder.OpenComponent<AppIconButton>(15);
-        __builder.AddAttribute(16, "CssClass", "b-card_row-arrow ml-8");
-        __builder.AddAttribute(17, "Icon", "done");
-        __builder.AddAttribute(18, "Click", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, Done)));
-        __builder.CloseComponent();
-        __builder.AddMarkupContent(19, "\n    ");
-        __builder.OpenComponent<AppIconButton>(20);
-        __builder.AddAttribute(21, "CssClass", "b-card_row-arrow");
-        __builder.AddAttribute(22, "Icon", "close");
-        __builder.AddAttribute(23, "Click", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, new System.Action(Close))));
-        __builder.CloseComponent();
-        __builder.CloseElement();
+        builder.CloseElement();
+        builder.AddMarkupContent(12, "\n<div class=\"divider\"></div>\n");
+        builder.OpenElement(13, "div");
+        builder.AddAttribute(14, "class", "b-dialog-actions");
+        builder.OpenComponent<AppIconButton>(15);
+        builder.AddAttribute(16, "CssClass", "b-card_row-arrow ml-8");
+        builder.AddAttribute(17, "Icon", "done");
+        builder.AddAttribute(18, "Click", EventCallback.Factory.Create(this, Done));
+        builder.CloseComponent();
+        builder.AddMarkupContent(19, "\n    ");
+        builder.OpenComponent<AppIconButton>(20);
+        builder.AddAttribute(21, "CssClass", "b-card_row-arrow");
+        builder.AddAttribute(22, "Icon", "close");
+        builder.AddAttribute(23, "Click", EventCallback.Factory.Create(this, Close));
+        builder.CloseComponent();
+        builder.CloseElement();
     }
 }
