@@ -44,7 +44,7 @@ public class MainHeader : ComponentBase, IDisposable
     private async Task ChangeTheme()
     {
         this.IsLightTheme = !this.IsLightTheme;
-        await this.ApplicationStorage.Save("IsLightTheme", this.IsLightTheme, true);
+        await this.ApplicationStorage.Save(AppApplicationStorageFields.IsLightTheme, this.IsLightTheme, true);
     }
 
     /// <summary>
@@ -65,7 +65,7 @@ public class MainHeader : ComponentBase, IDisposable
     {
         // The stored theme flag is read before the first render that uses it; when the key is
         // absent, Get<bool> is expected to give false, which means the dark theme.
-        this.IsLightTheme = await this.ApplicationStorage.Get<bool>("IsLightTheme");
+        this.IsLightTheme = await this.ApplicationStorage.Get<bool>(AppApplicationStorageFields.IsLightTheme);
         // This subscription must be undone in Dispose, otherwise the service keeps a reference to
         // a dead component.
         this.UserStateService.UserChanged += this.OnUserChanged;

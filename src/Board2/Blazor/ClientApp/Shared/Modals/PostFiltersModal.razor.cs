@@ -78,7 +78,7 @@ public class PostFiltersModal : DialogWithDataAndResult<PostFiltersModalData, Se
 
         try
         {
-            _initialBlacklistType = await ApplicationStorage.Get<BlacklistType?>("post_search-tag_blacklist-type");
+            _initialBlacklistType = await ApplicationStorage.Get<BlacklistType?>(AppApplicationStorageFields.PostSearchTagBlacklistType);
             // With nothing stored the radio group starts on Default (System). If reading throws,
             // CurrentBlacklistType stays null and no option is selected.
             CurrentBlacklistType = _initialBlacklistType ?? BlacklistType.System;
@@ -131,7 +131,7 @@ public class PostFiltersModal : DialogWithDataAndResult<PostFiltersModalData, Se
 
             // Nothing is stored while no type was saved before and the default type is kept
             if (_initialBlacklistType != null || CurrentBlacklistType != BlacklistType.System)
-                await ApplicationStorage.Save("post_search-tag_blacklist-type", CurrentBlacklistType);
+                await ApplicationStorage.Save(AppApplicationStorageFields.PostSearchTagBlacklistType, CurrentBlacklistType);
         }
         catch (Exception e)
         {
