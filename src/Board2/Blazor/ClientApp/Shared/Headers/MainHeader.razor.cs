@@ -75,10 +75,10 @@ public class MainHeader : ComponentBase, IDisposable
 
     private void OpenTagSearch()
     {
-        this.DialogService.OpenTagSearch(null, x =>
+        this.DialogService.OpenTagSearch(null, tag =>
         {
             // The selected tag is turned into a route by UrlHelper and opened in this app.
-            this.NavigationManager.NavigateTo(UrlHelper.GetUrl(x));
+            this.NavigationManager.NavigateTo(UrlHelper.GetUrl(tag));
         });
     }
 

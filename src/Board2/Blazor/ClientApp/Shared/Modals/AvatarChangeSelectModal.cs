@@ -71,10 +71,10 @@ public class AvatarChangeSelectModal
             
         try
         {
-            var u = await AccountService.DeleteAvatar(user.Id);
+            var updatedUser = await AccountService.DeleteAvatar(user.Id);
             // The user returned by the server is stored so the rest of the client sees the avatar
             // removed.
-            await UserStateService.SaveUserData(u);
+            await UserStateService.SaveUserData(updatedUser);
             
             ToastService.ShowInfo("Avatar was deleted");
             

@@ -46,11 +46,11 @@ public class CreateTagDialog
         builder.OpenElement(7, "div");
         builder.AddAttribute(8, "class", "flow-root mt-8");
         // One chip per tag type; the chip equal to Type shows as selected with a done icon.
-        TagType[] valueArray = TagTypeExtensions.GetValues();
-        for (int index = 0; index < valueArray.Length; ++index)
+        TagType[] tagTypes = TagTypeExtensions.GetValues();
+        for (int index = 0; index < tagTypes.Length; ++index)
         {
             // Copied into a local inside the loop so each click lambda captures its own type.
-            var type = valueArray[index];
+            var type = tagTypes[index];
             // Every chip reuses sequence 9; the renderer treats them as repeats of one frame
             // position in the loop.
             builder.OpenComponent<AppChip>(9);

@@ -58,7 +58,7 @@ namespace Board2.Blazor.ClientApp.Shared.Modals
             await ImageDone.InvokeAsync(result);
         }
 
-        private void OnImageChanged(ChangeEventArgs obj)
+        private void OnImageChanged(ChangeEventArgs args)
         {
             ImageSelected = true;
         }

@@ -156,10 +156,10 @@ public partial class TagSearchDialog : DialogWithDataAndResult<TagSearchDialogDa
 
     private async Task<Tag[]> GetHistory()
     {
-        var historyItem = await ApplicationStorage.Get<Tag[]>(HISTORY_TAGS_KEY);
-        if (historyItem != null)
+        var historyItems = await ApplicationStorage.Get<Tag[]>(HISTORY_TAGS_KEY);
+        if (historyItems != null)
         {
-            return historyItem;
+            return historyItems;
         }
         return Array.Empty<Tag>();
     }
@@ -219,9 +219,9 @@ public partial class TagSearchDialog : DialogWithDataAndResult<TagSearchDialogDa
             return;
         }
 
-        var fextText = text.FormatTagFromUrl()!;
+        var formattedText = text.FormatTagFromUrl()!;
         // The dialog callback records history and returns the created tag as this dialog's result.
-        DialogService.Open<CreateTagDialog, string, Tag>(fextText, async tag =>
+        DialogService.Open<CreateTagDialog, string, Tag>(formattedText, async tag =>
         {
             await AddHistory(tag);
             Result(tag);

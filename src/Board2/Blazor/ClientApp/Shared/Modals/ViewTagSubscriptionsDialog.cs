@@ -36,8 +36,8 @@ public partial class ViewTagSubscriptionsDialog: Dialog
             try
             {
                 IsLoading = true;
-                var tags = await TagSubscriptionService.GetAll(user.Id);
-                Tags = tags
+                var subscriptions = await TagSubscriptionService.GetAll(user.Id);
+                Tags = subscriptions
                     .Select(e => e.Tag)
                     .ToList();
             }

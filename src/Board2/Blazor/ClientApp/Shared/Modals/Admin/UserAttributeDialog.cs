@@ -57,11 +57,11 @@ public class UserAttributeDialog : DialogWithData<int>
     {
         try
         {
-            var models = await UserAttributeService.GetAsync(Data);
+            var loadedAttributes = await UserAttributeService.GetAsync(Data);
 
-            foreach (var model in models)
+            foreach (var attribute in loadedAttributes)
             {
-                SelectedAttributes[model] = true;
+                SelectedAttributes[attribute] = true;
             }
         }
         catch (Exception e)
