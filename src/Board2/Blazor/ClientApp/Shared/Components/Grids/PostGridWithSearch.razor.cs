@@ -18,6 +18,7 @@ using Board2.Shared.Enums;
 using Board2.Shared.Extensions;
 using Board2.Shared.Interfaces.UI;
 using Board2.Shared.Models.Posts;
+using Board2.Shared.Models.Tags;
 using LibApplicationStorage.Common;
 using Renrorix.Blazor.UI.Controls.Interfaces;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -83,11 +84,11 @@ public partial class PostGridWithSearch : IDisposable
 
     private async Task ChangeGridLayout()
     {
-        var layouts = await ApplicationStorage.Get<PostGridLayout>("grid_view");
+        var storedLayout = await ApplicationStorage.Get<PostGridLayout>(AppApplicationStorageFields.GridView);
 
         // Cycles Grid -> Masonry -> Wall -> Grid. Any other stored value goes to Masonry. The
         // stored value is read instead of the current property, so the two can differ.
-        var newLayout = layouts switch
+        var newLayout = storedLayout switch
         {
             PostGridLayout.Grid => PostGridLayout.Masonry,
             PostGridLayout.Masonry => PostGridLayout.Wall,
@@ -95,7 +96,7 @@ public partial class PostGridWithSearch : IDisposable
             _ => PostGridLayout.Masonry
         };
         PostGridLayout = newLayout;
-        await ApplicationStorage.Save("grid_view", newLayout, true);
+        await ApplicationStorage.Save(AppApplicationStorageFields.GridView, newLayout, true);
         await ClientAnalytics.TrackEvent("change_grid_layout_mode", "Grid", new Dictionary<string, object>()
         {
             {"mode", newLayout.ToString()},
@@ -211,7 +212,7 @@ public partial class PostGridWithSearch : IDisposable
     
     [Parameter] public bool UseLinks { get; set; } = true;
     
-    [Parameter] public List<Board2.Shared.Models.Tags.Tag>? InitialTags { get; set; }
+    [Parameter] public List<Tag>? InitialTags { get; set; }
     
     [EditorRequired] [Parameter] public PostProviderBase PostProvider { get; set; } = default!;
     
@@ -301,7 +302,7 @@ public partial class PostGridWithSearch : IDisposable
         {
             // A missing stored value falls back to Masonry, while the property default is Grid
             // when the switch is disabled.
-            PostGridLayout = await ApplicationStorage.Get<PostGridLayout?>("grid_view") ?? PostGridLayout.Masonry;
+            PostGridLayout = await ApplicationStorage.Get<PostGridLayout?>(AppApplicationStorageFields.GridView) ?? PostGridLayout.Masonry;
         }
 
         // Wall layout loads fewer posts but with tags and data, matching the settings applied by
