@@ -113,8 +113,8 @@ public class ExternalLinkGroup : ComponentBase
     }
     private string GetLinkUrl(string link)
     {
-        var t = link.ToLower();
-        if(!t.StartsWith("http://") && !t.StartsWith("https://")) return "https://" + link;
+        var lowerLink = link.ToLower();
+        if(!lowerLink.StartsWith("http://") && !lowerLink.StartsWith("https://")) return "https://" + link;
         return link;
     }
 

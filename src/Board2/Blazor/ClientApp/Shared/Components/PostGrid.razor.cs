@@ -168,9 +168,9 @@ public class PostGrid : ComponentBase, IDisposable
 		DialogService.AddToPlaylist(postId);
 	}
 
-	private async Task LoadUserStates(SearchPostsResponse? obj)
+	private async Task LoadUserStates(SearchPostsResponse? response)
 	{
-		var posts = obj?.Items;
+		var posts = response?.Items;
 		var user = UserStateService.GetUser();
 		// Anonymous users and empty pages leave UserActionsStates untouched.
 		if (user is null || posts is null || posts.Count == 0) return;
@@ -270,9 +270,9 @@ public class PostGrid : ComponentBase, IDisposable
 	
 	private string CreateNewUrlWithCursor(long cursor)
 	{
-		return NavigationManager.ModifyQuery(dic =>
+		return NavigationManager.ModifyQuery(query =>
 		{
-			dic["cursor"] = new StringValues(cursor.ToString());
+			query["cursor"] = new StringValues(cursor.ToString());
 		});
 	}
 

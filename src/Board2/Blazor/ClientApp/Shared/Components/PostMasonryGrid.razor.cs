@@ -261,9 +261,9 @@ public class PostMasonryGrid : ComponentBase, IDisposable
 
     private string CreateNewUrlWithCursor(long cursor)
     {
-        return NavigationManager.ModifyQuery(dic =>
+        return NavigationManager.ModifyQuery(query =>
         {
-            dic["cursor"] = cursor.ToString();
+            query["cursor"] = cursor.ToString();
         });
     }
 

@@ -172,23 +172,23 @@ public class UserTagBlacklist : ComponentBase
         if(_initialTags == null) return;
         var user = UserStateService.User;
         if(user == null) return;
-        bool isTasksChanged = false;
+        bool areTagsChanged = false;
         // Equal counts plus every current id in the snapshot means the same set, given Tags holds
         // no duplicate ids.
-        if (Tags.Count != _initialTags.Count) isTasksChanged = true;
+        if (Tags.Count != _initialTags.Count) areTagsChanged = true;
         else
         {
             foreach(var item in Tags)
             {
                 if (!_initialTags.Contains(item.Id))
                 {
-                    isTasksChanged = true;
+                    areTagsChanged = true;
                     break;
                 }
             }
         }
 
-        if (isTasksChanged)
+        if (areTagsChanged)
         {
             try
             {

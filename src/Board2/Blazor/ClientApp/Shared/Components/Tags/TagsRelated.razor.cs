@@ -86,9 +86,9 @@ public partial class TagsRelated
 
     #region Event handlers
 
-    private async void OnTagClicked(Tag obj)
+    private async void OnTagClicked(Tag tag)
     {
-        await TagSelected.InvokeAsync(obj);
+        await TagSelected.InvokeAsync(tag);
     }
 
     #endregion
