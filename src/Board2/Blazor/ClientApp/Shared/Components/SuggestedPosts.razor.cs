@@ -25,7 +25,7 @@ public class SuggestedPosts : ComponentBase
         {
             builder.OpenComponent<PostGrid>(0);
             builder.AddAttribute(1, "Layout", PostGridLayout.Grid);
-            builder.AddAttribute(2, "PostProvider", (IPostProvider)PostProvider);
+            builder.AddAttribute(2, "PostProvider", PostProvider);
             builder.AddAttribute(3, "UseCacheState", false);
             builder.CloseComponent();
         }
