@@ -181,10 +181,10 @@ public class PostMasonryGrid : ComponentBase, IDisposable
                 Console.WriteLine($"Masonry recall {elementBounds.Width}");
 
                 // Column count is width/200 clamped to 2..8.
-                var gridSize = Math.Min(8, Math.Max(2, (int)elementBounds.Width / 200));
+                var columnCount = Math.Min(8, Math.Max(2, (int)elementBounds.Width / 200));
                 var spacing = 3;
-                var columnWidth = (int)((elementBounds.Width - spacing * (gridSize - 1)) / gridSize);
-                var nextMasonry = new int[gridSize];
+                var columnWidth = (int)((elementBounds.Width - spacing * (columnCount - 1)) / columnCount);
+                var columnHeights = new int[columnCount];
 
                 for (var i = 0; i < Posts!.Count; i++)
                 {
@@ -196,13 +196,13 @@ public class PostMasonryGrid : ComponentBase, IDisposable
                         // Each post goes into the currently shortest column; ties go to the lowest
                         // index.
                         var columnIndex = 0;
-                        var columnTop = nextMasonry[0];
-                        for (var j = 1; j < gridSize; j++)
+                        var columnTop = columnHeights[0];
+                        for (var j = 1; j < columnCount; j++)
                         {
-                            if (nextMasonry[j] < columnTop)
+                            if (columnHeights[j] < columnTop)
                             {
                                 columnIndex = j;
-                                columnTop = nextMasonry[j];
+                                columnTop = columnHeights[j];
                             }
                         }
 
@@ -214,16 +214,16 @@ public class PostMasonryGrid : ComponentBase, IDisposable
                         _masonryPosition[post.Id] = new MasonryItem
                         {
                             Left = left + columnIndex * spacing,
-                            Top = nextMasonry[columnIndex],
+                            Top = columnHeights[columnIndex],
                             Width = columnWidth,
                             Height = rowHeight
                         };
 
-                        nextMasonry[columnIndex] += rowHeight + spacing;
+                        columnHeights[columnIndex] += rowHeight + spacing;
                     }
                 }
 
-                MasonryGridHeight = nextMasonry.Max();
+                MasonryGridHeight = columnHeights.Max();
             }
         }
         finally
