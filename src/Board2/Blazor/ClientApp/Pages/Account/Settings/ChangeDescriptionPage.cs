@@ -66,10 +66,10 @@ public class ChangeDescriptionPage:ComponentBase
     {
         try
         {
-            var _user = UserStateService.GetUser();
-            if (_user != null)
+            var currentUser = UserStateService.GetUser();
+            if (currentUser != null)
             {
-                var user = await AccountService.GetById(_user.Id);
+                var user = await AccountService.GetById(currentUser.Id);
                 Model.Text = user?.Data?.Description;
             }
         }

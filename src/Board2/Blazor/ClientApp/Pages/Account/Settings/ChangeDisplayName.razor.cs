@@ -1,5 +1,9 @@
+using Core;
 using Core.Exceptions;
 using Auth.Common.Interfaces;
+using Board2.Blazor.ClientApp.Shared.Components;
+using Board2.Blazor.ClientApp.Shared.Headers;
+using Board2.Blazor.ClientApp.Shared.Layouts;
 using Board2.Shared.Common.Auth.Interfaces;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models.Abstract;
@@ -20,7 +24,7 @@ namespace Board2.Blazor.ClientApp.Pages.Account.Settings;
 /// to /account.
 /// </summary>
 [Authorize]
-[Layout(typeof(Board2.Blazor.ClientApp.Shared.Layouts.EmptyLayout))]
+[Layout(typeof(EmptyLayout))]
 [Route("/account/settings/display-name")]
 public class ChangeDisplayName : ComponentBase
 {
@@ -35,7 +39,7 @@ public class ChangeDisplayName : ComponentBase
     [Inject]
     public required IUserStateService UserStateService { get; set; }
 
-    private Core.ErrorDetails Error { get; set; }
+    private ErrorDetails Error { get; set; }
 
     public Exception Ex { get; set; }
 
@@ -107,7 +111,7 @@ public class ChangeDisplayName : ComponentBase
         builder.OpenElement(0, "header");
         builder.AddAttribute(1, "class", "app-header large");
         builder.AddAttribute(2, "b-vts26oo4mm");
-        builder.OpenComponent<Board2.Blazor.ClientApp.Shared.Headers.BackHeader>(3);
+        builder.OpenComponent<BackHeader>(3);
         builder.AddAttribute(4, "Title", "Display Name");
         builder.AddAttribute(5, "BackUrl", "/account");
         builder.CloseComponent();
@@ -124,7 +128,7 @@ public class ChangeDisplayName : ComponentBase
         // life of the page.
         if (Ex != null)
         {
-            builder.OpenComponent<Board2.Blazor.ClientApp.Shared.Components.PageError>(13);
+            builder.OpenComponent<PageError>(13);
             builder.AddAttribute(14, "Exception", Ex);
             builder.AddAttribute(15, "CanReloadPage", true);
             builder.CloseComponent();
@@ -135,7 +139,7 @@ public class ChangeDisplayName : ComponentBase
             builder.AddAttribute(17, "class", "root");
             builder.AddAttribute(18, "b-vts26oo4mm");
             builder.OpenComponent<EditForm>(19);
-            builder.AddAttribute(20, "Model", (object)Model);
+            builder.AddAttribute(20, "Model", Model);
             builder.AddAttribute(21, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, OnForm));
             // The form body is rebuilt on each render, so Error and IsLoading changes show up
             // without any extra wiring.
@@ -149,7 +153,7 @@ public class ChangeDisplayName : ComponentBase
                 formBuilder.AddAttribute(26, "Label", "Display Name");
                 formBuilder.AddAttribute(27, "ValidationFor", (Expression<Func<string>>)(() => Model.DisplayName));
                 formBuilder.AddAttribute(28, "Value", Model.DisplayName);
-                formBuilder.AddAttribute(29, "ValueChanged", EventCallback.Factory.Create<string>(this, (string value) => Model.DisplayName = value));
+                formBuilder.AddAttribute(29, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Model.DisplayName = value));
                 formBuilder.AddAttribute(30, "ValueExpression", (Expression<Func<string>>)(() => Model.DisplayName));
                 formBuilder.CloseComponent();
                 formBuilder.AddMarkupContent(31, "\n\n                    ");

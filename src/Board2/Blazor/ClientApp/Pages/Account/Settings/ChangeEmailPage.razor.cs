@@ -1,3 +1,4 @@
+using Core;
 using Core.Exceptions;
 using Core.Models;
 using Auth.Common.Interfaces;
@@ -5,6 +6,8 @@ using Auth.Common.Models;
 using Board2.API;
 using Board2.Blazor.ClientApp.Extensions;
 using Board2.Blazor.ClientApp.Services;
+using Board2.Blazor.ClientApp.Shared.Headers;
+using Board2.Blazor.ClientApp.Shared.Layouts;
 using Board2.Shared.Common.Auth.Interfaces;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models;
@@ -40,13 +43,13 @@ public class ChangeEmailModel
 /// mailbox, so this page just shows a notice after the request.
 /// </summary>
 [Authorize]
-[Layout(typeof(Board2.Blazor.ClientApp.Shared.Layouts.EmptyLayout))]
+[Layout(typeof(EmptyLayout))]
 [Route("/account/settings/email")]
 public class ChangeEmailPage : ComponentBase
 {
     public ChangeEmailModel Model { get; set; } = new ChangeEmailModel();
     public bool IsLoading { get; set; }
-    private Core.ErrorDetails Error { get; set; }
+    private ErrorDetails Error { get; set; }
 
     public bool IsSuccess { get; set; }
 
@@ -119,7 +122,7 @@ public class ChangeEmailPage : ComponentBase
         builder.OpenElement(0, "header");
         builder.AddAttribute(1, "class", "app-header large");
         builder.AddAttribute(2, "b-3jdptpsoro");
-        builder.OpenComponent<Board2.Blazor.ClientApp.Shared.Headers.BackHeader>(3);
+        builder.OpenComponent<BackHeader>(3);
         builder.AddAttribute(4, "Title", "Email");
         builder.AddAttribute(5, "BackUrl", "/account");
         builder.CloseComponent();
@@ -149,7 +152,7 @@ public class ChangeEmailPage : ComponentBase
         else
         {
             builder.OpenComponent<EditForm>(22);
-            builder.AddAttribute(23, "Model", (object)Model);
+            builder.AddAttribute(23, "Model", Model);
             builder.AddAttribute(24, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, OnSubmit));
             builder.AddAttribute(25, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder =>
             {
@@ -161,7 +164,7 @@ public class ChangeEmailPage : ComponentBase
                 formBuilder.AddAttribute(29, "Label", "New email");
                 formBuilder.AddAttribute(30, "ValidationFor", (Expression<Func<string>>)(() => Model.Email));
                 formBuilder.AddAttribute(31, "Value", Model.Email);
-                formBuilder.AddAttribute(32, "ValueChanged", EventCallback.Factory.Create<string>(this, (string value) => Model.Email = value));
+                formBuilder.AddAttribute(32, "ValueChanged", EventCallback.Factory.Create<string>(this, value => Model.Email = value));
                 formBuilder.AddAttribute(33, "ValueExpression", (Expression<Func<string>>)(() => Model.Email));
                 formBuilder.CloseComponent();
                 formBuilder.AddMarkupContent(34, "\n\n                    ");

@@ -1,5 +1,8 @@
 using Auth.Common.Interfaces;
 using Board2.Blazor.ClientApp.Extensions;
+using Board2.Blazor.ClientApp.Shared.Components;
+using Board2.Blazor.ClientApp.Shared.Headers;
+using Board2.Blazor.ClientApp.Shared.Layouts;
 using Board2.Shared.Common.Auth.Interfaces;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models;
@@ -19,7 +22,7 @@ namespace Board2.Blazor.ClientApp.Pages.Account.Settings;
 /// something.
 /// </summary>
 [Authorize]
-[Layout(typeof(Board2.Blazor.ClientApp.Shared.Layouts.EmptyLayout))]
+[Layout(typeof(EmptyLayout))]
 [Route("/account/settings/links")]
 public class ChangeLinksPage : ComponentBase
 {
@@ -109,7 +112,7 @@ public class ChangeLinksPage : ComponentBase
         builder.OpenElement(0, "header");
         builder.AddAttribute(1, "class", "app-header large");
         builder.AddAttribute(2, "b-1cmadgpha6");
-        builder.OpenComponent<Board2.Blazor.ClientApp.Shared.Headers.BackHeader>(3);
+        builder.OpenComponent<BackHeader>(3);
         builder.AddAttribute(4, "Title", "Links");
         builder.AddAttribute(5, "BackUrl", "/account");
         builder.CloseComponent();
@@ -127,8 +130,8 @@ public class ChangeLinksPage : ComponentBase
 
         if (User != null)
         {
-            builder.OpenComponent<Board2.Blazor.ClientApp.Shared.Components.ExternalLinkGroup>(16);
-            builder.AddAttribute(17, "Links", (object)Urls);
+            builder.OpenComponent<ExternalLinkGroup>(16);
+            builder.AddAttribute(17, "Links", Urls);
             builder.AddAttribute(18, "IsEditMode", true);
             builder.AddAttribute(19, "Changed", EventCallback.Factory.Create<string[]>(this, LinksChanged));
             builder.CloseComponent();
