@@ -8,6 +8,7 @@ using Board2.Shared.Interfaces;
 using Board2.Shared.Models;
 using CoreUtils.Extensions;
 using Renrorix.Blazor.UI.Controls.Interfaces;
+using Renrorix.Blazor.UI.Controls.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 
@@ -93,7 +94,7 @@ public partial class AdminContactRequests : ComponentBase
     /// <summary>
     /// Values map to the filter: null lists all, true processed only, false unprocessed only.
     /// </summary>
-    public List<Renrorix.Blazor.UI.Controls.Models.AppRadioGroupItem<bool?>> Types { get; set; } =
+    public List<AppRadioGroupItem<bool?>> Types { get; set; } =
     new()
     {
         new()

@@ -51,7 +51,7 @@ public class EditGeoCondition : ComponentBase
     /// follow the order of App.Countries, not the order codes were added, and codes with no match
     /// in App.Countries are not shown.
     /// </summary>
-    private List<CountryInfo> GetCountryList
+    private List<CountryInfo> SelectedCountries
     {
         get
         {
@@ -120,7 +120,7 @@ public class EditGeoCondition : ComponentBase
             builder.AddAttribute(29, "class", "mt-8 flow-root");
             // Each chip shares sequence numbers inside the loop; removing a chip shifts later ones
             // by position.
-            foreach (var country in GetCountryList)
+            foreach (var country in SelectedCountries)
             {
                 builder.OpenComponent<AppChip>(30);
                 builder.AddAttribute(31, "InnerClass", "mr-8 mb-8 left");

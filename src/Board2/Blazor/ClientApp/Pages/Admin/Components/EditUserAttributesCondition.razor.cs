@@ -101,16 +101,16 @@ public class EditUserAttributesCondition : ComponentBase
     public void Switch(UserAttribute attribute)
     {
         if (Model.Conditions == null) return;
-        var exUserAttribute = new List<UserAttribute>(Model.Conditions.UserAttributes ?? Array.Empty<UserAttribute>());
+        var existingAttributes = new List<UserAttribute>(Model.Conditions.UserAttributes ?? Array.Empty<UserAttribute>());
         if (IsSelected(attribute))
         {
-            Model.Conditions.UserAttributes = exUserAttribute.Where(e => e != attribute).ToArray();
+            Model.Conditions.UserAttributes = existingAttributes.Where(e => e != attribute).ToArray();
             return;
         }
 
-        exUserAttribute.Add(attribute);
+        existingAttributes.Add(attribute);
         // Distinct keeps the array free of duplicates even if the source array already held
         // repeats.
-        Model.Conditions.UserAttributes = exUserAttribute.Distinct().ToArray();
+        Model.Conditions.UserAttributes = existingAttributes.Distinct().ToArray();
     }
 }
