@@ -55,14 +55,14 @@ namespace Board2.Blazor.ClientApp.Pages.Auth {
         public async Task OnLogin() {
             IsLoading = true;
             try {
-                var _ = await UserService.SignIn(new AuthRequest {
+                var user = await UserService.SignIn(new AuthRequest {
                     Email = Model.Email,
                     Password = Model.Password
                 });
 
                 // The user is saved before navigating, so the target page already sees the
                 // signed-in state.
-                await UserStateService.SaveUser(_);
+                await UserStateService.SaveUser(user);
 
                 NavigationManager.NavigateTo("/", false, false);
             }

@@ -60,14 +60,14 @@ namespace Board2.Blazor.ClientApp.Pages.Auth {
                 }
                 // Only ApiException from this call is shown as a form error; other exceptions
                 // propagate after IsLoading is reset.
-                var _ = await UserService.SignUp(new AuthRequest {
+                var user = await UserService.SignUp(new AuthRequest {
                     Email = Model.Email,
                     Password = Model.Password
                 });
 
                 // Saving the user before navigating lets the home page read the new signed-in
                 // state.
-                await UserStateService.SaveUser(_);
+                await UserStateService.SaveUser(user);
 
                 NavigationManager.NavigateTo("/", false, false);
             }
