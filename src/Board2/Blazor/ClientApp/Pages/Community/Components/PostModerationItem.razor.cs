@@ -29,7 +29,7 @@ public class PostModerationItem : ComponentBase
 
 		builder.OpenElement(3, "div");
 		builder.AddAttribute(4, "class", "background");
-		builder.AddAttribute(5, "style", GetPlaylistImageBackground());
+		builder.AddAttribute(5, "style", GetThumbnailBackground());
 		builder.AddAttribute(6, ScopeAttribute);
 
 		// The warning banner appears only when Error has visible text; empty or whitespace-only
@@ -110,7 +110,7 @@ public class PostModerationItem : ComponentBase
 		builder.CloseElement();
 	}
 
-	private string GetPlaylistImageBackground()
+	private string GetThumbnailBackground()
 	{
 		// The thumbnail path is put inside a quoted CSS url(), so the whole string becomes the
 		// inline style value.
