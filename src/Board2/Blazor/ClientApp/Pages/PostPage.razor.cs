@@ -222,9 +222,9 @@ public class PostPage : ComponentBase, IDisposable
                     builder.AddContent(25, "Post status: ");
                     builder.OpenElement(26, "b");
                     builder.AddAttribute(27, CssScope);
-                    // Boxed to object so the enum renders through its name, e.g. an unlisted
-                    // status shows its member name.
-                    builder.AddContent(28, (object)Post.Status);
+                    // The enum goes through the object overload, so it renders through its name,
+                    // e.g. an unlisted status shows its member name.
+                    builder.AddContent(28, Post.Status);
                     builder.CloseElement();
                     builder.CloseElement();
                     break;

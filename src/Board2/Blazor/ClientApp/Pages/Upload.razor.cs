@@ -93,8 +93,7 @@ public class Upload : ComponentBase
                 return;
             }
 
-            var tags = TagCollection.Tags;
-            var selectedTags = tags;
+            var selectedTags = TagCollection.Tags;
             var links = LinkGroup.Links;
             
             // The same limit is passed to OpenReadStream, whose own default would reject much
