@@ -231,7 +231,7 @@ public class BestPosts : ComponentBase
         builder.AddAttribute(12, "b-ady3356mzz");
 
         builder.OpenElement(13, "button");
-        builder.AddAttribute(14, "onclick", new Action(() => ChangeSort(PostSortBy.TopRated)));
+        builder.AddAttribute(14, "onclick", () => ChangeSort(PostSortBy.TopRated));
         builder.AddAttribute(15, "class", TabClass(PostSortBySelected(PostSortBy.TopRated)));
         builder.AddAttribute(16, "b-ady3356mzz");
         builder.AddMarkupContent(17, "<span b-ady3356mzz>Top rated</span>");
@@ -239,7 +239,7 @@ public class BestPosts : ComponentBase
         builder.AddMarkupContent(18, "\n            ");
 
         builder.OpenElement(19, "button");
-        builder.AddAttribute(20, "onclick", new Action(() => ChangeSort(PostSortBy.MostViewed)));
+        builder.AddAttribute(20, "onclick", () => ChangeSort(PostSortBy.MostViewed));
         builder.AddAttribute(21, "class", TabClass(PostSortBySelected(PostSortBy.MostViewed)));
         builder.AddAttribute(22, "b-ady3356mzz");
         builder.AddMarkupContent(23, "<span b-ady3356mzz>Most viewed</span>");
@@ -257,7 +257,7 @@ public class BestPosts : ComponentBase
         builder.AddAttribute(30, "b-ady3356mzz");
 
         builder.OpenElement(31, "button");
-        builder.AddAttribute(32, "onclick", new Action(() => ChangeTimeRange(BestPostProvider.TimeRange.Daily)));
+        builder.AddAttribute(32, "onclick", () => ChangeTimeRange(BestPostProvider.TimeRange.Daily));
         builder.AddAttribute(33, "class", TabClass(TimeRangeSelected(BestPostProvider.TimeRange.Daily)));
         builder.AddAttribute(34, "b-ady3356mzz");
         builder.AddMarkupContent(35, "<span b-ady3356mzz>Daily</span>");
@@ -265,7 +265,7 @@ public class BestPosts : ComponentBase
         builder.AddMarkupContent(36, "\n            ");
 
         builder.OpenElement(37, "button");
-        builder.AddAttribute(38, "onclick", new Action(() => ChangeTimeRange(BestPostProvider.TimeRange.Weekly)));
+        builder.AddAttribute(38, "onclick", () => ChangeTimeRange(BestPostProvider.TimeRange.Weekly));
         builder.AddAttribute(39, "class", TabClass(TimeRangeSelected(BestPostProvider.TimeRange.Weekly)));
         builder.AddAttribute(40, "b-ady3356mzz");
         builder.AddMarkupContent(41, "<span b-ady3356mzz>Weekly</span>");
@@ -273,7 +273,7 @@ public class BestPosts : ComponentBase
         builder.AddMarkupContent(42, "\n            ");
 
         builder.OpenElement(43, "button");
-        builder.AddAttribute(44, "onclick", new Action(() => ChangeTimeRange(BestPostProvider.TimeRange.Monthly)));
+        builder.AddAttribute(44, "onclick", () => ChangeTimeRange(BestPostProvider.TimeRange.Monthly));
         builder.AddAttribute(45, "class", TabClass(TimeRangeSelected(BestPostProvider.TimeRange.Monthly)));
         builder.AddAttribute(46, "b-ady3356mzz");
         builder.AddMarkupContent(47, "<span b-ady3356mzz>Monthly</span>");
@@ -281,7 +281,7 @@ public class BestPosts : ComponentBase
         builder.AddMarkupContent(48, "\n            ");
 
         builder.OpenElement(49, "button");
-        builder.AddAttribute(50, "onclick", new Action(() => ChangeTimeRange(BestPostProvider.TimeRange.AllTime)));
+        builder.AddAttribute(50, "onclick", () => ChangeTimeRange(BestPostProvider.TimeRange.AllTime));
         builder.AddAttribute(51, "class", TabClass(TimeRangeSelected(BestPostProvider.TimeRange.AllTime)));
         builder.AddAttribute(52, "b-ady3356mzz");
         builder.AddMarkupContent(53, "<span b-ady3356mzz>All time</span>");
