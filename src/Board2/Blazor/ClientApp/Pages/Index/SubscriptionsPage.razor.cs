@@ -6,6 +6,7 @@ using Renrorix.Blazor.UI.Controls.Interfaces;
 using Microsoft.AspNetCore.Components;
 using System;
 using System.Threading.Tasks;
+using Core.Models.Auth;
 
 namespace Board2.Blazor.ClientApp.Pages.Index;
 
@@ -19,7 +20,7 @@ public partial class SubscriptionsPage : ComponentBase
 
     public PostProviderBase PostProvider { get; set; }
 
-    public Core.Models.Auth.UserShort CurrentUser { get; set; }
+    public UserShort CurrentUser { get; set; }
 
     protected override async Task OnInitializedAsync()
     {

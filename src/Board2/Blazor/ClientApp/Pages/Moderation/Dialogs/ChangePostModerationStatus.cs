@@ -4,6 +4,7 @@ using Renrorix.Blazor.UI.Controls.Interfaces;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
+using Renrorix.Blazor.UI.Controls.Modals;
 
 namespace Board2.Blazor.ClientApp.Pages.Moderation.Dialogs;
 
@@ -11,7 +12,7 @@ namespace Board2.Blazor.ClientApp.Pages.Moderation.Dialogs;
 /// Modal for one post; Data is the post id passed to the moderation service for both the lookup and
 /// the update.
 /// </summary>
-public class ChangePostModerationStatus : Renrorix.Blazor.UI.Controls.Modals.DialogWithData<int>
+public class ChangePostModerationStatus : DialogWithData<int>
 {
     [Inject]
     public required IToastService ToastService { get; set; }

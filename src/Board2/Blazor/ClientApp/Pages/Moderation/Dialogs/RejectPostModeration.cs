@@ -5,13 +5,14 @@ using Renrorix.Blazor.UI.Controls.Interfaces;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
+using Renrorix.Blazor.UI.Controls.Modals;
 
 namespace Board2.Blazor.ClientApp.Pages.Moderation.Dialogs;
 
 /// <summary>
 /// Modal that rejects the post identified by Data; a non-blank reason is required.
 /// </summary>
-public class RejectPostModeration : Renrorix.Blazor.UI.Controls.Modals.DialogWithData<int>
+public class RejectPostModeration : DialogWithData<int>
 {
     [Inject]
     public required IPostModerationService PostModerationService { get; set; }

@@ -29,7 +29,7 @@ public class UserProfile : ComponentBase
     [Inject] public required IUserStateService UserStateService { get; set; }
     [Inject] public required NavigationManager NavigationManager { get; set; }
     [Inject] public required IDialogService DialogService { get; set; }
-    [Parameter, EditorRequired] public required Board2.Shared.Models.User User { get; set; }
+    [Parameter, EditorRequired] public required User User { get; set; }
     [Parameter] public RenderFragment? ChildContent { get; set; }
 
     /// <summary>
