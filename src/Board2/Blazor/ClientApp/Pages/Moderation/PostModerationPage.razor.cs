@@ -53,8 +53,8 @@ namespace Board2.Blazor.ClientApp.Pages.Moderation
             get
             {
                 // Before Model loads, the count falls back to 0, giving "Vote down (0)".
-                var c = Model?.Current.VotesDown ?? 0;
-                return $"Vote down ({c})";
+                var votes = Model?.Current.VotesDown ?? 0;
+                return $"Vote down ({votes})";
             }
         }
 
@@ -62,8 +62,8 @@ namespace Board2.Blazor.ClientApp.Pages.Moderation
         {
             get
             {
-                var c = Model?.Current.VotesUp ?? 0;
-                return $"Vote up ({c})";
+                var votes = Model?.Current.VotesUp ?? 0;
+                return $"Vote up ({votes})";
             }
         }
 
@@ -231,10 +231,10 @@ namespace Board2.Blazor.ClientApp.Pages.Moderation
                 // they are, and the titles show the server totals, for example "Vote up (4)".
                 if (Model != null)
                 {
-                    var p = await PostModeration.Get(Id);
+                    var updated = await PostModeration.Get(Id);
 
-                    Model.Current.VotesDown = p.VotesDown;
-                    Model.Current.VotesUp = p.VotesUp;
+                    Model.Current.VotesDown = updated.VotesDown;
+                    Model.Current.VotesUp = updated.VotesUp;
                 }
             }
             catch (Exception ex)
