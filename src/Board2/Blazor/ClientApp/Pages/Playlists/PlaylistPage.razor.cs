@@ -117,12 +117,12 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
             // as long as the page.
             using (var scope = ServiceScopeFactory.CreateScope())
             {
-                var sPlaylistLike = scope.ServiceProvider.GetRequiredService<IUserRelationService<PlaylistLike>>();
+                var playlistLikeService = scope.ServiceProvider.GetRequiredService<IUserRelationService<PlaylistLike>>();
 
                 if (isLike)
-                    await sPlaylistLike.Add(PlaylistId.Value, currentUser.Id);
+                    await playlistLikeService.Add(PlaylistId.Value, currentUser.Id);
                 else
-                    await sPlaylistLike.Remove(PlaylistId.Value, currentUser.Id);
+                    await playlistLikeService.Remove(PlaylistId.Value, currentUser.Id);
             }
 
             #endregion
@@ -165,15 +165,15 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
             if (Model == null)
                 return null;
 
-            var p = Model.LastPost;
-            if (p == null)
+            var lastPost = Model.LastPost;
+            if (lastPost == null)
                 return null;
 
-            if (p.Has(PostFileType.PreviewImageBig))
-                return PostFileResolver.GetUrl(p, PostFileType.PreviewImageBig);
+            if (lastPost.Has(PostFileType.PreviewImageBig))
+                return PostFileResolver.GetUrl(lastPost, PostFileType.PreviewImageBig);
 
-            if (p.Has(PostFileType.PreviewImageMedium))
-                return PostFileResolver.GetUrl(p, PostFileType.PreviewImageMedium);
+            if (lastPost.Has(PostFileType.PreviewImageMedium))
+                return PostFileResolver.GetUrl(lastPost, PostFileType.PreviewImageMedium);
 
             return null;
         }
@@ -206,8 +206,8 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
 
                 // The route value may carry a slug after the id, so only the text before the first
                 // dash is parsed: "75-slug" gives 75, and "abc" fails parsing and shows not found.
-                var split = PlaylistIdStr.Split("-")[0]; // 75-slug
-                if (!int.TryParse(split, out int id))
+                var idPart = PlaylistIdStr.Split("-")[0]; // 75-slug
+                if (!int.TryParse(idPart, out int id))
                     return;
 
                 var currentUser = UserStateService.User;
@@ -255,9 +255,9 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
                     {
                         using (var scope = ServiceScopeFactory.CreateScope())
                         {
-                            var sPlaylistLike = scope.ServiceProvider.GetRequiredService<IUserRelationService<PlaylistLike>>();
+                            var playlistLikeService = scope.ServiceProvider.GetRequiredService<IUserRelationService<PlaylistLike>>();
                             // Also cached per id, as the playlist entry.
-                            IsLiked = await Cache.Get($"/playlist_IsLiked/{id}", async () => await sPlaylistLike.Exists(id, currentUser.Id));
+                            IsLiked = await Cache.Get($"/playlist_IsLiked/{id}", async () => await playlistLikeService.Exists(id, currentUser.Id));
                         }
                     }
                 }
@@ -286,15 +286,15 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
         {
             // The post count is shown even at zero, while comment and follower counts appear only
             // when positive.
-            var postsC = Model != null ? $" ({Model.Items})" : "";
-            var commentsC = Model != null && Model.Comments > 0 ? $" ({Model.Comments})" : "";
-            var followersC = Model != null && Model.Followers > 0 ? $" ({Model.Followers})" : "";
+            var postsCountText = Model != null ? $" ({Model.Items})" : "";
+            var commentsCountText = Model != null && Model.Comments > 0 ? $" ({Model.Comments})" : "";
+            var followersCountText = Model != null && Model.Followers > 0 ? $" ({Model.Followers})" : "";
 
             return new List<AppTabsItem>
             {
-                new($"Posts{postsC}", $"/playlist/{PlaylistIdStr}"),
-                new($"Comments{commentsC}", $"/playlist/{PlaylistIdStr}/comments"),
-                new($"Followers{followersC}", $"/playlist/{PlaylistIdStr}/followers"),
+                new($"Posts{postsCountText}", $"/playlist/{PlaylistIdStr}"),
+                new($"Comments{commentsCountText}", $"/playlist/{PlaylistIdStr}/comments"),
+                new($"Followers{followersCountText}", $"/playlist/{PlaylistIdStr}/followers"),
             };
         }
 
@@ -381,79 +381,79 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
             builder.AddAttribute(19, "User", Model.User);
             builder.AddAttribute(20, "BackgroundImageRatio", 40);
             builder.AddAttribute(21, "BackgroundImage", GetPlaylistImage());
-            builder.AddAttribute(22, "Actions", (RenderFragment)(actions =>
+            builder.AddAttribute(22, "Actions", (RenderFragment)(actionsBuilder =>
             {
                 // The owner sees Edit instead of Follow, so owners cannot follow their own
                 // playlist from here.
                 if (CanEdit)
                 {
-                    actions.OpenComponent<AppButton>(23);
-                    actions.AddAttribute(24, "Style", AppButtonStyle.Secondary);
-                    actions.AddAttribute(25, "Text", "Edit");
-                    actions.AddAttribute(26, "Click", EventCallback.Factory.Create(this, Edit));
-                    actions.CloseComponent();
+                    actionsBuilder.OpenComponent<AppButton>(23);
+                    actionsBuilder.AddAttribute(24, "Style", AppButtonStyle.Secondary);
+                    actionsBuilder.AddAttribute(25, "Text", "Edit");
+                    actionsBuilder.AddAttribute(26, "Click", EventCallback.Factory.Create(this, Edit));
+                    actionsBuilder.CloseComponent();
                 }
                 else
                 {
-                    actions.OpenComponent<FollowButton<PlaylistFollow>>(27);
-                    actions.AddAttribute(28, "TargetId", Model.Id);
-                    actions.CloseComponent();
+                    actionsBuilder.OpenComponent<FollowButton<PlaylistFollow>>(27);
+                    actionsBuilder.AddAttribute(28, "TargetId", Model.Id);
+                    actionsBuilder.CloseComponent();
                 }
 
                 // A zero count shows the icon with no number.
                 var likes = Model.Likes > 0 ? Model.Likes.ToString() : null;
                 if (IsLiked)
                 {
-                    actions.OpenComponent<AppChipButton>(29);
-                    actions.AddAttribute(30, "Icon", "favorite");
-                    actions.AddAttribute(31, "Title", likes);
-                    actions.AddAttribute(32, "CssClass", "mr-12");
-                    actions.AddAttribute(33, "Click", EventCallback.Factory.Create(this, UnLike));
-                    actions.CloseComponent();
+                    actionsBuilder.OpenComponent<AppChipButton>(29);
+                    actionsBuilder.AddAttribute(30, "Icon", "favorite");
+                    actionsBuilder.AddAttribute(31, "Title", likes);
+                    actionsBuilder.AddAttribute(32, "CssClass", "mr-12");
+                    actionsBuilder.AddAttribute(33, "Click", EventCallback.Factory.Create(this, UnLike));
+                    actionsBuilder.CloseComponent();
                 }
                 else
                 {
-                    actions.OpenComponent<AppChipButton>(34);
-                    actions.AddAttribute(35, "Icon", "favorite_border");
-                    actions.AddAttribute(36, "Title", likes);
-                    actions.AddAttribute(37, "CssClass", "mr-12");
-                    actions.AddAttribute(38, "Click", EventCallback.Factory.Create(this, Like));
-                    actions.CloseComponent();
+                    actionsBuilder.OpenComponent<AppChipButton>(34);
+                    actionsBuilder.AddAttribute(35, "Icon", "favorite_border");
+                    actionsBuilder.AddAttribute(36, "Title", likes);
+                    actionsBuilder.AddAttribute(37, "CssClass", "mr-12");
+                    actionsBuilder.AddAttribute(38, "Click", EventCallback.Factory.Create(this, Like));
+                    actionsBuilder.CloseComponent();
                 }
             }));
-            builder.AddAttribute(39, "Title", (RenderFragment)(title =>
+            builder.AddAttribute(39, "Title", (RenderFragment)(titleBuilder =>
             {
-                title.AddContent(40, Model.Title);
+                titleBuilder.AddContent(40, Model.Title);
             }));
-            builder.AddAttribute(41, "SubTitle", (RenderFragment)(subTitle =>
+            builder.AddAttribute(41, "SubTitle", (RenderFragment)(subTitleBuilder =>
             {
-                subTitle.AddContent(42, "By ");
+                subTitleBuilder.AddContent(42, "By ");
                 // Raw markup bypasses the scope attribute added by the builder, so the scope is
                 // written into the string by hand.
-                subTitle.AddMarkupContent(43, "<span class=\"b-text-primary\" b-o294p0jbls>@</span>");
-                subTitle.OpenElement(44, "a");
-                subTitle.AddAttribute(45, "class", "b-text-primary");
-                subTitle.AddAttribute(46, "href", UrlHelper.GetUrl(Model.User));
-                subTitle.AddAttribute(47, CssScope);
-                subTitle.AddContent(48, Model.User.DisplayName);
-                subTitle.CloseElement();
+                subTitleBuilder.AddMarkupContent(43, "<span class=\"b-text-primary\" b-o294p0jbls>@</span>");
+                subTitleBuilder.OpenElement(44, "a");
+                subTitleBuilder.AddAttribute(45, "class", "b-text-primary");
+                subTitleBuilder.AddAttribute(46, "href", UrlHelper.GetUrl(Model.User));
+                subTitleBuilder.AddAttribute(47, CssScope);
+                subTitleBuilder.AddContent(48, Model.User.DisplayName);
+                subTitleBuilder.CloseElement();
             }));
-            builder.AddAttribute(49, "Description", (RenderFragment)(description =>
+            builder.AddAttribute(49, "Description", (RenderFragment)(descriptionBuilder =>
             {
                 if (!string.IsNullOrWhiteSpace(Model.Description))
                 {
-                    description.OpenElement(50, "div");
-                    description.AddAttribute(51, "class", "mb-8");
-                    description.AddAttribute(52, CssScope);
-                    description.AddContent(53, Model.Description);
-                    description.CloseElement();
+                    descriptionBuilder.OpenElement(50, "div");
+                    descriptionBuilder.AddAttribute(51, "class", "mb-8");
+                    descriptionBuilder.AddAttribute(52, CssScope);
+                    descriptionBuilder.AddContent(53, Model.Description);
+                    descriptionBuilder.CloseElement();
                 }
             }));
-            builder.AddAttribute(54, "BottomActions", (RenderFragment)(bottomActions =>
+            builder.AddAttribute(54, "BottomActions", (RenderFragment)(bottomActionsBuilder =>
             {
-                bottomActions.OpenComponent<AppTabs>(55);
-                bottomActions.AddAttribute(56, "Tabs", GetNavLinks());
-                bottomActions.CloseComponent();
+                bottomActionsBuilder.OpenComponent<AppTabs>(55);
+                bottomActionsBuilder.AddAttribute(56, "Tabs", GetNavLinks());
+                bottomActionsBuilder.CloseComponent();
             }));
             builder.CloseComponent();
 
