@@ -15,28 +15,28 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists.Components
         /// Captured reference to the list so the child content can read the items it has loaded; it
         /// is null on the first render, which then draws no rows.
         /// </summary>
-        private LoadableItemsUserRelations<PlaylistFollow>? UiElement;
+        private LoadableItemsUserRelations<PlaylistFollow>? _relationsList;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<LoadableItemsUserRelations<PlaylistFollow>>(0);
             builder.AddAttribute(1, "Type", UserRelationLoadableItemsProviderType.ByTarget);
             builder.AddAttribute(2, "Id", PlaylistId);
-            builder.AddAttribute(3, "ChildContent", (RenderFragment)(content =>
+            builder.AddAttribute(3, "ChildContent", (RenderFragment)(childBuilder =>
             {
-                if (UiElement != null)
+                if (_relationsList != null)
                 {
-                    foreach (var follow in UiElement.Items)
+                    foreach (var follow in _relationsList.Items)
                     {
-                        content.OpenComponent<UserShortInfo>(4);
-                        content.AddAttribute(5, "User", follow.User);
-                        content.CloseComponent();
+                        childBuilder.OpenComponent<UserShortInfo>(4);
+                        childBuilder.AddAttribute(5, "User", follow.User);
+                        childBuilder.CloseComponent();
                     }
                 }
             }));
             // The capture has to come after the attributes and before the close of the same
             // component.
-            builder.AddComponentReferenceCapture(6, value => UiElement = (LoadableItemsUserRelations<PlaylistFollow>)value);
+            builder.AddComponentReferenceCapture(6, value => _relationsList = (LoadableItemsUserRelations<PlaylistFollow>)value);
             builder.CloseComponent();
         }
     }

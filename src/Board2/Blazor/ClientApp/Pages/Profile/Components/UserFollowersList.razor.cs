@@ -15,7 +15,7 @@ public class UserFollowersList : ComponentBase
 {
     [Parameter, EditorRequired] public int UserId { get; set; }
     
-    private LoadableItemsUserRelations<UserFollow>? UiElement;
+    private LoadableItemsUserRelations<UserFollow>? _relationsList;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -24,11 +24,11 @@ public class UserFollowersList : ComponentBase
         builder.AddAttribute(2, "Id", UserId);
         builder.AddAttribute(3, "ChildContent", (RenderFragment)(childBuilder =>
         {
-            // UiElement is set by the reference capture only after the first render, so the first
-            // pass renders nothing. Items appear on later renders of the loadable list.
-            if (UiElement != null)
+            // _relationsList is set by the reference capture only after the first render, so the
+            // first pass renders nothing. Items appear on later renders of the loadable list.
+            if (_relationsList != null)
             {
-                foreach (var follow in UiElement.Items)
+                foreach (var follow in _relationsList.Items)
                 {
                     childBuilder.OpenComponent<UserShortInfo>(4);
                     childBuilder.AddAttribute(5, "User", follow.User);
@@ -36,7 +36,7 @@ public class UserFollowersList : ComponentBase
                 }
             }
         }));
-        builder.AddComponentReferenceCapture(6, value => UiElement = (LoadableItemsUserRelations<UserFollow>)value);
+        builder.AddComponentReferenceCapture(6, value => _relationsList = (LoadableItemsUserRelations<UserFollow>)value);
         builder.CloseComponent();
     }
 }

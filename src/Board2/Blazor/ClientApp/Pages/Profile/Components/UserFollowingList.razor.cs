@@ -15,7 +15,7 @@ public class UserFollowingList : ComponentBase
 {
     [Parameter, EditorRequired] public int UserId { get; set; }
     
-    private LoadableItemsUserRelations<UserFollow>? UiElement;
+    private LoadableItemsUserRelations<UserFollow>? _relationsList;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -26,9 +26,9 @@ public class UserFollowingList : ComponentBase
         {
             // Null until the component reference is captured after the first render, so nothing
             // lists on that pass.
-            if (UiElement != null)
+            if (_relationsList != null)
             {
-                foreach (var follow in UiElement.Items)
+                foreach (var follow in _relationsList.Items)
                 {
                     childBuilder.OpenComponent<UserShortInfo>(4);
                     childBuilder.AddAttribute(5, "User", follow.Target);
@@ -36,7 +36,7 @@ public class UserFollowingList : ComponentBase
                 }
             }
         }));
-        builder.AddComponentReferenceCapture(6, value => UiElement = (LoadableItemsUserRelations<UserFollow>)value);
+        builder.AddComponentReferenceCapture(6, value => _relationsList = (LoadableItemsUserRelations<UserFollow>)value);
         builder.CloseComponent();
     }
 }
