@@ -119,8 +119,8 @@ namespace Board2.Blazor.ClientApp
                 {
                     try
                     {
-                        var gridView = await ApplicationStorage.Get<PostGridLayout?>("grid_view");
-                        var isLightTheme = await ApplicationStorage.Get<bool?>("IsLightTheme");
+                        var gridView = await ApplicationStorage.Get<PostGridLayout?>(AppApplicationStorageFields.GridView);
+                        var isLightTheme = await ApplicationStorage.Get<bool?>(AppApplicationStorageFields.IsLightTheme);
                         // A value missing from storage is reported as "None" instead of being left
                         // out.
                         await ClientAnalytics.TrackEvent("startup", "System",

@@ -122,7 +122,7 @@ public abstract class PostProviderBase : IPostProvider
         using (var scope = _factory.CreateScope())
         {
             var storage = scope.ServiceProvider.GetRequiredService<IApplicationStorage>();
-            var savedBlacklistType = await storage.Get<BlacklistType?>("post_search-tag_blacklist-type");
+            var savedBlacklistType = await storage.Get<BlacklistType?>(AppApplicationStorageFields.PostSearchTagBlacklistType);
             if (savedBlacklistType.HasValue)
             {
                 blacklistType = savedBlacklistType.Value;
