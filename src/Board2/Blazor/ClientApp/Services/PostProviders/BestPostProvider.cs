@@ -26,7 +26,7 @@ public class BestPostProvider : PostProviderBase
     {
     }
 
-    protected override int ProviderId => 3;
+    protected override int ProviderId => (int)PostProviderId.Best;
 
     public override string HumanName => "Best posts";
     protected override string GetNavData()

@@ -8,7 +8,7 @@ namespace Board2.Blazor.ClientApp.Services.PostProviders;
 public class BookmarksPostProvider : PostProviderBase
 {
     private readonly int _userId;
-    protected override int ProviderId => 6;
+    protected override int ProviderId => (int)PostProviderId.Bookmarks;
 
     public override string HumanName => "Bookmarks";
     

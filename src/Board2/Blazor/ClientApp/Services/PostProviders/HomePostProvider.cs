@@ -7,7 +7,7 @@ namespace Board2.Blazor.ClientApp.Services.PostProviders;
 
 public class HomePostProvider : PostProviderBase
 {
-    protected override int ProviderId => 0;
+    protected override int ProviderId => (int)PostProviderId.Root;
     public override string HumanName => "Home";
     public string? SelectedTag { get; set; }
     public int? UploaderId { get; set; }

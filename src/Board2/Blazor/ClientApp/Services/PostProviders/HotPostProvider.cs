@@ -15,7 +15,7 @@ public class HotPostProvider : PostProviderBase
         _type = type;
     }
 
-    protected override int ProviderId => 2;
+    protected override int ProviderId => (int)PostProviderId.Hot;
 
     public override string HumanName => "Hot posts";
     

@@ -8,7 +8,7 @@ namespace Board2.Blazor.ClientApp.Services.PostProviders;
 public class LikedPostProvider : PostProviderBase
 {
     private readonly int _userId;
-    protected override int ProviderId => 5;
+    protected override int ProviderId => (int)PostProviderId.Likes;
 
     public override string HumanName => "Bookmarks";
     

@@ -9,7 +9,7 @@ public class PlaylistPostProvider : PostProviderBase
 {
     private readonly int _playlistId;
     private readonly int? _requesterId;
-    protected override int ProviderId => 1;
+    protected override int ProviderId => (int)PostProviderId.Playlist;
 
     public override string HumanName => "Playlist";
     

@@ -10,7 +10,7 @@ namespace Board2.Blazor.ClientApp.Services.PostProviders;
 public class SubscriptionsPostProvider : PostProviderBase
 {
     private readonly int _currentUserId;
-    protected override int ProviderId => 4;
+    protected override int ProviderId => (int)PostProviderId.Subscriptions;
     public override string HumanName => "Subscriptions";
 
     public SubscriptionsPostProvider(IServiceScopeFactory factory, int currentUserId) : base(factory)
