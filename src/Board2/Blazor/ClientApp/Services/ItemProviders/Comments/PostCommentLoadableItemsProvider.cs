@@ -16,7 +16,7 @@ public class PostCommentLoadableItemsProvider<TComment> : LoadableItemsProviderB
     private int? _targetId;
 
 
-    public PostCommentLoadableItemsProvider(IServiceScopeFactory factory, int? targetId, int? parentId, bool includeTarget = false) : base(10)
+    public PostCommentLoadableItemsProvider(IServiceScopeFactory factory, int? targetId, int? parentId, bool includeTarget = false) : base(LoadableItemsProviderConstants.POST_COMMENTS)
     {
         _factory = factory;
         _targetId = targetId;

@@ -20,7 +20,7 @@ public class AddToPlaylistLoadableItemsProvider : LoadableItemsProviderBase<Play
     private readonly int _userId;
     private readonly int _postId;
 
-    public AddToPlaylistLoadableItemsProvider(IPlaylistService service, IPlaylistSearchService searchService, int userId, int postId) : base(20)
+    public AddToPlaylistLoadableItemsProvider(IPlaylistService service, IPlaylistSearchService searchService, int userId, int postId) : base(LoadableItemsProviderConstants.USER_PLAYLISTS)
     {
         _service = service;
         _searchService = searchService;

@@ -13,7 +13,7 @@ public abstract class PlaylistSortableItemsProvider : LoadableItemsProviderBase<
     public PlaylistSortBy SortBy { get; set; }
 
 
-    protected PlaylistSortableItemsProvider() : base(20)
+    protected PlaylistSortableItemsProvider() : base(LoadableItemsProviderConstants.PLAYLISTS)
     {
         
     }

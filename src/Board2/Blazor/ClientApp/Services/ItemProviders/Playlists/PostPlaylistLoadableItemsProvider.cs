@@ -14,7 +14,7 @@ public class PostPlaylistLoadableItemsProvider : LoadableItemsProviderBase<Playl
     private int _postId;
     private readonly int? _userId;
 
-    public PostPlaylistLoadableItemsProvider(IServiceScopeFactory factory, int postId, int? userId) : base(20)
+    public PostPlaylistLoadableItemsProvider(IServiceScopeFactory factory, int postId, int? userId) : base(LoadableItemsProviderConstants.POST_PLAYLISTS)
     {
         _factory = factory;
         _postId = postId;
