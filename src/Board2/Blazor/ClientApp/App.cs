@@ -1,4 +1,5 @@
 using System.Reflection;
+using Board2.Blazor.ClientApp.Models;
 using Board2.Blazor.ClientApp.Shared;
 using Board2.Blazor.ClientApp.Shared.Components;
 using Board2.Shared.Common.Auth.Interfaces;
@@ -123,7 +124,7 @@ namespace Board2.Blazor.ClientApp
                         var isLightTheme = await ApplicationStorage.Get<bool?>(AppApplicationStorageFields.IsLightTheme);
                         // A value missing from storage is reported as "None" instead of being left
                         // out.
-                        await ClientAnalytics.TrackEvent("startup", "System",
+                        await ClientAnalytics.TrackEvent("startup", ClientAnalyticsEventCategories.System,
                             new Dictionary<string, dynamic?>()
                             {
                                 { "grid_view", gridView?.ToString() ?? "None" },
