@@ -11,7 +11,7 @@ public interface IPostProvider
     public event Action FilterChanged;
 
     string GetPostLink(Post post);
-    void Init(SearchPostsResponse obj);
+    void Init(SearchPostsResponse response);
     SearchPostsRequest GetRequest();
     void Reset();
 

@@ -77,28 +77,28 @@ public abstract class PostProviderBase : IPostProvider
 
         // Nav parameters are joined with '&'; an empty ToNavString result with provider id 0 and
         // no nav data yields a bare post link.
-        var p = SearchModel.ToNavString();
+        var navQuery = SearchModel.ToNavString();
         if (ProviderId != 0)
         {
             // Provider id 0 adds no "pr" parameter.
-            p = string.Join('&', p, $"pr={ProviderId}");
+            navQuery = string.Join('&', navQuery, $"pr={ProviderId}");
         }
 
         var data = GetNavData();
         if (data != null)
         {
-            p = string.Join('&', p, $"d={data}");
+            navQuery = string.Join('&', navQuery, $"d={data}");
         }
 
-        return string.IsNullOrEmpty(p) ? $"/post/{post.Id}" : $"/post/{post.Id}?{p}";
+        return string.IsNullOrEmpty(navQuery) ? $"/post/{post.Id}" : $"/post/{post.Id}?{navQuery}";
     }
 
-    public void Init(SearchPostsResponse? obj)
+    public void Init(SearchPostsResponse? response)
     {
-        _cursor = obj?.Cursor;
+        _cursor = response?.Cursor;
         // A page shorter than Take means the end was reached; a null response leaves nothing more
         // to load.
-        CanLoadMore = (obj?.Items?.Count ?? 0) >= Take;
+        CanLoadMore = (response?.Items?.Count ?? 0) >= Take;
     }
 
     public SearchPostsRequest? GetRequest()
@@ -158,8 +158,8 @@ public abstract class PostProviderBase : IPostProvider
         request.WithPostData = WithData;
 
 
-        using var scope2 = _factory.CreateScope();
-        var service = scope2.ServiceProvider.GetRequiredService<IPostSearchService>();
+        using var searchScope = _factory.CreateScope();
+        var service = searchScope.ServiceProvider.GetRequiredService<IPostSearchService>();
         var response = await Search(service, request);
 
         _cursor = response?.Cursor;

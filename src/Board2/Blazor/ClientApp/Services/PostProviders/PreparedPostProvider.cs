@@ -49,7 +49,7 @@ public class PreparedPostProvider : IPostProvider
         return $"/post/{post.Id}";
     }
 
-    public void Init(SearchPostsResponse? obj)
+    public void Init(SearchPostsResponse? response)
     {
     }
 
