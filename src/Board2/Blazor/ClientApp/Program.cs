@@ -2,6 +2,7 @@ using Auth.Common.Interfaces;
 using BackgroundJobs.Client.Services;
 using BackgroundJobs.Shared.Interfaces;
 using Board2.API;
+using Board2.API.Services;
 using Board2.Blazor.ClientApp;
 using Board2.Blazor.ClientApp.Services;
 using Board2.Blazor.ClientApp.Services.State;
@@ -9,6 +10,7 @@ using Board2.Shared;
 using Board2.Shared.Common.Auth.Interfaces;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Interfaces.UI;
+using Board2.Shared.Models;
 using Board2.Shared.Services;
 using Board2.Shared.Settings;
 using Renrorix.Blazor.UI.Controls;
@@ -39,8 +41,8 @@ internal class Program
             .AddScoped<CacheState>()
             .AddScoped<AppUiEvents>()
             .AddScoped<IClientAnalytics, ClientAnalytics>()
-            .AddSingleton<IUserStateService, Board2.API.Services.ClientUserStateService>()
-            .AddSingleton<Auth.Common.Interfaces.IUserStateServiceBase<Board2.Shared.Models.User>>(provider => provider.GetRequiredService<IUserStateService>());
+            .AddSingleton<IUserStateService, ClientUserStateService>()
+            .AddSingleton<IUserStateServiceBase<User>>(provider => provider.GetRequiredService<IUserStateService>());
         builder.Services
             .AddTransient<IBackgroundJobsService, BackgroundJobsServiceClient>()
             .AddScoped<IPostFileResolver, PostFileResolver>();

@@ -1,4 +1,6 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.Extensions.Primitives;
 
 namespace Board2.Blazor.ClientApp.Extensions;
 
@@ -29,7 +31,7 @@ public static class NavigationManagerExtensions
         // StringValues.
         var uri = navManager.ToAbsoluteUri(navManager.Uri);
 
-        if(Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(uri.Query).TryGetValue(key, out var valueFromQueryString))
+        if(QueryHelpers.ParseQuery(uri.Query).TryGetValue(key, out var valueFromQueryString))
         {
             if(typeof(T) == typeof(int) && int.TryParse(valueFromQueryString, out var valueAsInt))
             {
@@ -57,17 +59,17 @@ public static class NavigationManagerExtensions
         return false;
     }
     
-    public static string ModifyQuery(this NavigationManager manager, Action<Dictionary<string, Microsoft.Extensions.Primitives.StringValues>> action)
+    public static string ModifyQuery(this NavigationManager manager, Action<Dictionary<string, StringValues>> action)
     {
         var uri = new Uri(manager.Uri);
         
         // The action edits the parsed key/value pairs in place before the query is rebuilt.
-        var query = Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(uri.Query) ?? new Dictionary<string, Microsoft.Extensions.Primitives.StringValues>();
+        var query = QueryHelpers.ParseQuery(uri.Query) ?? new Dictionary<string, StringValues>();
         
         action(query);
         
         // Keys and values are encoded again; a multi-value key is written once per value, e.g.
         // tag=a&tag=b.
-        return new UriBuilder(uri) { Query = Microsoft.AspNetCore.WebUtilities.QueryHelpers.AddQueryString("", query) }.ToString();
+        return new UriBuilder(uri) { Query = QueryHelpers.AddQueryString("", query) }.ToString();
     }
 }

@@ -1,5 +1,6 @@
 using Board2.Blazor.ClientApp.Pages.Profile;
 using Board2.Shared.Extensions;
+using Board2.Shared.Models;
 using Board2.Shared.Models.Moderation;
 using Board2.Shared.Models.Playlists;
 using Board2.Shared.Models.Tags;
@@ -23,12 +24,12 @@ public static class UrlHelper
         return $"/post/moderation/{postModeration.Id}";
     }
 
-    public static string GetUrl(this Board2.Shared.Models.User user)
+    public static string GetUrl(this User user)
     {
         return $"/u/{user.UserName}";
     }
 
-    public static string GetUrl(this Board2.Shared.Models.User user, UserPageLocation location)
+    public static string GetUrl(this User user, UserPageLocation location)
     {
         return location switch
         {

@@ -2,6 +2,7 @@ using Board2.Shared.Dto.Posts;
 using Board2.Shared.Enums;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Models.Posts;
+using Core.Models.Range;
 
 namespace Board2.Blazor.ClientApp.Services.ItemProviders;
 
@@ -26,7 +27,7 @@ public class PostReportItemsProvider : LoadableItemsProviderBase<PostReport>
     /// Filters are read on every call, so after changing them call Reset to start from the first
     /// page.
     /// </summary>
-    protected override Task<Core.Models.Range.RangeResponse<PostReport>> Load(Core.Models.Range.RangeRequest request) => 
+    protected override Task<RangeResponse<PostReport>> Load(RangeRequest request) => 
         _service.List(new ListPostReportDto(request)
         {
             Status = Status,
