@@ -27,7 +27,6 @@ internal class Program
         builder.RootComponents.Add<App>("#app");
         builder.RootComponents.Add<HeadOutlet>("head::after");
         var services = builder.Services;
-        var configuration = builder.Configuration;
         // Binds the whole configuration root, not a named section, onto ClientAppSettings.
         var appSettings = builder.Configuration.Get<ClientAppSettings>();
         builder.Services.AddSingleton(appSettings);
