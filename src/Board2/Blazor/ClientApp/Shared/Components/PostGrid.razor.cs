@@ -91,7 +91,7 @@ public class PostGrid : ComponentBase, IDisposable
 	
 	[Parameter] [EditorRequired] public required IPostProvider PostProvider { get; set; }
 	[Inject] private IPostFileResolver FileResolver { get; set; } = null!;
-	[Inject] public required RenrorixUiEvents McpUiEvents { get; set; }
+	[Inject] public required RenrorixUiEvents RenrorixUiEvents { get; set; }
 	[Inject] public required CacheState CacheState { get; set; }
 	[Inject] public required IUserStateService UserStateService { get; set; } = null!;
 	[Inject] public required NavigationManager NavigationManager { get; set; } = null!;
@@ -124,7 +124,7 @@ public class PostGrid : ComponentBase, IDisposable
 		// empty template stay hidden until the first page is in.
 		IsLoading = true;
 		PostProvider.FilterChanged += OnFilterChanged;
-		McpUiEvents.OnBottomScroll += OnBottomScroll;
+		RenrorixUiEvents.OnBottomScroll += OnBottomScroll;
 		// With UseCacheState, a response cached under "/grid_posts" is reused instead of calling
 		// LoadMore again.
 		var response = UseCacheState
@@ -258,7 +258,7 @@ public class PostGrid : ComponentBase, IDisposable
 		// Without unsubscribing, the provider and scroll events would keep calling into this
 		// component after it is gone.
 		PostProvider.FilterChanged -= OnFilterChanged;
-		McpUiEvents.OnBottomScroll -= OnBottomScroll;
+		RenrorixUiEvents.OnBottomScroll -= OnBottomScroll;
 	}
 	
 	private void NavigateToPost(Post post)
