@@ -94,10 +94,10 @@ public class ImageCard : ComponentBase
     /// </summary>
     private string GetStyle()
     {
-        return $"padding-bottom: {BackgroundImageRatio}%; {GetPlaylistImageBackground()}";
+        return $"padding-bottom: {BackgroundImageRatio}%; {GetBackgroundImageStyle()}";
     }
 
-    private string? GetPlaylistImageBackground()
+    private string? GetBackgroundImageStyle()
     {
         if (string.IsNullOrWhiteSpace(BackgroundImage)) return null;
         // The URL is placed in double quotes, so a value holding a quote would end the url()
