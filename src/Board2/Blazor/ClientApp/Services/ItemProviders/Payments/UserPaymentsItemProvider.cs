@@ -12,7 +12,7 @@ public class UserPaymentsItemProvider : LoadableItemsProviderBase<Payment>
     private readonly IPremiumService _service;
     private readonly int _userId;
 
-    public UserPaymentsItemProvider(IPremiumService service, int userId) : base(10)
+    public UserPaymentsItemProvider(IPremiumService service, int userId) : base(LoadableItemsProviderConstants.PAYMENTS)
     {
         _service = service;
         _userId = userId;
