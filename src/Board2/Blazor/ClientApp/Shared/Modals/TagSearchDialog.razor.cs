@@ -125,9 +125,8 @@ public partial class TagSearchDialog : DialogWithDataAndResult<TagSearchDialogDa
 
         try
         {
-            // The delay reuses MAX_HISTORY_ITEMS, so focus waits 100 ms after the first render.
-            // Focus failures are only logged.
-            await Task.Delay(MAX_HISTORY_ITEMS);
+            // Focus waits 100 ms after the first render. Focus failures are only logged.
+            await Task.Delay(100);
             await JsRuntime.InvokeVoidAsync("focusElement", "searchInput");
         }
         catch (Exception e)
