@@ -1,6 +1,7 @@
 using Auth.Common.Interfaces;
 using Board2.Blazor.ClientApp.Extensions;
 using Board2.Blazor.ClientApp.Helpers;
+using Board2.Blazor.ClientApp.Models;
 using Board2.Blazor.ClientApp.Pages.Playlists.Components;
 using Board2.Blazor.ClientApp.Services;
 using Board2.Blazor.ClientApp.Shared.Components;
@@ -75,7 +76,7 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
 
             // IsLiked stays false when no like was saved, e.g. for a guest sent to sign in.
             if (Model != null && IsLiked)
-                await ClientAnalytics.TrackEvent("playlist_like", "Playlist", new Dictionary<string, object?>
+                await ClientAnalytics.TrackEvent("playlist_like", ClientAnalyticsEventCategories.Playlist, new Dictionary<string, object?>
                 {
                     { "playlist_id", Model.Id }
                 });
@@ -86,7 +87,7 @@ namespace Board2.Blazor.ClientApp.Pages.Playlists
             await LikeCore(isLike: false);
 
             if (Model != null)
-                await ClientAnalytics.TrackEvent("playlist_unlike", "Playlist", new Dictionary<string, object?>
+                await ClientAnalytics.TrackEvent("playlist_unlike", ClientAnalyticsEventCategories.Playlist, new Dictionary<string, object?>
                 {
                     { "playlist_id", Model.Id }
                 });

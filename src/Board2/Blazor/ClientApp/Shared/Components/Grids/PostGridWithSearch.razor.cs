@@ -4,6 +4,7 @@ using System.Dynamic;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
 using Board2.Blazor.ClientApp.Extensions;
+using Board2.Blazor.ClientApp.Models;
 using Board2.Blazor.ClientApp.Shared.Modals;
 using Board2.Blazor.ClientApp.Services;
 using Board2.Blazor.ClientApp.Services.PostProviders;
@@ -97,7 +98,7 @@ public partial class PostGridWithSearch : IDisposable
         };
         PostGridLayout = newLayout;
         await ApplicationStorage.Save(AppApplicationStorageFields.GridView, newLayout, true);
-        await ClientAnalytics.TrackEvent("change_grid_layout_mode", "Grid", new Dictionary<string, object>()
+        await ClientAnalytics.TrackEvent("change_grid_layout_mode", ClientAnalyticsEventCategories.Grid, new Dictionary<string, object>()
         {
             {"mode", newLayout.ToString()},
         });

@@ -1,5 +1,6 @@
 using System.Text.Json;
 using Board2.Blazor.ClientApp.Extensions;
+using Board2.Blazor.ClientApp.Models;
 using Board2.Shared.Common.Auth.Interfaces;
 using Board2.Shared.Interfaces;
 using Board2.Shared.Interfaces.UI;
@@ -65,7 +66,7 @@ public partial class PostActions : ComponentBase
         StateHasChanged();
         
         // Tracked only after the change has been rendered.
-        await ClientAnalytics.TrackEvent("post_like", "Post", new Dictionary<string, object>
+        await ClientAnalytics.TrackEvent("post_like", ClientAnalyticsEventCategories.Post, new Dictionary<string, object>
         {
             {"post_id", Post.Id}
         });
@@ -95,7 +96,7 @@ public partial class PostActions : ComponentBase
         Post.Likes--;
         StateHasChanged();
         
-        await ClientAnalytics.TrackEvent("post_unlike", "Post", new Dictionary<string, object>
+        await ClientAnalytics.TrackEvent("post_unlike", ClientAnalyticsEventCategories.Post, new Dictionary<string, object>
         {
             {"post_id", Post.Id}
         });
