@@ -1,4 +1,5 @@
 using Board2.Blazor.ClientApp.Extensions;
+using Board2.Blazor.ClientApp.Models;
 using Board2.Blazor.ClientApp.Services;
 using Board2.Blazor.ClientApp.Shared.Components.Posts;
 using Board2.Shared.Dto.Posts;
@@ -272,7 +273,7 @@ public class PostGrid : ComponentBase, IDisposable
 	{
 		return NavigationManager.ModifyQuery(query =>
 		{
-			query["cursor"] = new StringValues(cursor.ToString());
+			query[AppQueryParameters.CursorKey] = new StringValues(cursor.ToString());
 		});
 	}
 

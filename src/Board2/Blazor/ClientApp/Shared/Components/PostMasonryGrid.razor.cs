@@ -263,7 +263,7 @@ public class PostMasonryGrid : ComponentBase, IDisposable
     {
         return NavigationManager.ModifyQuery(query =>
         {
-            query["cursor"] = cursor.ToString();
+            query[AppQueryParameters.CursorKey] = cursor.ToString();
         });
     }
 
