@@ -98,8 +98,7 @@ namespace Board2.Blazor.ClientApp.Pages.Moderation
             {
                 Model = await CacheState.Get($"/moderation_post/{Id}", async () =>
                 {
-                    var res = await PostModeration.GetModel(Id);
-                    return res;
+                    return await PostModeration.GetModel(Id);
                 });
                 
                 var currentUser = UserStateService.GetUser();
@@ -110,8 +109,7 @@ namespace Board2.Blazor.ClientApp.Pages.Moderation
                     // neither button shows as Primary.
                     Vote = await CacheState.Get($"/moderation_post_vote/{Id}", async () =>
                     {
-                        var res = await PostModeration.GetUserVote(Id, currentUser.Id);
-                        return res;
+                        return await PostModeration.GetUserVote(Id, currentUser.Id);
                     });
                 }
 
